@@ -1,0 +1,10 @@
+namespace LoadBankUI.Http.REST
+{
+    /// <summary>
+    /// Reply carrying one LoadbankObject per load bank.
+    /// </summary>
+    public class RESTResponse_Loadbanks : RESTResponse
+    {
+        public LoadbankObject[] Loadbanks;
+    }
+}
