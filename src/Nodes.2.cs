@@ -623,7 +623,7 @@ namespace LoadBankUI
 
             private static void ItterativeDelay(int itr_DelayMS)
             {
-                bool Completed = Utility.ItterativeDelay(areSingleItterative, itr_DelayMS);
+                bool Completed = NorvoRo.Loadbank.Utility.ItterativeDelay(areSingleItterative, itr_DelayMS);
             }                  
 
             /// <summary>

@@ -238,17 +238,17 @@ namespace LoadBankUI {
 								arySwitchValues = ltc.LastHardwareConfig.GetTapPositionPowerValues(dettum.TapPositionOrVM, ltc.arySwitchEnables);
 							}
 						} else {
-							Avtron.SigmaAPI.SigmaTCPThreadConnection sigmcon = lb as Avtron.SigmaAPI.SigmaTCPThreadConnection;
+							Velterex.SigmaAPI.SigmaTCPThreadConnection sigmcon = lb as Velterex.SigmaAPI.SigmaTCPThreadConnection;
 							if (sigmcon != null) {
 								Alarms = ((uint)sigmcon.LastPayload.Alarms) != 0u;
 								if (!Alarms) srb.CountNoAlarms++;
 								// A Sigma unit reporting ManualLocal is counted as both remote
 								// mode and fans on; it has no amp limit (zero).
-								if ( sigmcon.LastPayload.StatusCheck(Avtron.SigmaAPI.SigmaStatusFlags.ManualLocal) ) {
+								if ( sigmcon.LastPayload.StatusCheck(Velterex.SigmaAPI.SigmaStatusFlags.ManualLocal) ) {
 									srb.CountRemoteMode++;
 									srb.CountFansOn++;
 								}
-								bool MasterPower = sigmcon.LastPayload.StatusCheck(Avtron.SigmaAPI.SigmaStatusFlags.MasterPower);
+								bool MasterPower = sigmcon.LastPayload.StatusCheck(Velterex.SigmaAPI.SigmaStatusFlags.MasterPower);
 								AmpLimit = 0;
 								arySwitchValues = sigmcon.ProduceWattSteps();
 							}

@@ -535,7 +535,7 @@ namespace LoadBankUI
                             // Waits 50 before repeating the stop for units that were busy; this
                             // happens inside the lock, so other access to the table is blocked
                             // during the wait.
-                            Utility.ItterativeDelay(wait, 50);
+                            NorvoRo.Loadbank.Utility.ItterativeDelay(wait, 50);
 
                             foreach (LoadbankTCPThreadConnection LBC in lbcsStillInThemiddleOfSettingLoads)
                             {

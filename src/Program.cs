@@ -1,7 +1,5 @@
 using LoadBankUI.LiveCharts;
 using LoadBankUI.ModbusServer;
-using ModbusClassnameSpace;
-using RxControls;
 using NorvoRo.Dialogs;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;
@@ -196,7 +194,7 @@ namespace LoadBankUI
                             // CheckVerEmu is false, an emulator always compares as Same, and every
                             // other unlisted board compares as Same only while CheckVerK64 is
                             // false.
-                            if (whatBoard == RealBoardEmulator.lbRxEmuU08050912_Ver111) { eCompareV = CheckVerEmu ? (Program.VersionCompare)vFind.CompareTo(vEmu) : Program.VersionCompare.Same; }
+                            if (whatBoard == BoardRevision.lbRxEmuU08050912_Ver111) { eCompareV = CheckVerEmu ? (Program.VersionCompare)vFind.CompareTo(vEmu) : Program.VersionCompare.Same; }
                             else { eCompareV = CheckVerK64 ? (Program.VersionCompare)vFind.CompareTo(vK64) : Program.VersionCompare.Same; }
                             break;
                         // lbModel17 shares the RT1024 packaged version. FindFirmware uses the same
@@ -283,7 +281,7 @@ namespace LoadBankUI
                 {
                     // GetCallingAssembly reports whoever calls the getter, so the stamp is taken
                     // from the first caller's assembly and then cached.
-                    _LinkerTimerStamp = Utility.RetrieveLinkerTimestamp(Assembly.GetCallingAssembly()?.Location);
+                    _LinkerTimerStamp = NorvoRo.Loadbank.Utility.RetrieveLinkerTimestamp(Assembly.GetCallingAssembly()?.Location);
                 }
                 return _LinkerTimerStamp;
             }

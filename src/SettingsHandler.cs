@@ -1,4 +1,4 @@
-using LoadBankUI.Nodes;
+using static LoadBankUI.Nodes;
 using System;
 using System.Collections.Generic;
 using System.Data;

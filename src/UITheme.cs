@@ -1180,7 +1180,7 @@ namespace LoadBankUI {
                                             // Any result other than equal, newer included, marks
                                             // the version cell. Only loadbank connections are
                                             // checked.
-                                            hasOldVersion = LoadBankUI.Program.CompareVersionToPackagedVersion(lmd?.Version ?? "", lmd.TheBoardGeneration) != RifeSoftwareVersionCompare.GDTCompareResult.VC_Equal;
+                                            hasOldVersion = LoadBankUI.Program.CompareVersionToPackagedVersion(lmd?.Version ?? "", lmd.TheBoardGeneration) != Program.VersionCompare.Same;
                                         }
 
                                         e.CellStyle.BackColor = hasOldVersion ? Colors.VersionBehind : r.DefaultCellStyle.BackColor;

@@ -7,6 +7,7 @@ using System.Windows.Forms;
 using NorvoRo.Loadbank;
 using NorvoRo.Dialogs;
 using LoadBankUI.Dialogs;
+using Extracted = NorvoRo.Loadbank.Extracted;
 
 namespace LoadBankUI
 {
@@ -41,7 +42,7 @@ namespace LoadBankUI
                         tag = lsci;
                         strText += "[" + lsci.pertype.ToString() + "]";
                         // Alarm limits are shown only for sensors that are not Off.
-                        if (lsci.pertype != LoadbankSensorConfigItem.eSensorTypes.Off)
+                        if (lsci.pertype != SupportedSensorType.None)
                         {
                             strText += string.Format(".A[{0:0.0} - {1:0.0}]", lsci.AlarmLow, lsci.AlarmHigh);
                         }

@@ -537,18 +537,18 @@ namespace LoadBankUI
 
             //--- Check for the Zone 1 and Zone 2 non default values ----------------
 
-            if ((ushort)TB2UINT(tbZone1MS_Off) != 0) { hasNonDefaultTimings = true; }
-            if ((ushort)TB2UINT(tbZone1MS_On) != 0) { hasNonDefaultTimings = true; }
-            if ((ushort)TB2UINT(tbZone2MS_Off) != 0) { hasNonDefaultTimings = true; }
-            if ((ushort)TB2UINT(tbZone2MS_On) != 0) { hasNonDefaultTimings = true; }
+            if ((ushort)TB2UINT(tbZone1MS_Off, 0) != 0) { hasNonDefaultTimings = true; }
+            if ((ushort)TB2UINT(tbZone1MS_On, 0) != 0) { hasNonDefaultTimings = true; }
+            if ((ushort)TB2UINT(tbZone2MS_Off, 0) != 0) { hasNonDefaultTimings = true; }
+            if ((ushort)TB2UINT(tbZone2MS_On, 0) != 0) { hasNonDefaultTimings = true; }
             //--- Check for the coil count non default value ----------------
             if (ddlZoneCoilCount.SelectedIndex != 0) { hasNonDefaultTimings = true; }
             //--- Check for Log Interval non default value ----------------
-            if ((ushort)TB2UINT(tbLogIntervalSeconds) != 300) { hasNonDefaultOther = true; }
+            if ((ushort)TB2UINT(tbLogIntervalSeconds, 300) != 300) { hasNonDefaultOther = true; }
             if (ddlSlaveMode.SelectedIndex != 0) { hasNonDefaultOther = true; }
 
             if (!string.IsNullOrEmpty(tbChildSerialNumber.Text)) { hasNonDefaultOther = true; }
-            if ((ushort)TB2UINT(tbMaxCurrentValue) != 0) { hasNonDefaultMaxAmps = true; }
+            if ((ushort)TB2UINT(tbMaxCurrentValue, 0) != 0) { hasNonDefaultMaxAmps = true; }
             //--------------------
 
             UARTBaudRateEnum tBaud_COMA = GetVal<UARTBaudRateEnum>(ddlBaudRate_COMA, badBaud);

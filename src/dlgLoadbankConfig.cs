@@ -7,10 +7,8 @@ using System.Linq;
 
 using CustomControls = NorvoRo.CustomControls;
 using Dlgs = NorvoRo.Dialogs;
-using EngUnits = NorvoRo.EngUnits;
 using Loadbank = NorvoRo.Loadbank;
 using vLB = NorvoRo.Loadbank.Extracted;
-using TCPIP = NorvoRo.TCPIP;
 
 using System.CodeDom.Compiler;
 using System.ComponentModel.Design;
@@ -195,7 +193,7 @@ namespace LoadBankUI
         public dlgLoadBankConfig()
         {
             InitializeComponent();
-            UITheme.ThemeControlDialog(this, bDarkColor: true);
+            UITheme.ThemeControlDialog(this);
         }
 
         private TextBox[] tbStepsA = new TextBox[0];

@@ -1,4 +1,4 @@
-namespace LoadBankUI.CustomControls
+namespace NorvoRo.CustomControls
 {
     partial class ColorTabControl
     {

@@ -2,7 +2,7 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 
-namespace LoadBankUI.CustomControls
+namespace NorvoRo.CustomControls
 {
     /// <summary>
     /// This custom control allows us to make the tab control completely themed, so we set the

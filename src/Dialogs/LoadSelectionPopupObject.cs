@@ -3,8 +3,7 @@ using System.Linq;
 using System.Text;
 using Velterex.SigmaAPI;
 using NorvoRo.Loadbank;
-using Nodes.Groups;
-using C1.Win.C1Input;
+using static LoadBankUI.Nodes.Groups;
 using System.Windows.Forms;
 using NorvoRo.CustomControls;
 

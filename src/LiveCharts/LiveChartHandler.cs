@@ -9,7 +9,6 @@ using System.Text.RegularExpressions;
 using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
-using static NorvoRo.CustomControls.C1_FlexChartHelper;
 
 namespace LoadBankUI.LiveCharts
 {

@@ -1,4 +1,3 @@
-using LoadBankUI.Models;
 using LoadBankUI.SubForms;
 using Modbus = NorvoRo.Modbus.Modbus;
 using ModbusException = NorvoRo.Modbus.ModbusException;

@@ -5,7 +5,7 @@ using System.Diagnostics;
 using System.Threading;
 using System.Threading.Tasks;
 using Velterex.SigmaAPI;
-using LoadBankUI.Nodes;
+using static LoadBankUI.Nodes;
 using static LoadBankUI.Nodes.Groups;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;

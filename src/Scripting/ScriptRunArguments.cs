@@ -2,7 +2,7 @@ using System;
 using System.Data;
 using System.Threading;
 using System.Threading.Tasks;
-using LoadBankUI.Nodes;
+using static LoadBankUI.Nodes;
 
 namespace LoadBankUI.Scripting
 {

@@ -1,4 +1,5 @@
 using System;
+using NorvoRo.Loadbank;
 
 namespace LoadBankUI.SubForms
 {

@@ -1,4 +1,4 @@
-using BinaryTrending;
+using static LoadBankUI.Trending.BinaryTrending;
 using NorvoRo.Loadbank.Extracted;
 using System;
 using System.Collections.Generic;

@@ -2,8 +2,7 @@ using System;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;
 using System.Collections.Generic;
-using LoadBankUI.Nodes.Groups;
-using LoadBankUI.TrendingUI;
+using static LoadBankUI.Nodes.Groups;
 
 namespace LoadBankUI.Trending
 {

@@ -1,6 +1,6 @@
 using Velterex.SigmaAPI;
-using LoadBankUI.Nodes;
-using LoadBankUI.Nodes.Groups;
+using static LoadBankUI.Nodes;
+using static LoadBankUI.Nodes.Groups;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;
 using System;

@@ -549,6 +549,42 @@ namespace NorvoRo.SimpleCx
             return ret;
         }
 
+        public static ResultStatus GetSampleState(Socket _sockSYNC, out MonitorSampleState SampleState)
+        {
+            ResultStatus ret = ResultStatus.ERROR_EXCEPTION;
+            SampleState = MonitorSampleState.Invalid;
+
+            if (_sockSYNC != null && _sockSYNC.Connected)
+            {
+                ushort CMD = (ushort)CxCMDS.GET_SAMPLE_STATE;
+
+                // Just send it to the device
+                byte[] response = MsgSys16.WriteReadMessage(_sockSYNC, CMD, new byte[0], 0);
+                ushort retCMD = MsgSys16.GetCommand(response);
+                byte[] retData = MsgSys16.GetData(response);
+
+                if (retCMD == (CMD + 1))
+                {
+                    // The reply is the same short that SetSampleState sends.
+                    if (retData.Length >= 2)
+                    {
+                        SampleState = (MonitorSampleState)BitConverter.ToInt16(retData, 0);
+                        ret = ResultStatus.SUCCESS;
+                    }
+                    else
+                    {
+                        ret = ResultStatus.ERROR_INSUFFICIENT_BLOCKSIZE;
+                    }
+                }
+                else
+                {
+                    ret = ResultStatus.ERROR_INVALID_RETURN;
+                }
+            }
+
+            return ret;
+        }
+
 
         public static ResultStatus GetSystemType(Socket _sockSYNC, out int mSysType)
         {

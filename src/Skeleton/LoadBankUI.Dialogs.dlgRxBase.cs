@@ -1,0 +1,13 @@
+// SKELETON (temporary, not committed): replace with the real type and delete this file
+using System; using System.Collections.Generic; using System.Data; using System.Drawing; using System.IO; using System.Net; using System.Net.NetworkInformation; using System.Net.Sockets; using System.Resources; using System.Text; using System.Threading; using System.Windows.Forms;
+using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI; using LoadBankUI.SubForms; using LoadBankUI.Dialogs;
+namespace LoadBankUI.Dialogs
+{
+public class dlgRxBase : Form
+{
+    public void FillDDL(ComboBox ddl, Type enumType) { throw new NotImplementedException(); }
+    public T GetVal<T>(ComboBox ddl, T badValue) { throw new NotImplementedException(); }
+    public void SetVal<T>(ComboBox ddl, T value, bool b = default) { throw new NotImplementedException(); }
+    public void uE(Control c, string text) { throw new NotImplementedException(); }
+}
+}

@@ -1,0 +1,15 @@
+// SKELETON (temporary, not committed): replace with the real type and delete this file
+using System; using System.Collections.Generic; using System.Data; using System.Drawing; using System.IO; using System.Net; using System.Net.NetworkInformation; using System.Net.Sockets; using System.Resources; using System.Text; using System.Threading; using System.Windows.Forms;
+using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI; using LoadBankUI.SubForms; using LoadBankUI.Dialogs;
+namespace NetFwTypeLib
+{
+public interface INetFwAuthorizedApplication
+{
+    string Name { get; set; }
+    NET_FW_SCOPE_ Scope { get; set; }
+    string ProcessImageFileName { get; set; }
+    string RemoteAddresses { get; }
+    bool Enabled { get; }
+    NET_FW_IP_VERSION_ IpVersion { get; }
+}
+}

@@ -1,0 +1,16 @@
+// SKELETON (temporary, not committed): replace with the real type and delete this file
+using System; using System.Collections.Generic; using System.Data; using System.Drawing; using System.IO; using System.Net; using System.Net.NetworkInformation; using System.Net.Sockets; using System.Resources; using System.Text; using System.Threading; using System.Windows.Forms;
+using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI; using LoadBankUI.SubForms; using LoadBankUI.Dialogs;
+namespace NorvoRo.Loadbank
+{
+public class CustomPreBuiltModel
+{
+    public CustomPreBuiltModel() { }
+    public CustomPreBuiltModel(SupportedHWConfigs model, TapAndNameStorage abs, PowerMeterTypeEnum powerMeter = default, ushort ampLimit = default) { throw new NotImplementedException(); }
+    public uint AmpLimit { get; set; }
+    public SupportedHWConfigs Model { get; set; }
+    public TapAndNameStorage ABS { get; set; }
+    public PowerMeterTypeEnum PowerMeter { get; set; }
+    public static bool TestMatch(CustomPreBuiltModel a, CustomPreBuiltModel b, bool checkPowerMeter, bool checkMaxCurrentAmps) { throw new NotImplementedException(); }
+}
+}

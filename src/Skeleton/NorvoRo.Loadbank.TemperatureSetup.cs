@@ -1,0 +1,14 @@
+// SKELETON (temporary, not committed): replace with the real type and delete this file
+using System; using System.Collections.Generic; using System.Data; using System.Drawing; using System.IO; using System.Net; using System.Net.NetworkInformation; using System.Net.Sockets; using System.Resources; using System.Text; using System.Threading; using System.Windows.Forms;
+using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI; using LoadBankUI.SubForms; using LoadBankUI.Dialogs;
+namespace NorvoRo.Loadbank
+{
+public class TemperatureSetup
+{
+    public ValidParseEnum ValidParse { get; set; }
+    public float OverTempDegreesF { get; set; }
+    public float TemperatureBand { get; set; }
+    public int MillisecondsBeforeProbeNoTalkTimeout { get; set; }
+    public List<uint> aryProbeIDs { get; set; }
+}
+}

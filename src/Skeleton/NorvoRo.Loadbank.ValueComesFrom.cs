@@ -1,0 +1,19 @@
+// SKELETON (temporary, not committed): replace with the real type and delete this file
+using System; using System.Collections.Generic; using System.Data; using System.Drawing; using System.IO; using System.Net; using System.Net.NetworkInformation; using System.Net.Sockets; using System.Resources; using System.Text; using System.Threading; using System.Windows.Forms;
+using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI; using LoadBankUI.SubForms; using LoadBankUI.Dialogs;
+namespace NorvoRo.Loadbank
+{
+public enum ValueComesFrom
+{
+    Arbitrary = 0,
+    GenericUnit = 1,
+    HardWarePayload = 2,
+    HasUICTrl = 3,
+    LastArbitraryStorage = 4,
+    NVRAM = 5,
+    None = 6,
+    UCCA = 7,
+    UISaved = 8,
+    UserUI = 9,
+}
+}
