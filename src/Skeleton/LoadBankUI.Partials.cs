@@ -1,4 +1,4 @@
-// SKELETON (temporary, not committed): replace with the real members and delete this file
+// SKELETON (temporary, compile-only, generated from gaps.md): the real type replaces it and this file is deleted
 using System; using System.Collections.Generic; using System.Data; using NorvoRo.Loadbank; using NorvoRo.Loadbank.Extracted; using LoadBankUI.Http.REST;
 namespace LoadBankUI
 {
