@@ -1,0 +1,81 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using LoadBankUI.Trending;
+using LoadBankUI.Utility;
+using NorvoRo.Loadbank;
+using Xunit;
+
+namespace LoadBankUI.Tests
+{
+    public class TrendingTests
+    {
+        private static LoadbankRecord Reading(DateTime when, double kw)
+        {
+            return new LoadbankRecord
+            {
+                EntryDate = when,
+                EntryType = EntryTypeEnum.RegularLoadbank,
+                SystemVolts = 480,
+                SystemFrequency = 60,
+                Applied_KW = kw,
+                VoltsAB = 479.5,
+                CurrentA = 60.1,
+                KW = kw,
+                IO = (uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.Switch2),
+                OnBoardTemp = 88.5,
+            };
+        }
+
+        [Fact]
+        public void BinaryTrendLogReadsBackAndSplitsIntoDailyCsv()
+        {
+            // A unit log as Pushup_Loadbank lays it out: file header, log interval, then readings.
+            DateTime day1 = new DateTime(2024, 3, 5, 23, 59, 58);
+            LoadbankRecord first = Reading(day1, 50);
+            List<byte> file = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
+            file.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
+            file.AddRange(first.ToBytes(1));
+            file.AddRange(Reading(day1.AddSeconds(4), 12.5).ToBytes(1));
+            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            string btl = Path.Combine(dir, "SN1." + BinaryTrending.File_Extension);
+            File.WriteAllBytes(btl, file.ToArray());
+
+            ConversionTaskArgument cta = new ConversionTaskArgument
+            {
+                fiLoadbankBTL = new FileInfo(btl),
+                diOutputDirectory = new DirectoryInfo(dir),
+                strOutputCSVFilename = "SN1.csv",
+            };
+            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            List<LoadbankRecord> read = cta.TheFile.aryLoadbankRecords;
+            Assert.Equal("LogInterval RegularLoadbank RegularLoadbank", string.Join(" ", read.Select(r => r.EntryType)));
+            Assert.Equal(2000u, read[0].LogIntervalMS);
+            Assert.Equal(day1, read[1].EntryDate);
+            Assert.Equal(day1.AddSeconds(4), read[2].EntryDate);
+            Assert.Equal(12.5, read[2].KW);
+            Assert.Equal(479.5, read[1].VoltsAB);
+            Assert.Equal(88.5, read[1].OnBoardTemp);
+            Assert.True(read[1].IO.IsSet(SoftIOBitMask.Switch2));
+
+            // One CSV a day: the reading after midnight opens the next day's file.
+            Assert.True(BinaryTrending.StreamBinaryFileToCSVStream(cta));
+            string[] day1Csv = File.ReadAllLines(Path.Combine(dir, "2024-03-05_SN1.csv"));
+            string[] day2Csv = File.ReadAllLines(Path.Combine(dir, "2024-03-06_SN1.csv"));
+            Assert.Equal(2, day1Csv.Length);
+            Assert.StartsWith("2024-03-05 23:59:58, RegularLoadbank, 480, 60,", day1Csv[1]);
+            Assert.StartsWith("2024-03-06 00:00:02, RegularLoadbank,", day2Csv[1]);
+            Directory.Delete(dir, true);
+        }
+
+        [Fact]
+        public void MeterLogFilterListsEachIsoWeekOnce()
+        {
+            // Wednesday to the Wednesday after: ISO weeks 1 and 2 of 2024, each once.
+            MeterLogFilter filter = new MeterLogFilter(new System.Windows.Forms.SelectionRange(new DateTime(2024, 1, 3), new DateTime(2024, 1, 10)), false);
+            Assert.Equal(new[] { 1, 2 }, filter.aryDates.Select(p => p.WeekNumber));
+            Assert.All(filter.aryDates, p => Assert.Equal(2024, p.Year));
+        }
+    }
+}
