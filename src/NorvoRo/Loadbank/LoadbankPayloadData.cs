@@ -51,8 +51,8 @@ namespace NorvoRo.Loadbank
         public double KVA { get { return TotalVA / 1000.0; } }
         public double AverageVoltage { get { return (VoltsAB + VoltsBC + VoltsCA) / 3.0; } }
         public double AverageCurrent { get { return (CurrentA + CurrentB + CurrentC) / 3.0; } }
-        /// <summary>Some switch's bit is on in IO (the alarm switch's bit is not a load step).</summary>
-        public bool hasLoadStepsEnabled { get { return (IO & aHardwareConfig.AllSwitchBits & ~(uint)SoftIOBitMask.ALARM_SWITCH) != 0; } }
+        /// <summary>Some switch's bit is on in IO.</summary>
+        public bool hasLoadStepsEnabled { get { return (IO & aHardwareConfig.AllSwitchBits) != 0; } }
         public string IOBinary { get { return Convert.ToString(IO, 2).PadLeft(32, '0'); } }
         public string AlarmsBinary { get { return Convert.ToString(Alarms, 2).PadLeft(32, '0'); } }
 
