@@ -219,9 +219,9 @@ namespace NorvoRo.Loadbank
             {
                 Stored = null;
             }
-            bool isMV = defaultType.TheTaps.Any(t => t.Voltage > 1000);
-            BaseModelCannotBeSelected = switchValues != ValueComesFrom.None && !(isMV ? MVUnitsCanOverride : LVUnitsCanOverride);
             bool isLoadbank = switchValues != ValueComesFrom.None;
+            bool isMV = defaultType.TheTaps.Any(t => t.Voltage > 1000);
+            BaseModelCannotBeSelected = isLoadbank && !(isMV ? MVUnitsCanOverride : LVUnitsCanOverride);
             BlowersComesFrom = isLoadbank ? ValueComesFrom.HardWarePayload : ValueComesFrom.None;
             RemoteModeComesFrom = BlowersComesFrom;
             string storedName = StoredIsGood ? Stored.LoadbankModelName : "";
@@ -237,7 +237,7 @@ namespace NorvoRo.Loadbank
         private List<TapDefinitionDouble> Taps { get { return StoredIsGood ? Stored.TheTaps : new List<TapDefinitionDouble>(); } }
 
         public SupportedHWConfigs HWConfig { get; }
-        /// <summary>The model's block layout, with the dialog's default taps (480 V and 240 V at 60 Hz) and no switch values.</summary>
+        /// <summary>The model's block layout, with the dialog's default taps (480 V and 240 V at 60 Hz) and switches at zero.</summary>
         public TapAndNameStorage tnsDefaultType { get; }
         /// <summary>The name the unit stores, else the model's.</summary>
         public string Name { get; protected set; }
