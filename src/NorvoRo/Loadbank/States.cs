@@ -44,12 +44,12 @@ namespace NorvoRo.Loadbank
         NVRAM = UISaved,
         UCCA = UISaved,
         HasUICTrl = UISaved,
-        /// <summary>Switch values typed on the UI and kept in the unit's arbitrary storage.</summary>
+        /// <summary>Switch values typed on the UI and kept in the unit's arbitrary storage: a generic
+        /// unit, whose configs differ by those values (Nodes.3.cs compares them so).</summary>
         Arbitrary = 3,
         LastArbitraryStorage = Arbitrary,
         UserUI = Arbitrary,
-        /// <summary>Switch values of the generic unit model.</summary>
-        GenericUnit = 4,
+        GenericUnit = Arbitrary,
     }
 
     /// <summary>
