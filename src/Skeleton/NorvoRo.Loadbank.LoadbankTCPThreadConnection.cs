@@ -6,6 +6,7 @@ namespace NorvoRo.Loadbank
 public class LoadbankTCPThreadConnection : aTCPThread
 {
     public LoadbankTCPThreadConnection() { }
+    protected override void ThreadWorker(object arg) { throw new NotImplementedException(); }
     public LoadbankTCPThreadConnection(SynchronizationContext context, IPAddress ip) { throw new NotImplementedException(); }
     public bool ModelDataIsDirty { get; set; }
     public TemperatureSetup SelectedTemperatureSetup { get; set; }

@@ -7,6 +7,7 @@ public class SigmaTCPThreadConnection : aTCPThread
 {
     public SigmaTCPThreadConnection() { }
     public SigmaTCPThreadConnection(SynchronizationContext context, IPAddress ip, int port) { throw new NotImplementedException(); }
+    protected override void ThreadWorker(object arg) { throw new NotImplementedException(); }
     public string ModelName { get; set; }
     public string SerialNumber { get; set; }
     public string Version { get; set; }

@@ -18,7 +18,7 @@ namespace NorvoRo.SimpleCx
         /// <summary>
         /// Command numbers sent to the device; each reply uses the command number plus one.
         /// </summary>
-        private enum CxCMDS : ushort
+        internal enum CxCMDS : ushort
         {
             GET_TIME = 1010,
             GET_LOGFILE_EXT = 1116,
