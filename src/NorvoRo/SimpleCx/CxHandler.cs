@@ -476,7 +476,7 @@ namespace NorvoRo.SimpleCx
         /// </summary>
         public bool WriteNewFieldNotes(List<FieldNoteCommandType> Additional)
         {
-            bool ok = false;
+            bool ok = true;
             lock (this.lock_cmdLocker)
             {
                 // Every note is tried in turn, so one failure does not stop the rest.
@@ -487,6 +487,7 @@ namespace NorvoRo.SimpleCx
                     if (ret != ResultStatus.SUCCESSFUL)
                     {
                         ConsoleWriteLine(this.TheIPAddress, "WriteNewFieldNotes(" + fn.NoteDate.ToString() + ") = " + fnid.ToString() + "  => " + ret.ToString());
+                        ok = false;
                     }
                     else
                     {
@@ -494,7 +495,7 @@ namespace NorvoRo.SimpleCx
                     }
                 }
             }
-            // The result stays false whatever the outcome; callers should not rely on it.
+            // True only when every note was written.
             return ok;
         }
 

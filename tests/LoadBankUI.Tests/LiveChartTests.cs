@@ -1,0 +1,78 @@
+using System;
+using System.IO;
+using System.Text.RegularExpressions;
+using LoadBankUI.LiveCharts;
+using NorvoRo.Loadbank;
+using Xunit;
+
+namespace LoadBankUI.Tests
+{
+    public class LiveChartTests
+    {
+        /// <summary>The XValues the chart JSON holds for one channel.</summary>
+        private static string XValues(string json, string channelName)
+        {
+            Match m = Regex.Match(json, "\"ChannelName\": \"" + Regex.Escape(channelName) + "\"[^}]*\"XValues\": \\[([^\\]]*)\\]");
+            Assert.True(m.Success, json);
+            return m.Groups[1].Value.Trim();
+        }
+
+        [Fact]
+        public void SettingsSurviveTheirFileAndABadFileChangesNothing()
+        {
+            _SettingsLiveChart saved = new _SettingsLiveChart { SelectedChart = LiveChartType.GroupStack, SelectedGroupName = "North", Last_MinutesIntoThePast = 10, Last_TotalMinutesToShow = 5 };
+            saved.SetChannelsForType(LiveChartType.Power, new[] { new ChannelDesc("LB", "MeasuredKW", "0123456789AB", "Unit 1") });
+            saved.SetChannelsForType(LiveChartType.GroupStack, new[] { ChannelDesc.G("AppliedKW", "North"), ChannelDesc.G("MeasuredKW", "South") });
+            Assert.Equal(1, saved.RenameGroupInChannels("South", "West"));
+            Assert.True(saved.DoAnRxSave());
+
+            _SettingsLiveChart loaded = new _SettingsLiveChart();
+            Assert.True(loaded.DoAnRxLoad());
+            Assert.Equal(LiveChartType.GroupStack, loaded.SelectedChart);
+            Assert.Equal("North", loaded.SelectedGroupName);
+            Assert.Equal(10, loaded.Last_MinutesIntoThePast);
+            Assert.Equal(5, loaded.Last_TotalMinutesToShow);
+            Assert.Equal("[LB] '0123456789AB'.MeasuredKW", loaded.GetChannelsForType(LiveChartType.Power)[0].ToString());
+            Assert.Equal(new[] { "North_AppliedKW", "South_MeasuredKW" }, Array.ConvertAll(loaded.GetChannelsForType(LiveChartType.GroupStack), c => c.ChannelName));
+            Assert.Equal("West", loaded.GetChannelsForType(LiveChartType.GroupStack)[1].UniqueID);
+
+            // A file cut short is read (true) but leaves the settings as they were.
+            string xml = File.ReadAllText(Nodes.GetAutoSaveLiveChartSettingsFilename());
+            File.WriteAllText(Nodes.GetAutoSaveLiveChartSettingsFilename(), xml.Substring(0, xml.Length / 2));
+            _SettingsLiveChart untouched = new _SettingsLiveChart { SelectedGroupName = "Kept" };
+            Assert.True(untouched.DoAnRxLoad());
+            Assert.Equal("Kept", untouched.SelectedGroupName);
+            Assert.Empty(untouched.GetChannelsForType(LiveChartType.Power));
+        }
+
+        [Fact]
+        public void ChartJsonHoldsTheSettingsWindowAndWritesMissingValuesAsNaN()
+        {
+            // Shown: from 2 minutes ago for 1 minute, so only the sample of 90 s ago falls in it.
+            _SettingsLiveChart settings = Program.LiveChartSettings;
+            settings.Last_MinutesIntoThePast = 2;
+            settings.Last_TotalMinutesToShow = 1;
+            settings.SetChannelsForType(LiveChartType.Power, new[] {
+                new ChannelDesc("LB", "MeasuredKW", "WINDOWED", "kW"),
+                new ChannelDesc("LB", "MeasuredPF", "WINDOWED", "pf"),
+                new ChannelDesc("LB", "NoSuchColumn", "WINDOWED", "bad"),
+                new ChannelDesc("SCRIPT", "AppliedKW", "", "script") });
+            LoadbankPayloadData lpd = new LoadbankPayloadData { VoltsAB = 480, VoltsBC = 480, VoltsCA = 480, CurrentA = 60, CurrentB = 60, CurrentC = 60, TotalWatts = 50000, Frequency = 60 };
+            PowerTriangle applied = PowerTriangle.CreateFromWAndVAR(480, 60, 50000, 0);
+            DateTime now = DateTime.Now;
+            foreach (int secondsAgo in new[] { 200, 90, 30 })
+            {
+                LiveChartHandler.AddLoadbank("WINDOWED", now.AddSeconds(-secondsAgo), lpd, applied, false);
+                LiveChartHandler.AddScript("Script", now.AddSeconds(-secondsAgo), null);
+            }
+
+            string json = LiveChartHandler.ChartDataToJSON(LiveChartType.Power);
+            Assert.Contains("\"ChartType\": \"Power\"", json);
+            Assert.Equal("50.0", XValues(json, "kW"));
+            Assert.Equal("1.0", XValues(json, "pf"));
+            Assert.Equal("\"NaN\"", XValues(json, "bad"));
+            // No script ran: its point is there, without a value.
+            Assert.Equal("\"NaN\"", XValues(json, "script"));
+        }
+    }
+}
