@@ -765,6 +765,33 @@ namespace LoadBankUI
 			return bRval;
 		}
 		//----------------------------------------------------------------------------
+		/// <summary>
+		/// At start, when ReconnectToLoadbanksOnStartup is set, connects to every unit that the
+		/// cluster file's SavedIP table holds ("SigmaG" rows as Sigma gateways, the others as
+		/// load banks) and puts it in the poller table. Units already connected are left alone.
+		/// </summary>
+		public static void ReconnectSavedLoadbanks()
+		{
+			if (SettingsHandler.Connection.ReconnectToLoadbanksOnStartup && dtSavedIPs != null)
+			{
+				foreach (DataRow dr in dtSavedIPs.Rows)
+				{
+					System.Net.IPAddress ip;
+					if (System.Net.IPAddress.TryParse(dr["IPAddress"]?.ToString(), out ip) && LoadBanks.GetConnectionByIP(ip) == null)
+					{
+						if ((dr["WhatAmI"]?.ToString() ?? "") == "SigmaG")
+						{
+							Poller.AddTCPPoller(LoadBanks.AddSigmaToDiscovered(Program.UIContext, ip));
+						}
+						else
+						{
+							Poller.AddTCPPoller(LoadBanks.AddLoadBankToDiscovered(Program.UIContext, ip, new EventHandler<LoadbankEventArgs>(Program.lttc_AsyncResult), null));
+						}
+					}
+				}
+			}
+		}
+		//----------------------------------------------------------------------------
 		public static bool SaveClusterToFile(string strFullFilename)
 		{
 			bool bRval = false;

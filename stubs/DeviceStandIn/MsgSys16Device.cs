@@ -12,8 +12,16 @@ namespace DeviceStandIn
     /// </summary>
     internal abstract class MsgSys16Device
     {
+        /// <summary>
+        /// Clients the device serves at once; one more is closed at once.
+        /// </summary>
+        protected const int MAX_CLIENTS = 8;
         protected readonly object Lock = new object();
         public readonly IPAddress IP;
+        /// <summary>
+        /// Clients connected now.
+        /// </summary>
+        protected int Clients = 0;
 
         protected MsgSys16Device(IPAddress ip)
         {
@@ -30,10 +38,11 @@ namespace DeviceStandIn
 
         private void Serve(Socket client)
         {
+            bool admitted = Interlocked.Increment(ref Clients) <= MAX_CLIENTS;
             try
             {
                 byte[] msg;
-                while ((msg = MsgSys16.ReadMessage(client)) != null)
+                while (admitted && (msg = MsgSys16.ReadMessage(client)) != null)
                 {
                     ushort cmd = MsgSys16.GetCommand(msg);
                     byte[] reply;
@@ -50,6 +59,7 @@ namespace DeviceStandIn
             {
             }
             client.Close();
+            Interlocked.Decrement(ref Clients);
         }
 
         /// <summary>

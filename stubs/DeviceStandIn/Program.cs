@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
+using NorvoRo.Loadbank;
 
 namespace DeviceStandIn
 {
@@ -30,11 +31,20 @@ namespace DeviceStandIn
         internal const double BusVolts = 480.0;
 
         /// <summary>
-        /// The phase currents (A, B, C) drawn from the bus.
+        /// The load banks on the bus, in the order the command line gave them.
+        /// </summary>
+        internal static readonly List<LoadBankUnit> Units = new List<LoadBankUnit>();
+
+        /// <summary>
+        /// The phase currents (A, B, C) the load banks draw from the bus.
         /// </summary>
         internal static double[] BusCurrents()
         {
-            return new double[3];
+            lock (Units)
+            {
+                LoadbankPayloadData[] readings = Units.Select(u => u.Readings()).ToArray();
+                return new double[] { readings.Sum(r => r.CurrentA), readings.Sum(r => r.CurrentB), readings.Sum(r => r.CurrentC) };
+            }
         }
 
         static int Main(string[] args)
