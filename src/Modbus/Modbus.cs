@@ -4,11 +4,11 @@ using System.Text;
 using System.Net.Sockets;
 using NorvoRo.Loadbank;
 
-namespace LoadBankUI.Modbus
+namespace NorvoRo.Modbus
 {
 	#region RTU and TCP infrastructure
 
-	public enum Func : byte
+	public enum FunctionCode : byte
 	{
 		// FC = Function Code
 		// http://www.csimn.com/CSI_pages/Modbus101.html
@@ -81,7 +81,7 @@ namespace LoadBankUI.Modbus
 	{
 		No_Error = 0,
 		Illegal_Function = 0x01,
-		Illegal_Data_Address = 0x02,
+		IllegalDataAddress = 0x02,
 		Illegal_Data_Value = 0x03,
 		Slave_Device_Failure = 0x04,
 		Acknowledge = 0x05,
@@ -219,13 +219,13 @@ namespace LoadBankUI.Modbus
 		}
 
 
-		public static UInt32 ToU32(byte[] data, int idx, Variation RegisterOrder)
+		public static UInt32 ToU32(byte[] data, int idx = 0, Variation RegisterOrder = Variation.MSR)
 		{
 			Byte[] data32 = FixByteOrder(data, idx, RegisterOrder);
 			UInt32 result = BitConverter.ToUInt32(data32, 0);
 			return result;
 		}
-		public static Byte[] U32ToBytes(UInt32 val, Variation RegisterOrder)
+		public static Byte[] U32ToBytes(UInt32 val, Variation RegisterOrder = Variation.MSR)
 		{
 			Byte[] data32 = BitConverter.GetBytes(val);
 			Byte[] result = FixByteOrder(data32, 0, RegisterOrder);
@@ -234,13 +234,13 @@ namespace LoadBankUI.Modbus
 
 
 
-		public static float ToSingle(byte[] data, int idx, Variation RegisterOrder)
+		public static float ToSingle(byte[] data, int idx = 0, Variation RegisterOrder = Variation.MSR)
 		{
 			Byte[] data32 = FixByteOrder(data, idx, RegisterOrder);
 			float result = BitConverter.ToSingle(data32, 0);
 			return result;
 		}
-		public static Byte[] SingleToBytes(float val, Variation RegisterOrder)
+		public static Byte[] SingleToBytes(float val, Variation RegisterOrder = Variation.MSR)
 		{
 			Byte[] data32 = BitConverter.GetBytes(val);
 			Byte[] result = FixByteOrder(data32, 0, RegisterOrder);
@@ -255,7 +255,7 @@ namespace LoadBankUI.Modbus
 		public static string Proof_32Bits()
 		{
 			string strLog = "";
-			NorvoRo.Loadbank.AddressMap map = new NorvoRo.Loadbank.AddressMap();
+			LoadBankUI.ModbusServer.AddressMap map = new LoadBankUI.ModbusServer.AddressMap();
 			Byte[] ary32;
 
 			map.WriteRegister(0, (UInt16)0x1234);
@@ -437,7 +437,7 @@ namespace LoadBankUI.Modbus
 
 			res.UnitAddress = this.UnitAddress;
 			Byte msgsrc = Message.Length == 0 ? (byte)0 : (byte)Message[0];
-			res.Message = ModbusTCP.CreateErrorPDU((Func)msgsrc, ec);
+			res.Message = ModbusTCP.CreateErrorPDU((FunctionCode)msgsrc, ec);
 			return res;
 		}
 
@@ -458,7 +458,7 @@ namespace LoadBankUI.Modbus
 		}
 
 
-		public static byte[] CreateErrorPDU(Func CMD, ExceptionCode ec)
+		public static byte[] CreateErrorPDU(FunctionCode CMD, ExceptionCode ec)
 		{
 			// Sets the high bit to mark an exception response, e.g. function 3 becomes 0x83.
 			Byte b1 = (byte)((Byte)0x80 | (Byte)CMD);  // 0x80 indicates an error is being generated

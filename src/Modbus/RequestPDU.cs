@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace LoadBankUI.Modbus
+namespace NorvoRo.Modbus
 {
 	public abstract class RequestPDU : Modbus
 	{
@@ -9,7 +9,7 @@ namespace LoadBankUI.Modbus
 		//		* CMD parameter of ctor,  or initializer syntax.
 		//		* Parse() then call ToBytes()  for transmission
 
-		public Func CMD = (Func)0;
+		public FunctionCode CMD = (FunctionCode)0;
 
 		/// <summary>
 		/// Dispatches on the function code byte and returns null for unsupported codes. data must
@@ -19,29 +19,29 @@ namespace LoadBankUI.Modbus
 		public static RequestPDU Parse(byte[] data, int StartingIndex)
 		{
 			RequestPDU retval = null;
-			Func functionCode = (Func)data[StartingIndex];
+			FunctionCode functionCode = (FunctionCode)data[StartingIndex];
 
 			MEITypeEnum meiType = (MEITypeEnum)
 				(data.Length > StartingIndex + 1 ? (byte)data[StartingIndex + 1] : 0);
 
 			switch (functionCode)
 			{
-				case Func.READ_COILS:
+				case FunctionCode.READ_COILS:
 					retval = new ReadCoilsRequestPDU(data, StartingIndex);
 					break;
-				case Func.READ_DISCRETE_INPUTS:
+				case FunctionCode.READ_DISCRETE_INPUTS:
 					retval = new ReadDiscreteRequestPDU(data, StartingIndex);
 					break;
-				case Func.READ_HOLDING_REGISTERS:
+				case FunctionCode.READ_HOLDING_REGISTERS:
 					retval = new ReadHoldingRequestPDU(data, StartingIndex);
 					break;
-				case Func.READ_INPUT_REGISTERS:
+				case FunctionCode.READ_INPUT_REGISTERS:
 					retval = new ReadInputRequestPDU(data, StartingIndex);
 					break;
-				case Func.PRESET_MULTIPLE_REGISTERS:
+				case FunctionCode.PRESET_MULTIPLE_REGISTERS:
 					retval = new WriteMultipleRequestPDU(data, StartingIndex);
 					break;
-				case Func.Encapsulated_Interface_Transport:
+				case FunctionCode.Encapsulated_Interface_Transport:
 					if (meiType == MEITypeEnum.ReadDeviceID)
 					{
 						// The MEI request is parsed with the read-holding layout, so CMD becomes
@@ -67,7 +67,7 @@ namespace LoadBankUI.Modbus
 	{
 		// USED BY:
 		//	READ_COILS=1,  READ_DISCRETE=2,  READ_HOLDING_REGISTERS=3,  READ_INPUT_REGISTERS=4
-		//	< Func CMD, UInt16 Address, UInt16 Count>
+		//	< FunctionCode CMD, UInt16 Address, UInt16 Count>
 
 		public UInt16 Address = 0;
 		public UInt16 Count = 0;
@@ -86,7 +86,7 @@ namespace LoadBankUI.Modbus
 			int idx = (int)StartingIndex;
 			if (data != null && data.Length >= idx + 5)
 			{
-				CMD = (Func)data[idx];
+				CMD = (FunctionCode)data[idx];
 				idx++;
 
 				Address = Modbus.ToUI16(data, idx);
@@ -117,7 +117,7 @@ namespace LoadBankUI.Modbus
 	{
 		public override bool isGood()
 		{   // valid message with the right CMD?
-			return this.CMD == Func.READ_COILS;
+			return this.CMD == FunctionCode.READ_COILS;
 		}
 
 		// aliases to base class data
@@ -137,7 +137,7 @@ namespace LoadBankUI.Modbus
 	{
 		public override bool isGood()
 		{   // valid message with the right CMD?
-			return this.CMD == Func.READ_DISCRETE_INPUTS;
+			return this.CMD == FunctionCode.READ_DISCRETE_INPUTS;
 		}
 
 		// aliases to base class data
@@ -158,7 +158,7 @@ namespace LoadBankUI.Modbus
 	{
 		public override bool isGood()
 		{   // valid message with the right CMD?
-			return this.CMD == Func.READ_HOLDING_REGISTERS;
+			return this.CMD == FunctionCode.READ_HOLDING_REGISTERS;
 		}
 
 		// aliases to base class data
@@ -180,7 +180,7 @@ namespace LoadBankUI.Modbus
 	{
 		public override bool isGood()
 		{   // valid message with the right CMD?
-			return this.CMD == Func.READ_INPUT_REGISTERS;
+			return this.CMD == FunctionCode.READ_INPUT_REGISTERS;
 		}
 
 		// aliases to base class data
@@ -200,7 +200,7 @@ namespace LoadBankUI.Modbus
 
 	public class WriteMultipleRequestPDU : RequestPDU
 	{
-		public bool isGood() { return this.CMD == Func.PRESET_MULTIPLE_REGISTERS; }
+		public bool isGood() { return this.CMD == FunctionCode.PRESET_MULTIPLE_REGISTERS; }
 
 		public UInt16 Address = 0;
 		public UInt16 Count = 0;
@@ -221,7 +221,7 @@ namespace LoadBankUI.Modbus
 			int idx = (int)StartingIndex;
 			if (data != null && data.Length >= idx + 5)
 			{
-				CMD = (Func)data[idx]; idx++;
+				CMD = (FunctionCode)data[idx]; idx++;
 				Address = Modbus.ToUI16(data, idx); idx += 2;
 				Count = Modbus.ToUI16(data, idx); idx += 2;
 				ByteCount = (byte)data[idx]; idx++;
@@ -253,7 +253,7 @@ namespace LoadBankUI.Modbus
 
 	public class ReadDeviceIDPDU : RequestPDU
 	{
-		public bool isGood() { return this.CMD == Func.Encapsulated_Interface_Transport; }
+		public bool isGood() { return this.CMD == FunctionCode.Encapsulated_Interface_Transport; }
 
 		public Byte MEIType = 0x0E;
 		public Byte ReadDeviceIDCode = 0;
@@ -272,7 +272,7 @@ namespace LoadBankUI.Modbus
 			int idx = (int)StartingIndex;
 			if (data != null && data.Length >= idx + 4)
 			{
-				CMD = (Func)data[idx]; idx++;
+				CMD = (FunctionCode)data[idx]; idx++;
 				MEIType = data[idx]; idx++;
 
 				// ReadDeviceIDCode :   01 read basic objects starting at Object Id

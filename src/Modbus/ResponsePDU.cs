@@ -1,11 +1,11 @@
 using System;
 using System.Collections.Generic;
 
-namespace LoadBankUI.Modbus
+namespace NorvoRo.Modbus
 {
 	public abstract class ResponsePDU : Modbus
 	{
-		public Func CMD = (Func)0;
+		public FunctionCode CMD = (FunctionCode)0;
 
 		protected ResponsePDU()
 		{ }
@@ -23,12 +23,12 @@ namespace LoadBankUI.Modbus
 		/// </summary>
 		public WriteMultipleResponsePDU()
 		{
-			this.CMD = Func.PRESET_MULTIPLE_REGISTERS;
+			this.CMD = FunctionCode.PRESET_MULTIPLE_REGISTERS;
 		}
 
 		public WriteMultipleResponsePDU(UInt16 Address, UInt16 Count)
 		{
-			this.CMD = Func.PRESET_MULTIPLE_REGISTERS;
+			this.CMD = FunctionCode.PRESET_MULTIPLE_REGISTERS;
 			this.Address = Address;
 			this.Count = Count;
 		}

@@ -1,6 +1,5 @@
 using LoadBankUI.SubForms;
 using Modbus = NorvoRo.Modbus.Modbus;
-using ModbusException = NorvoRo.Modbus.ModbusException;
 using ModbusTCP = NorvoRo.Modbus.ModbusTCP;
 using RequestPDU = NorvoRo.Modbus.RequestPDU;
 using ResponsePDU = NorvoRo.Modbus.ResponsePDU;
@@ -13,7 +12,6 @@ using System.Windows.Forms;
 using ExceptionCode = NorvoRo.Modbus.ExceptionCode;
 using FunctionCode = NorvoRo.Modbus.FunctionCode;
 using Variation = NorvoRo.Modbus.Variation;
-using LoadbankSummary = NorvoRo.Loadbank.LoadbankSummary;
 using SoftAlarmBitMask = NorvoRo.Loadbank.SoftAlarmBitMask;
 using SoftIOBitMask = NorvoRo.Loadbank.SoftIOBitMask;
 using SupportedHWConfigs = NorvoRo.Loadbank.SupportedHWConfigs;
@@ -249,7 +247,7 @@ namespace LoadBankUI.ModbusServer
             // time before 1970 does not fit the unsigned field.
             UInt32 secondsUtc = (uint)(PCDateTime - new DateTime(1970, 1, 1)).TotalSeconds;
 
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
 
             theWholeShebang.AddRange(Modbus.U32ToBytes(this.IDCHUNK, v));
             // The version is padded or cut to exactly 10 characters so that the fields after it
@@ -267,7 +265,7 @@ namespace LoadBankUI.ModbusServer
         public int ParseBytes(byte[] data, int startIDX = 0)
         {
             int retVal = 0;
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
             if ((data.Length - startIDX) >= TheByteCount)
             {
                 Int32 buildIndex = startIDX;
@@ -337,7 +335,7 @@ namespace LoadBankUI.ModbusServer
         public byte[] ToBytes()
         {
             List<byte> theWholeShebang = new List<byte>();
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
 
             // The user ID is padded or cut to exactly 16 characters to keep the float fields
             // aligned.
@@ -353,7 +351,7 @@ namespace LoadBankUI.ModbusServer
         public int ParseBytes(byte[] data, int startIDX = 0)
         {
             int retVal = 0;
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
             if ((data.Length - startIDX) >= TheByteCount)
             {
                 int buildIndex = startIDX;
@@ -423,7 +421,7 @@ namespace LoadBankUI.ModbusServer
         public byte[] ToBytes()
         {
             List<byte> theWholeShebang = new List<byte>();
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
 
             theWholeShebang.AddRange(Modbus.SingleToBytes(this.AverageVoltage, v));
             theWholeShebang.AddRange(Modbus.SingleToBytes(this.AverageFrequency, v));
@@ -451,7 +449,7 @@ namespace LoadBankUI.ModbusServer
         public int ParseBytes(byte[] data, int startIDX = 0)
         {
             int retVal = 0;
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
 
             int minBytesNecessary = TheByteCount;
             if ((data.Length - startIDX) >= minBytesNecessary)
@@ -648,7 +646,7 @@ namespace LoadBankUI.ModbusServer
         public byte[] ToBytes()
         {
             List<byte> theWholeShebang = new List<byte>();
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
 
             theWholeShebang.AddRange(Modbus.U32ToBytes(this.LoadbankID, v));
             theWholeShebang.AddRange(Modbus.U32ToBytes(this.ModelOrTypeOrWhatever, v));
@@ -671,7 +669,7 @@ namespace LoadBankUI.ModbusServer
         public int ParseBytes(byte[] data, int startIDX = 0)
         {
             int retVal = 0;
-            Variation v = Variation.Standard;
+            Variation v = Variation.MSR;
             if ((data.Length - startIDX) >= TheByteCount)
             {
                 Int32 buildIndex = startIDX;
