@@ -241,6 +241,11 @@ namespace LoadBankUI
                         pair.con = dr["Obj"] as aTCPThread;
                         pair.theGo = theGo;
                         pair.SwitchIO = (uint)dr["IOMap"];
+                        // The word sent keeps the unit's control, blowers and volt mode bits, as
+                        // every other IO write does, so a load step does not drop the unit out of
+                        // remote mode.
+                        LoadbankTCPThreadConnection lttc = pair.con as LoadbankTCPThreadConnection;
+                        if (lttc != null) pair.SwitchIO |= lttc.LastPayload.IO & (uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.BlowersOn | SoftIOBitMask.VoltMode);
                         pair.ToMakeKW = (double)dr["ToMakeKW"];
                         pair.ToMakeKVAR = (double)dr["ToMakeKVAR"];
                         pair.cmdWatts = (int)dr["cmdWatts"];
