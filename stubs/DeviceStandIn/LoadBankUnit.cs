@@ -163,7 +163,7 @@ namespace DeviceStandIn
             uint reported = IO | (uint)SoftIOBitMask.MasterPower;
             reported = reported.SetBitState(SoftIOBitMask.Fans, IO.IsSet(SoftIOBitMask.BlowersOn));
             reported = reported.SetBitState(SoftIOBitMask.RemoteMode, IO.IsSet(SoftIOBitMask.SystemInControl));
-            return new LoadbankPayloadData
+            return ThreePhase.Wired(new LoadbankPayloadData
             {
                 VoltsAB = (float)pt.SystemVolts,
                 VoltsBC = (float)pt.SystemVolts,
@@ -180,7 +180,7 @@ namespace DeviceStandIn
                 cmdvars = CmdVars,
                 Sockets_Active = Clients,
                 Sockets_Max = MAX_CLIENTS,
-            };
+            }, pt);
         }
     }
 }

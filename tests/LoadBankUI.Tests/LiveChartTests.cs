@@ -48,10 +48,10 @@ namespace LoadBankUI.Tests
         [Fact]
         public void ChartJsonHoldsTheSettingsWindowAndWritesMissingValuesAsNaN()
         {
-            // Shown: from 2 minutes ago for 1 minute, so only the sample of 90 s ago falls in it.
+            // Shown: from 2 hours ago for 1 hour, so only the sample of 90 minutes ago falls in it.
             _SettingsLiveChart settings = Program.LiveChartSettings;
-            settings.Last_MinutesIntoThePast = 2;
-            settings.Last_TotalMinutesToShow = 1;
+            settings.Last_MinutesIntoThePast = 120;
+            settings.Last_TotalMinutesToShow = 60;
             settings.SetChannelsForType(LiveChartType.Power, new[] {
                 new ChannelDesc("LB", "MeasuredKW", "WINDOWED", "kW"),
                 new ChannelDesc("LB", "MeasuredPF", "WINDOWED", "pf"),
@@ -60,10 +60,10 @@ namespace LoadBankUI.Tests
             LoadbankPayloadData lpd = new LoadbankPayloadData { VoltsAB = 480, VoltsBC = 480, VoltsCA = 480, CurrentA = 60, CurrentB = 60, CurrentC = 60, TotalWatts = 50000, Frequency = 60 };
             PowerTriangle applied = PowerTriangle.CreateFromWAndVAR(480, 60, 50000, 0);
             DateTime now = DateTime.Now;
-            foreach (int secondsAgo in new[] { 200, 90, 30 })
+            foreach (int minutesAgo in new[] { 150, 90, 30 })
             {
-                LiveChartHandler.AddLoadbank("WINDOWED", now.AddSeconds(-secondsAgo), lpd, applied, false);
-                LiveChartHandler.AddScript("Script", now.AddSeconds(-secondsAgo), null);
+                LiveChartHandler.AddLoadbank("WINDOWED", now.AddMinutes(-minutesAgo), lpd, applied, false);
+                LiveChartHandler.AddScript("Script", now.AddMinutes(-minutesAgo), null);
             }
 
             string json = LiveChartHandler.ChartDataToJSON(LiveChartType.Power);
@@ -73,6 +73,33 @@ namespace LoadBankUI.Tests
             Assert.Equal("\"NaN\"", XValues(json, "bad"));
             // No script ran: its point is there, without a value.
             Assert.Equal("\"NaN\"", XValues(json, "script"));
+        }
+
+        [Fact]
+        public void WorkerSamplesALoadedUnitAndTheScriptStepIntoTheChartJson()
+        {
+            using (new StandIn("--loadbank", "127.0.14.41"))
+            {
+                LoadbankTCPThreadConnection unit = ScriptTests.Connect("127.0.14.41");
+                unit.SetIOState((uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.Switch5));
+                Assert.True(StandIn.WaitFor(() => unit.LastPayload.KW == 50));
+                // A script is running; its last step asked for 120 kW.
+                Program.ptLastScriptStep = PowerTriangle.CreateFakeTriangleFromNaNVolts(120000, 0);
+                Program.ScriptRunningState = true;
+
+                _SettingsLiveChart settings = Program.LiveChartSettings;
+                settings.Last_MinutesIntoThePast = settings.Last_TotalMinutesToShow = 1;
+                settings.SetChannelsForType(LiveChartType.GroupStack, new[] { new ChannelDesc("LB", "MeasuredKW", unit.LastModel.MAC, "unit"), new ChannelDesc("SCRIPT", "AppliedKW", "", "script") });
+                LiveChartHandler.StartThread(null, null);
+                Assert.True(StandIn.WaitFor(() => LiveChartHandler.GetDataForLB(unit.LastModel.MAC).Length >= 2));
+                LiveChartHandler.StopThread();
+                Program.ScriptRunningState = false;
+
+                string json = LiveChartHandler.ChartDataToJSON(LiveChartType.GroupStack);
+                Assert.All(XValues(json, "unit").Split(','), v => Assert.Equal("50.0", v.Trim()));
+                Assert.All(XValues(json, "script").Split(','), v => Assert.Equal("120.0", v.Trim()));
+                ScriptTests.Disconnect(unit);
+            }
         }
     }
 }

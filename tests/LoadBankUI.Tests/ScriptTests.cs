@@ -47,16 +47,29 @@ namespace LoadBankUI.Tests
             }
         }
 
-        /// <summary>Joins the units as the Connect page does, in remote mode with blowers on, and puts them in the group.</summary>
+        /// <summary>Joins a unit as a scan of the Connect page does, once it has read what the unit is.</summary>
+        internal static LoadbankTCPThreadConnection Connect(string ip)
+        {
+            LoadbankTCPThreadConnection lttc = Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(ip), null, null);
+            Assert.True(StandIn.WaitFor(() => lttc.doneWithSetup));
+            return lttc;
+        }
+
+        /// <summary>Drops the units from the program first, so the stand-in is not the one to close their links.</summary>
+        internal static void Disconnect(params LoadbankTCPThreadConnection[] units)
+        {
+            foreach (LoadbankTCPThreadConnection lttc in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(lttc, true);
+        }
+
+        /// <summary>Joins the units, puts them in the group and in the poller, in remote mode with blowers on.</summary>
         internal static LoadbankTCPThreadConnection[] ConnectGroup(string groupName, params string[] ips)
         {
             DataTable[] t = Nodes.Groups.GetSaveData();
             foreach (DataTable dt in t) dt.Rows.Clear();
             DataRow dr = t[0].NewRow(); dr["GroupName"] = groupName; t[0].Rows.Add(dr);
-            LoadbankTCPThreadConnection[] units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(ip), null, null)).ToArray();
+            LoadbankTCPThreadConnection[] units = ips.Select(Connect).ToArray();
             foreach (LoadbankTCPThreadConnection lttc in units)
             {
-                Assert.True(StandIn.WaitFor(() => lttc.doneWithSetup));
                 dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = lttc.LastModel.MAC; t[1].Rows.Add(dr);
                 Nodes.LoadBanks.SetRemoteMode(lttc, true);
                 Assert.True(StandIn.WaitFor(() => lttc.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode)));
@@ -77,24 +90,27 @@ namespace LoadBankUI.Tests
                 Nodes.Cxs.AddCx("127.0.14.25");
                 DataRow cxRow = Nodes.Cxs.dtListing.Rows.Cast<DataRow>().Single(r => r["Cx IP"].ToString() == "127.0.14.25");
                 CxHandler cx = (CxHandler)cxRow["Obj"];
+                Assert.True(StandIn.WaitFor(() => cx.SocketConnected));
+                // The script page's Cx list: this recorder alone.
+                DataTable cxs = Nodes.Cxs.dtListing.Clone();
+                cxs.ImportRow(cxRow);
 
-                // Each unit's kW as a step starts (the last step's load, held two seconds), then at the end.
-                List<double[]> seen = new List<double[]>();
-                ScriptRunArguments sra = Script(Nodes.Cxs.dtListing, new object[] { "Half", "Scripted", 60.0 }, new object[] { "Full", "Scripted", 150.0 });
-                sra.UITS = TaskScheduler.Default;
-                sra.ProgressEvent = o => seen.Add(units.Select(u => u.LastPayload.KW).ToArray());
+                ScriptRunArguments sra = Script(cxs, new object[] { "Half", "Scripted", 60.0 }, new object[] { "Full", "Scripted", 150.0 });
                 Task run = new Task(Runner.ScriptRunner, sra);
                 Task stop = run.ContinueWith(t => Runner.Cx_PerformScriptStop(sra, t));
+                // Each unit's kW, each time it changes, until a while after the end.
+                List<double>[] loads = units.Select(u => new List<double> { u.LastPayload.KW }).ToArray();
+                Action sample = () => { for (int i = 0; i < units.Length; i++) if (units[i].LastPayload.KW != loads[i].Last()) loads[i].Add(units[i].LastPayload.KW); };
                 run.Start();
-                Assert.True(stop.Wait(20000));
+                for (int n = 0; n < 200 && !stop.Wait(100); n++) sample();
+                Assert.True(stop.IsCompleted);
                 Assert.Null(run.Exception);
                 Thread.Sleep(1500);
-                seen.Add(units.Select(u => u.LastPayload.KW).ToArray());
+                sample();
 
                 // The switches the group's units hold make what each step asks, as near as they can.
-                Assert.Equal(new[] { 0.0, 0.0 }, seen[0]);
-                Assert.Equal(new[] { 5.0, 50.0 }, seen[1]);
-                Assert.Equal(new[] { 0.0, 150.0 }, seen[2]);
+                Assert.Equal(new[] { 0.0, 5.0, 0.0 }, loads[0]);
+                Assert.Equal(new[] { 0.0, 50.0, 150.0 }, loads[1]);
                 Assert.Equal(150, Program.ptLastScriptStep.KW, 6);
                 Assert.All(units, u => Assert.True(u.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode) && u.LastPayload.IO.IsSet(SoftIOBitMask.Fans)));
 
@@ -103,7 +119,7 @@ namespace LoadBankUI.Tests
                 Assert.Equal(new[] { "[Half] => 60KW for 2s [Scripted => 60KW]", "STEADY: [Half] => 60KW for 2s [Scripted => 60KW]", "[Full] => 150KW for 2s [Scripted => 150KW]", "STEADY: [Full] => 150KW for 2s [Scripted => 150KW]" },
                     RecorderNotes("127.0.14.25"));
                 Nodes.Cxs.RemoveEntry(cxRow);
-                foreach (LoadbankTCPThreadConnection u in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(u, true);
+                Disconnect(units);
             }
         }
 
@@ -112,9 +128,8 @@ namespace LoadBankUI.Tests
         {
             using (new StandIn("--cx", "127.0.14.26"))
             {
-                AutoResetEvent setUp = new AutoResetEvent(false);
-                CxHandler cx = new CxHandler(null, "127.0.14.26", CxHandler.RX_SOFTWARE_PORT, setUp);
-                Assert.True(setUp.WaitOne(5000));
+                CxHandler cx = new CxHandler(null, IPAddress.Parse("127.0.14.26"));
+                Assert.True(StandIn.WaitFor(() => cx.SocketConnected));
                 List<FieldNoteCommandType> notes = new List<FieldNoteCommandType> { new FieldNoteCommandType(0, -1, "one"), new FieldNoteCommandType(0, -1, "two") };
                 Assert.True(cx.WriteNewFieldNotes(notes));
                 Assert.Equal(new[] { 1, 2 }, notes.Select(n => n.FieldNoteID));
