@@ -11,6 +11,7 @@ using NorvoRo.Loadbank;
 using System.Net;
 using System.Net.NetworkInformation;
 using LoadBankUI.SubForms;
+using LoadBankUI.Utility;
 using System.Runtime.CompilerServices;
 
 
@@ -75,6 +76,34 @@ namespace LoadBankUI
             // widths.
             UITheme.AssignColumnWidths(strThisName, dgvLoadbanks);
             UITheme.AssignColumnHeaderColors(dgvLoadbanks, new string[] { "Avg Vrms", "Avg Irms", "Avg KW", "Avg KVAR" }, UITheme.Colors.OnBoardMeterReadingsHeader, null); //Color meter reading headers
+        }
+
+        private static bool bRedrawing = false;
+        /// <summary>
+        /// A grid on the poller table takes no list events, since scans add rows from their own
+        /// threads: the main window's timer redraws it here, on the UI thread, and puts back the
+        /// row the user last chose (FollowPoller records it).
+        /// </summary>
+        public static void RedrawBoundGrid(DataGridView dgv, Nodes.UniqueDataRowID oSelection)
+        {
+            BindingSource bs = dgv.DataSource as BindingSource;
+            lock (Nodes.Poller.lock_dtPoller)
+            {
+                bRedrawing = true;
+                Nodes.PayAttentionToBindingSource(bs, dgv, true, oSelection);
+                Nodes.PayAttentionToBindingSource(bs, dgv, false, oSelection);
+                bRedrawing = false;
+            }
+        }
+        /// <summary>
+        /// Takes a bound grid off list events, records the row the user chooses and colours the
+        /// rows by connection, alarm and firmware state.
+        /// </summary>
+        public static void FollowPoller(DataGridView dgv, Nodes.UniqueDataRowID oSelection)
+        {
+            Nodes.PayAttentionToBindingSource(dgv.DataSource as BindingSource, dgv, false, oSelection);
+            dgv.CurrentCellChanged += (s, e) => { if (!bRedrawing) { Nodes.GrabSelection(dgv, oSelection); } };
+            dgv.CellFormatting += (s, e) => UITheme.DataGridViewColorization(dgv, e);
         }
 
 
@@ -158,7 +187,7 @@ namespace LoadBankUI
             IPAddress ipaddrLast = SettingsHandler.Connection.LastNetworkIP;
 
             List<NetworkAndIP> naps = new List<NetworkAndIP>();
-            naps.AddRange(NetworkAndIP.GetAllAvailableNetworkIPs(false, false));
+            naps.AddRange(DiscoverIPs.GetAllAvailableNetworkIPs(false, false));
 
             if (Program.isDebug)
             {
@@ -168,7 +197,7 @@ namespace LoadBankUI
                 string[] ips = new string[] { "192.168.250.1", "192.168.3.1", "192.168.50.1", "192.168.7.1" };
                 foreach (string ip in ips)
                 {
-                    naps.Add(new NorvoRo.Loadbank.NetworkAndIP(nic0, IPAddress.Parse(ip), IPAddress.Parse("255.255.255.0")));
+                    naps.Add(new NetworkAndIP(nic0, IPAddress.Parse(ip), IPAddress.Parse("255.255.255.0")));
                 }
             }
 
@@ -177,7 +206,7 @@ namespace LoadBankUI
             for(int x = 0; x < naps.Count; x++)
             {
                 int idx = ddlNetworkLists.Items.Add(naps[x]);
-                NorvoRo.Loadbank.NetworkAndIP nap = naps[x];
+                NetworkAndIP nap = naps[x];
                 if (nap.ip.Equals(ipaddrLast))
                 {
                     nIdxSelectdItem = x;

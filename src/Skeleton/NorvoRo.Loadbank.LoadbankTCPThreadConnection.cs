@@ -40,6 +40,7 @@ public class LoadbankTCPThreadConnection : aTCPThread
     public static LoadbankModelData IsolatedGetLoadbankModelData(IPAddress ip, out int socketErrorCode, int connectTimeoutMS) { throw new NotImplementedException(); }
     public ResultStatus PageUnitQueued(uint seconds) { throw new NotImplementedException(); }
     public ResultStatus SetArbitraryStorage(ArbitraryStorage abs) { throw new NotImplementedException(); }
+    public ResultStatus SetExtendedOutputs(uint extendedOutputs) { throw new NotImplementedException(); }
     public ResultStatus SetIOState(uint ioState, uint delayMS = default, CountdownEvent syncEvent = default) { throw new NotImplementedException(); }
     public ResultStatus SetLoadbankConfig(LoadbankConfig lc) { throw new NotImplementedException(); }
     public void SetLoadPower(int watts, int vars, uint delayMS, CountdownEvent syncEvent) { throw new NotImplementedException(); }

@@ -69,7 +69,7 @@ namespace LoadBankUI.Utility {
             NumAddr = (uint)((invertedMask[0] << 24) + (invertedMask[1] << 16) + (invertedMask[2] << 8) + invertedMask[3]);
             return NumAddr;
         }
-        private static NetworkAndIP[] ___GetAllAvailableNetworkIPs( bool IncludeDown = false, bool IncludeLoopback = false) {
+        public static NetworkAndIP[] GetAllAvailableNetworkIPs( bool IncludeDown = false, bool IncludeLoopback = false) {
             List<NetworkAndIP> ipstr = new List<NetworkAndIP>();
             NetworkInterface[] NICs = NetworkInterface.GetAllNetworkInterfaces();
             foreach (NetworkInterface n in NICs) {

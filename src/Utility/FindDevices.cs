@@ -321,6 +321,20 @@ namespace LoadBankUI.Utility
             }
         }
 
+        /// <summary>
+        /// Manual Add: probes one address as a scan probes each of its addresses, and has the
+        /// device found there polled.
+        /// </summary>
+        public static void ScanForDevice(IPAddress ip)
+        {
+            SendOutAllRequests(SettingsHandler.Connection.DeviceSearchConnectionTimeoutMS, new List<IPAddress> { ip }, new List<IPAddress>(Nodes.LoadBanks.GetActiveLoadBanksAsIPs()), null);
+            WaitingForAllResults();
+
+            aTCPThread found = Nodes.LoadBanks.GetConnectionByIP(ip);
+            if (found is LoadbankTCPThreadConnection lttc) { Nodes.Poller.AddTCPPoller(lttc); }
+            else if (found is SigmaTCPThreadConnection stc) { Nodes.Poller.AddTCPPoller(stc); }
+        }
+
         private static void SendOutAllRequests(int ConnectionTimeoutToUse, List<IPAddress> NodeIPAdresses, List<IPAddress> ActiveList, ProgressBar pgb1)
         {
             int beforeFullScanCount = Nodes.LoadBanks.CountOfLoadBanks;
