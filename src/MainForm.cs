@@ -88,7 +88,7 @@ namespace LoadBankUI
             if (Program.OPTION_AllowLiveCharts) { LiveChartHandler.StartThread(Program.UIContext, null); }
             tmrPoll.Start();
             tmrLogs.Start();
-            Program.SelectUIPage_Connect();
+            pbConnect.PerformClick();
         }
 
         protected override void OnShown(EventArgs e)
