@@ -49,7 +49,12 @@ namespace LoadBankUI
             UITheme.ApplyLogoIcon(this);
             UITheme.ThemeBackgroundColorAndImage(this);
 
-            foreach (PictureButton pb in new PictureButton[] { pbConnect, pbLoadBanks, pbGroups, pbAdmin }) { pb.Size = new Size(120, 60); }
+            foreach (PictureButton pb in new PictureButton[] { pbConnect, pbLoadBanks, pbGroups, pbAdmin })
+            {
+                pb.Size = new Size(120, 60);
+                // Shows the selection where the button has no images.
+                pb.ForeColorSelected = UITheme.Colors.BlankButtonActive;
+            }
             panelLeft.Controls.Add(new PictureBox { Image = DetermineLogo(), Size = new Size(120, 60), SizeMode = PictureBoxSizeMode.Zoom });
             panelLeft.Controls.AddRange(new Control[] { pbConnect, pbLoadBanks, pbGroups, pbAdmin, btLiveCharts, btTemperatureProbes, btESTOP, lblSplash });
             Controls.Add(panelPages);
