@@ -724,6 +724,19 @@ namespace LoadBankUI
             StandAloneSensorConfigSave();
         }
 
+        /// <summary>
+        /// Sends the sensor tree to the unit on its own, the way Save sends it with the rest of
+        /// the config, and shows the result.
+        /// </summary>
+        private void StandAloneSensorConfigSave()
+        {
+            LoadbankSensorConfig lsc = BuildSensorConfigFromUI();
+            lttc.SetSocketStyle(false);
+            ResultStatus rsSensorConfigSave = lttc.SetPeriphSensorConfig(lttc._sockASYNC, lsc);
+            lttc.SetSocketStyle(true);
+            myMsgBox.ShowDialog(this, string.Format("\r\n(Set SensorConfig Result: {0})\r\n", rsSensorConfigSave), "Saving...", false, false);
+        }
+
         private void btSensorsDefaultLC20_Click(object sender, EventArgs e)
         {
             LoadAConfigByName("LC20");

@@ -70,6 +70,18 @@ namespace NorvoRo.CustomControls
         private Color _TabHeaderSelectedBackColor = Control.DefaultBackColor;
         private Color _TabHeaderForeColor = Color.Black;
         private Color _TabHeaderSelectedForeColor = Color.Black;
+        private readonly System.Collections.Generic.Dictionary<TabPage, Color> _TabHeaderColors = new System.Collections.Generic.Dictionary<TabPage, Color>();
+
+        /// <summary>
+        /// Gives one tab's header a colour of its own, drawn whether or not it is selected; null
+        /// takes it back to the header colours.
+        /// </summary>
+        public void AddTabHeaderColor(TabPage page, Color? color)
+        {
+            if (color.HasValue) { _TabHeaderColors[page] = color.Value; }
+            else { _TabHeaderColors.Remove(page); }
+            this.Invalidate();
+        }
 
         public ColorTabControl()
         {
@@ -155,6 +167,7 @@ namespace NorvoRo.CustomControls
                         FC = this._TabHeaderSelectedForeColor;
                         break;
                 }
+                if (_TabHeaderColors.TryGetValue(tp, out Color HC)) { BC = HC; }
 
                 // The brushes are made for each draw call and disposed at the end of this branch.
                 SolidBrush sbBack = new SolidBrush(BC);

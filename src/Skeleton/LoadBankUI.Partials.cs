@@ -17,15 +17,4 @@ namespace LoadBankUI
             public static void UpdateGroupTotals(bool writingTrendingLogs) { throw new NotImplementedException(); }
         }
     }
-    public partial class dlgLoadBankConfig
-    {
-        void StandAloneSensorConfigSave() { throw new NotImplementedException(); }
-    }
-}
-namespace NorvoRo.CustomControls
-{
-    public partial class ColorTabControl
-    {
-        public void AddTabHeaderColor(System.Windows.Forms.TabPage page, System.Drawing.Color? color) { throw new NotImplementedException(); }
-    }
 }

@@ -1,0 +1,57 @@
+using System;
+using System.Reflection;
+using System.Windows.Forms;
+using Xunit;
+
+namespace LoadBankUI.Tests
+{
+    public class DialogTests
+    {
+        /// <summary>Shows dlg modally and runs the steps once it is on screen, as a user's taps would.</summary>
+        internal static DialogResult Drive(Form dlg, Action steps)
+        {
+            Exception failed = null;
+            dlg.Shown += (s, e) =>
+            {
+                try { steps(); }
+                catch (Exception ex) { failed = ex; dlg.DialogResult = DialogResult.Abort; }
+            };
+            DialogResult dr = dlg.ShowDialog();
+            if (failed != null) { throw new Exception("while the dialog was shown", failed); }
+            return dr;
+        }
+
+        internal static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
+
+        /// <summary>A tap on a control: its MouseDown handlers run.</summary>
+        internal static void Tap(Control parent, string name)
+        {
+            typeof(Control).GetMethod("OnMouseDown", BindingFlags.Instance | BindingFlags.NonPublic)
+                .Invoke(Find<Control>(parent, name), new object[] { new MouseEventArgs(MouseButtons.Left, 1, 5, 5, 0) });
+        }
+
+        internal static void Keys(Control parent, params string[] keys)
+        {
+            foreach (string k in keys) { Find<Button>(parent, "btKey" + k).PerformClick(); }
+        }
+
+        [Fact]
+        public void TimePickerReturnsTheTimeKeyedIn()
+        {
+            using (var tp = UITheme.TimePicker())
+            {
+                DialogResult dr = Drive(tp, () =>
+                {
+                    Tap(tp, "tbHours"); Keys(tp, "1");
+                    Tap(tp, "tbMinutes"); Keys(tp, "2", "5");
+                    Tap(tp, "tbSeconds"); Keys(tp, "9", "Bksp", "7");
+                    Find<Button>(tp, "btOK").PerformClick();
+                });
+                Assert.Equal(DialogResult.OK, dr);
+                Assert.Equal(new TimeSpan(1, 25, 7).TotalSeconds, tp.Seconds);
+                // The theme gave the buttons the blank image of their size from Properties.Buttons.
+                Assert.Equal(new System.Drawing.Size(100, 50), Find<Button>(tp, "btOK").BackgroundImage.Size);
+            }
+        }
+    }
+}
