@@ -31,6 +31,7 @@ namespace NorvoRo.CustomControls
                 }
             }
             Size = new Size(rows.Max(x => x.Split(' ').Length) * KeySize, rows.Length * KeySize);
+            Font = new Font("Verdana", 10);
             ShowKey("-", false);
         }
 

@@ -3,6 +3,9 @@ using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
+// Mono's WinForms runs one UI thread at a time: test classes that show forms must not run side by side.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace LoadBankUI.Tests
 {
     public class DialogTests
