@@ -9,7 +9,7 @@ namespace NorvoRo.CustomControls
     /// </summary>
     public class RxKeyboard : SmallNumericKeypad
     {
-        public RxKeyboard() : base(new[] { "1 2 3 4 5 6 7 8 9 0", "q w e r t y u i o p", "a s d f g h j k l Bksp", "z x c v b n m - _ .", "Shift Space Clr" })
+        public RxKeyboard() : base(new[] { "1 2 3 4 5 6 7 8 9 0", "Q W E R T Y U I O P", "A S D F G H J K L Bksp", "Z X C V B N M - _ .", "Shift Space Clr" })
         {
             AllowLetters = true;
             AllowDash = true;
