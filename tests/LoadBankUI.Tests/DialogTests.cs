@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
@@ -22,6 +23,21 @@ namespace LoadBankUI.Tests
             DialogResult dr = dlg.ShowDialog();
             if (failed != null) { throw new Exception("while the dialog was shown", failed); }
             return dr;
+        }
+
+        /// <summary>
+        /// Runs steps on the next form of type T to come up (a dialog a tap opens), once it is on
+        /// screen.
+        /// </summary>
+        internal static void WhenShown<T>(Action<T> steps) where T : Form
+        {
+            Timer t = new Timer() { Interval = 50 };
+            t.Tick += (s, e) =>
+            {
+                T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
+                if (f != null) { t.Dispose(); steps(f); }
+            };
+            t.Start();
         }
 
         internal static T Find<T>(Control parent, string name) where T : Control => (T)parent.Controls.Find(name, true)[0];
