@@ -14,15 +14,20 @@ namespace LoadBankUI.Tests
         /// <summary>Shows dlg modally and runs the steps once it is on screen, as a user's taps would.</summary>
         internal static DialogResult Drive(Form dlg, Action steps)
         {
-            Exception failed = null;
-            dlg.Shown += (s, e) =>
-            {
-                try { steps(); }
-                catch (Exception ex) { failed = ex; dlg.DialogResult = DialogResult.Abort; }
-            };
+            failed = null;
+            dlg.Shown += (s, e) => Run(dlg, steps);
             DialogResult dr = dlg.ShowDialog();
-            if (failed != null) { throw new Exception("while the dialog was shown", failed); }
+            if (failed != null) { throw new Exception("while a dialog was shown", failed); }
             return dr;
+        }
+
+        private static Exception failed;
+
+        /// <summary>A step that fails closes its dialog, so the test ends instead of waiting on it.</summary>
+        private static void Run(Form f, Action steps)
+        {
+            try { steps(); }
+            catch (Exception ex) { failed = failed ?? ex; f.DialogResult = DialogResult.Abort; }
         }
 
         /// <summary>
@@ -35,7 +40,7 @@ namespace LoadBankUI.Tests
             t.Tick += (s, e) =>
             {
                 T f = Application.OpenForms.OfType<T>().FirstOrDefault(x => x.Visible);
-                if (f != null) { t.Dispose(); steps(f); }
+                if (f != null) { t.Dispose(); Run(f, () => steps(f)); }
             };
             t.Start();
         }
