@@ -61,10 +61,6 @@ namespace LoadBankUI
             Controls.Add(panelLeft);
             UITheme.ThemeMasterPictureButtons(Properties.Buttons.ResourceManager, panelLeft, (s, e) => Program.MasterButtons_Click(s, pbAdmin));
 
-            Program.AddFormToSidePanel(panelPages, frmConnect, pbConnect);
-            Program.AddFormToSidePanel(panelPages, frmLoadbanks, pbLoadBanks);
-            Program.AddFormToSidePanel(panelPages, frmGroups, pbGroups);
-
             btLiveCharts.Visible = Program.OPTION_AllowLiveCharts;
             btTemperatureProbes.Visible = Program.OPTION_AllowTemperatureDevices;
             btLiveCharts.Click += (s, e) => LaunchLiveChartWindow();
@@ -88,6 +84,11 @@ namespace LoadBankUI
         protected override void OnLoad(EventArgs e)
         {
             base.OnLoad(e);
+            // Placed once this window is open, so that it stays the first of the open forms
+            // (Program.FormForIOwner), whose state gates the polling.
+            Program.AddFormToSidePanel(panelPages, frmConnect, pbConnect);
+            Program.AddFormToSidePanel(panelPages, frmLoadbanks, pbLoadBanks);
+            Program.AddFormToSidePanel(panelPages, frmGroups, pbGroups);
             StartModbusServer();
             StartListeners();
             if (Program.OPTION_AllowLiveCharts) { LiveChartHandler.StartThread(Program.UIContext, null); }

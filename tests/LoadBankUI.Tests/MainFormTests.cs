@@ -1,3 +1,6 @@
+using System;
+using System.Data;
+using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
 using Xunit;
@@ -39,6 +42,55 @@ namespace LoadBankUI.Tests
                 Assert.True(Program.frmLoadbanks_WantsPayloads);
                 f.Close();
             }
+        }
+    
+        private static T Find<T>(Control parent, Func<T, bool> match) where T : Control
+        {
+            foreach (Control c in parent.Controls)
+            {
+                T found = (c as T != null && match((T)c)) ? (T)c : Find(c, match);
+                if (found != null) { return found; }
+            }
+            return null;
+        }
+
+        private static void Click(Control parent, string text) { Find<Button>(parent, b => b.Text == text).PerformClick(); }
+
+        /// <summary>Waits, with the window's timers running, until the grid's one row shows the value.</summary>
+        private static bool GridShows(DataGridView dgv, string column, Func<double, bool> match)
+        {
+            return StandIn.WaitFor(() => { Application.DoEvents(); return dgv.Rows.Count == 1 && match((double)dgv.Rows[0].Cells[column].Value); });
+        }
+
+        [Fact]
+        public void ManualAddedUnitShowsLiveReadingsTakesLoadStepsAndESTOPDropsTheLoad()
+        {
+            const string IP = "127.0.31.21";
+            using (new StandIn("--loadbank", IP))
+            using (MainForm f = OpenMainForm())
+            {
+                Form fConnect = (Form)f.pbConnect.Tag, fLoadbanks = (Form)f.pbLoadBanks.Tag;
+                Find<TextBox>(fConnect, t => true).Text = IP;
+                Click(fConnect, "Manual Add");
+                Assert.Equal(IP, SettingsHandler.Connection.LastManualAddIP.ToString());
+
+                Program.SelectUIPage_Loadbanks();
+                DataGridView dgv = Find<DataGridView>(fLoadbanks, d => true);
+                Assert.True(GridShows(dgv, "Avg Vrms", v => v > 0));
+
+                Click(fLoadbanks, "Remote");
+                Assert.True(StandIn.WaitFor(() => { Application.DoEvents(); return Find<Label>(fLoadbanks, l => l.Text == "Remote") != null; }));
+                Click(fLoadbanks, "Blowers On");
+                Assert.True(StandIn.WaitFor(() => { Application.DoEvents(); return Find<Label>(fLoadbanks, l => l.Text == "Blowers On") != null; }));
+                Find<Button>(fLoadbanks, b => b.Visible && b.Text.EndsWith("kW")).PerformClick();
+                Assert.True(GridShows(dgv, "Avg KW", kw => kw > 0));
+
+                Click(f, "ESTOP");
+                Assert.True(GridShows(dgv, "Avg KW", kw => kw == 0));
+                Assert.Equal(0.0, (double)dgv.Rows[0].Cells["Applied(KW)"].Value);
+                f.Close();
+            }
+            lock (Nodes.Poller.lock_dtPoller) { Nodes.Poller.GetPollerDataTable().Rows.Clear(); }
         }
     }
 }
