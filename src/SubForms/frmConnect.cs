@@ -42,7 +42,9 @@ namespace LoadBankUI.SubForms
             btRemoveEntry.Click += btRemoveEntry_Click;
             btMaintenance.Click += btMaintenance_Click;
             dgvLoadbanks.Sorted += (s, e) => UITheme.SaveSortColumn(dgvLoadbanks, c => SettingsHandler.Connection.SortColumn = c, d => SettingsHandler.Connection.SortDirection = d);
-            NetworkChange.NetworkAddressChanged += (s, e) => BeginInvoke(new Action(() => CommonThingsForConnectScreens.UpdateNetworkList(ddlNetworkLists, DiscoverIPs.GetAllAvailableNetworkIPs(false, false))));
+            NetworkAddressChangedEventHandler onAddressChanged = (s, e) => BeginInvoke(new Action(() => CommonThingsForConnectScreens.UpdateNetworkList(ddlNetworkLists, DiscoverIPs.GetAllAvailableNetworkIPs(false, false))));
+            NetworkChange.NetworkAddressChanged += onAddressChanged;
+            Disposed += (s, e) => NetworkChange.NetworkAddressChanged -= onAddressChanged;
         }
 
         protected override void OnLoad(EventArgs e)
