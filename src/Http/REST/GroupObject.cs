@@ -1,4 +1,3 @@
-using NorvoRo.Loadbank.Models;
 using System;
 using System.Text;
 
@@ -36,25 +35,25 @@ namespace LoadBankUI.Http.REST
             // GroupName is inserted without escaping, so a quote in the name would make the JSON
             // invalid.
             sbJSON.AppendFormat("\"GroupName\":\"{0}\"", this.GroupName);
-            sbJSON.AppendFormat(", \"VoltMode\":{0}", VoltMode.D2J());
-            sbJSON.AppendFormat(", \"TapPositionFrequency\":{0}", TapPositionFrequency.D2J());
-            sbJSON.AppendFormat(", \"RatedVoltage\":{0}", RatedVoltage.D2J());
-            sbJSON.AppendFormat(", \"MaxKW\":{0}", MaxKW.D2J());
-            sbJSON.AppendFormat(", \"MaxKVAR\":{0}", MaxKVAR.D2J());
-            sbJSON.AppendFormat(", \"OffsetKW\":{0}", OffsetKW.D2J());
-            sbJSON.AppendFormat(", \"OffsetKVAR\":{0}", OffsetKVAR.D2J());
-            sbJSON.AppendFormat(", \"DesignMaxKW\":{0}", DesignMaxKW.D2J());
-            sbJSON.AppendFormat(", \"AppliedKW\":{0}", AppliedKW.D2J());
-            sbJSON.AppendFormat(", \"MeasuredKW\":{0}", MeasuredKW.D2J());
-            sbJSON.AppendFormat(", \"AppliedKVAR\":{0}", AppliedKVAR.D2J());
-            sbJSON.AppendFormat(", \"MeasuredKVAR\":{0}", MeasuredKVAR.D2J());
+            sbJSON.AppendFormat(", \"VoltMode\":{0}", Nodes.D2J(VoltMode));
+            sbJSON.AppendFormat(", \"TapPositionFrequency\":{0}", Nodes.D2J(TapPositionFrequency));
+            sbJSON.AppendFormat(", \"RatedVoltage\":{0}", Nodes.D2J(RatedVoltage));
+            sbJSON.AppendFormat(", \"MaxKW\":{0}", Nodes.D2J(MaxKW));
+            sbJSON.AppendFormat(", \"MaxKVAR\":{0}", Nodes.D2J(MaxKVAR));
+            sbJSON.AppendFormat(", \"OffsetKW\":{0}", Nodes.D2J(OffsetKW));
+            sbJSON.AppendFormat(", \"OffsetKVAR\":{0}", Nodes.D2J(OffsetKVAR));
+            sbJSON.AppendFormat(", \"DesignMaxKW\":{0}", Nodes.D2J(DesignMaxKW));
+            sbJSON.AppendFormat(", \"AppliedKW\":{0}", Nodes.D2J(AppliedKW));
+            sbJSON.AppendFormat(", \"MeasuredKW\":{0}", Nodes.D2J(MeasuredKW));
+            sbJSON.AppendFormat(", \"AppliedKVAR\":{0}", Nodes.D2J(AppliedKVAR));
+            sbJSON.AppendFormat(", \"MeasuredKVAR\":{0}", Nodes.D2J(MeasuredKVAR));
             // Quoted like PowerTriangleObject.Mode_1P, so it reaches clients as the string "True"
             // or "False".
             sbJSON.AppendFormat(", \"Mode_1P\":\"{0}\"", Mode_1P);
             // Three fixed decimals, e.g. 12.3456 becomes 12.346, giving clients extra precision
             // for their own calculations.
-            sbJSON.AppendFormat(", \"AppliedAmpsComputed\":{0:0.000}", AppliedAmpsComputed.D2J()); //more precision to calc the other users
-            sbJSON.AppendFormat(", \"MeasuredAmpsComputed\":{0:0.000}", MeasuredAmpsComputed.D2J()); //more precision to calc the other users
+            sbJSON.AppendFormat(", \"AppliedAmpsComputed\":{0:0.000}", Nodes.D2J(AppliedAmpsComputed)); //more precision to calc the other users
+            sbJSON.AppendFormat(", \"MeasuredAmpsComputed\":{0:0.000}", Nodes.D2J(MeasuredAmpsComputed)); //more precision to calc the other users
             sbJSON.AppendLine("}");
         }
     }

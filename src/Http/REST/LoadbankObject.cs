@@ -1,4 +1,3 @@
-using NorvoRo.Loadbank.Models;
 using System;
 using System.Text;
 
@@ -58,7 +57,7 @@ namespace LoadBankUI.Http.REST
             // Writes a three-element array [KVA, KW, KVAR] rather than an object, so clients read
             // it by position. Format 0.0## keeps one to three decimals, e.g. 12.34567 becomes
             // 12.346 and 5 becomes 5.0.
-            sbJSON.AppendFormat("[{0:0.0##}, {1:0.0##}, {2:0.0##}]", KVA.D2J(), KW.D2J(), KVAR.D2J());
+            sbJSON.AppendFormat("[{0:0.0##}, {1:0.0##}, {2:0.0##}]", Nodes.D2J(KVA), Nodes.D2J(KW), Nodes.D2J(KVAR));
         }
     }
     public class PowerTriangleObject
@@ -81,12 +80,12 @@ namespace LoadBankUI.Http.REST
 
             // D2J converts each double before it is written, because NaN is not a legal JSON
             // number.
-            sbJSON.AppendFormat("\"Voltage\":{0}", Voltage.D2J());
-            sbJSON.AppendFormat(",\"Frequency\":{0}", Frequency.D2J());
-            sbJSON.AppendFormat(",\"VA\":{0}", VA.D2J());
-            sbJSON.AppendFormat(",\"W\":{0}", W.D2J());
-            sbJSON.AppendFormat(",\"VAR\":{0}", VAR.D2J());
-            sbJSON.AppendFormat(",\"Amps\":{0}", Amps.D2J());
+            sbJSON.AppendFormat("\"Voltage\":{0}", Nodes.D2J(Voltage));
+            sbJSON.AppendFormat(",\"Frequency\":{0}", Nodes.D2J(Frequency));
+            sbJSON.AppendFormat(",\"VA\":{0}", Nodes.D2J(VA));
+            sbJSON.AppendFormat(",\"W\":{0}", Nodes.D2J(W));
+            sbJSON.AppendFormat(",\"VAR\":{0}", Nodes.D2J(VAR));
+            sbJSON.AppendFormat(",\"Amps\":{0}", Nodes.D2J(Amps));
             // The bool is written quoted, so clients receive the string "True" or "False", not a
             // JSON boolean.
             sbJSON.AppendFormat(",\"Mode_1P\":\"{0}\"", Mode_1P);
