@@ -290,6 +290,8 @@ namespace LoadBankUI {
             // An empty list would divide by zero. If the fields are integers that throws; if they
             // are doubles it gives NaN.
             uint ipNumberOfEntriesWritten = (uint)aryEntries.Count;
+            // The limits start as NaN (no limit); the sums start from zero.
+            grOut.MaxKW = grOut.MaxKVAR = grOut.DesignMaxKW = 0;
 
             // Pick or average
             foreach (GroupRecord gr in aryEntries) {

@@ -524,6 +524,11 @@ namespace LoadBankUI.Trending
 									bt.aryGroupHeaderRecords.Add(record_gh);
 								}
 							}
+							else
+							{
+								//Unknown entry type: its length is unknown, so reading stops here
+								no_error_found_so_far = false;
+							}
 
 							int _NewProgress = (int)(((double)PeekData / (double)ByteWritten) * 1000);
 							if (_NewProgress > (LastProgress + 10))//Only report every 1%

@@ -114,9 +114,7 @@ namespace LoadBankUI.Trending
                     obj.VoltMode = BitConverter.ToSingle(data, tr);
                     tr += 4;
 
-                    // This is read as a uint while ToBytes writes a Single, so the same bytes
-                    // decode to different values.
-                    obj.TapPositionFrequency = BitConverter.ToUInt32(data, tr);
+                    obj.TapPositionFrequency = BitConverter.ToSingle(data, tr);
                     tr += 4;
 
                     obj.RatedVoltage = BitConverter.ToSingle(data, tr);
@@ -222,7 +220,6 @@ namespace LoadBankUI.Trending
                 case EntryTypeEnum.RegularGroup:
                     tr.AddRange(BitConverter.GetBytes(obj.ActiveUnits));
                     tr.AddRange(BitConverter.GetBytes((Single)obj.VoltMode));
-                    // This is written as a Single even though TryParse reads it as a uint.
                     tr.AddRange(BitConverter.GetBytes((Single)obj.TapPositionFrequency));
                     tr.AddRange(BitConverter.GetBytes((Single)obj.RatedVoltage));
                     tr.AddRange(BitConverter.GetBytes((Single)obj.MaxKW));

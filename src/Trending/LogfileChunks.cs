@@ -92,6 +92,7 @@ namespace LoadBankUI.Trending
 			Alarms = 0;
 			ExtendedOutputs = 0;
 			ExtendedInputs = 0;
+			OnBoardTemp = 0;
 			LogIntervalMS = 2000;
 		}
 		#endregion

@@ -1,0 +1,98 @@
+using System;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Threading;
+using System.Windows.Forms;
+using LoadBankUI.Http;
+using NorvoRo.Loadbank;
+using Xunit;
+
+namespace LoadBankUI.Tests
+{
+    /// <summary>The main window's listeners, started once for these tests with the HTTP server on a test port.</summary>
+    public class ListenersFixture : IDisposable
+    {
+        public const ushort TestPort = 18001;
+        public readonly HttpClient Http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { BaseAddress = new Uri("http://127.0.0.1:" + TestPort), Timeout = TimeSpan.FromSeconds(10) };
+
+        public ListenersFixture()
+        {
+            SettingsHandler.HttpServer.ServerPort = TestPort;
+            MainForm.StartListeners();
+        }
+
+        public void Dispose() { MainForm.StopListeners(); }
+
+        /// <summary>Asks until the body holds what is looked for, or 5 s have passed.</summary>
+        public string GetUntil(string path, string lookFor)
+        {
+            string body = "";
+            for (int i = 0; i < 50 && !body.Contains(lookFor); i++)
+            {
+                Thread.Sleep(100);
+                body = Http.GetStringAsync(path).Result;
+            }
+            return body;
+        }
+    }
+
+    public class ListenerTests : IClassFixture<ListenersFixture>
+    {
+        readonly ListenersFixture fx;
+        public ListenerTests(ListenersFixture fx) { this.fx = fx; }
+
+        HttpResponseMessage Get(string path) { return fx.Http.GetAsync(path).Result; }
+
+        [Fact]
+        public void RootRedirectsToAPageThatShowsTheData()
+        {
+            var rsp = Get("/");
+            Assert.Equal(HttpStatusCode.Found, rsp.StatusCode);
+            var page = Get(rsp.Headers.Location.ToString());
+            Assert.Equal(HttpStatusCode.OK, page.StatusCode);
+            Assert.Contains("/data.json", page.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void UnknownPathIsNotFoundAndTheServerGoesOn()
+        {
+            Assert.Equal(HttpStatusCode.NotFound, Get("/no/such/thing").StatusCode);
+            Assert.True(TheHTTPServer.AmIRunning());
+        }
+
+        [Fact]
+        public void SendLocalLineIsServedAsSysLog()
+        {
+            // The receiver hands lines on only while the program has a usable window.
+            using (var f = new Form())
+            {
+                f.Show();
+                string line = "test line " + Guid.NewGuid();
+                for (int i = 0; i < 50 && !SysLogger.AmIRunning(); i++) { Thread.Sleep(100); }
+                SysLogger.SendLocal(line);
+                Assert.Contains(line, fx.GetUntil("/syslog.txt", line));
+            }
+        }
+
+        [Fact]
+        public void ProbeBeaconIsServedAsTemperatureDevice()
+        {
+            using (var udp = new UdpClient())
+            {
+                byte[] beacon = new byte[UDPLBNetworkScan.THBeaconSize];
+                BitConverter.GetBytes(4242u).CopyTo(beacon, 0);
+                BitConverter.GetBytes(77.5f).CopyTo(beacon, 4);
+                udp.Send(beacon, beacon.Length, new IPEndPoint(IPAddress.Loopback, UDPLBNetworkScan.THBeaconPort));
+            }
+            THBeacon heard = null;
+            for (int i = 0; i < 50 && heard == null; i++)
+            {
+                Thread.Sleep(100);
+                heard = UDPLBNetworkScan.ReportAllTHBeacons().Find(b => b.ProbeID == 4242);
+            }
+            Assert.Equal(77.5, heard.Temperature);
+            Assert.Equal(IPAddress.Loopback, heard.IP);
+        }
+    }
+}
