@@ -37,10 +37,10 @@ namespace LoadBankUI.Tests
         }
     }
 
-    public class ListenerTests : IClassFixture<ListenersFixture>
+    public class HttpTests : IClassFixture<ListenersFixture>
     {
         readonly ListenersFixture fx;
-        public ListenerTests(ListenersFixture fx) { this.fx = fx; }
+        public HttpTests(ListenersFixture fx) { this.fx = fx; }
 
         HttpResponseMessage Get(string path) { return fx.Http.GetAsync(path).Result; }
 
