@@ -96,3 +96,25 @@ namespace LoadBankUI.Tests
         }
     }
 }
+
+namespace LoadBankUI.Tests
+{
+    public class RestObjectTests
+    {
+        [Fact]
+        public void RestObjectsWriteNaNAsNull()
+        {
+            var sb = new System.Text.StringBuilder();
+            new LoadBankUI.Http.REST.GroupObject { GroupName = "G1", MaxKW = 100, AppliedAmpsComputed = 12.3456 }.AppendJSON(sb);
+            new LoadBankUI.Http.REST.SimplePowerObject { KW = 5 }.AppendJSON(sb);
+            new LoadBankUI.Http.REST.PowerTriangleObject { Voltage = 480 }.AppendJSON(sb);
+            string json = sb.ToString();
+            Assert.Contains("\"GroupName\":\"G1\"", json);
+            Assert.Contains("\"MaxKW\":100", json);
+            Assert.Contains("\"MaxKVAR\":null", json);
+            Assert.Contains("\"AppliedAmpsComputed\":12.346", json);
+            Assert.Contains("[null, 5.0, null]", json);
+            Assert.Contains("{\"Voltage\":480,\"Frequency\":null", json);
+        }
+    }
+}
