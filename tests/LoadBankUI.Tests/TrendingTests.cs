@@ -117,5 +117,59 @@ namespace LoadBankUI.Tests
             Assert.Equal(25.0, back.MeasuredKW);
             Assert.Equal(2u, back.ActiveUnits);
         }
+
+        [Fact]
+        public void ConvertedTrendLogBecomesBinaryRxLogs()
+        {
+            DateTime t0 = new DateTime(2024, 3, 5, 10, 0, 0);
+            LoadbankRecord first = Reading(t0, 50);
+            var bytes = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
+            bytes.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
+            bytes.AddRange(first.ToBytes(1));
+            bytes.AddRange(Reading(t0.AddSeconds(2), 12.5).ToBytes(1));
+            string btl = Path.Combine(TestHome.Folder, "rx.BTL");
+            File.WriteAllBytes(btl, bytes.ToArray());
+
+            var cta = ArgsFor(btl);
+            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            Assert.True(cta.ConvertToRxLogs());
+            Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
+            using (var br = new BinaryReader(File.OpenRead(Path.Combine(cta.diOutputDirectory.FullName, "RMSV1.lgd"))))
+            {
+                Assert.Equal("RMSV1.lgd", br.ReadString());
+                Assert.Equal("", br.ReadString());   // no unit header record in this log
+                Assert.Equal(BinaryTrending.ToLogInterval(t0, 2000), br.ReadBytes(9));
+                Assert.Equal(NorvoRo.Loadbank.Extracted.ByteManip.ConvertFromNET(t0)[0], br.ReadUInt32());
+                Assert.Equal((byte)EntryTypeEnum.RegularReading, br.ReadByte());
+                Assert.Equal(new[] { 479.5f, 479.5f, 479.5f }, new[] { br.ReadSingle(), br.ReadSingle(), br.ReadSingle() });
+            }
+            byte[] events = File.ReadAllBytes(Path.Combine(cta.diOutputDirectory.FullName, "Event.lgd"));
+            Assert.Equal(RxBL.bEVSS(t0, 0, false).Concat(RxBL.bEVSS(t0.AddSeconds(2), 1, true)), events.Skip(events.Length - 18));
+        }
+
+        [Fact]
+        public void MeterLogsBecomeTextRxLogs()
+        {
+            DateTime t0 = new DateTime(2022, 6, 25, 14, 3, 7);
+            var entries = new List<MeterLogEntry>
+            {
+                new MeterLogEntry { Timestamp = t0, voltsAB = new MMAVal { min = 479, max = 481, avg = 480 }, pf = new MMAVal { min = -0.5f, max = -0.5f, avg = -0.5f } },
+                new MeterLogEntry { isLogInterval = true, OptionalLogIntervalSecs = 5 },
+                new MeterLogEntry { Timestamp = t0.AddSeconds(5) },
+            };
+            string dir = Directory.CreateDirectory(Path.Combine(TestHome.Folder, "meterlogs")).FullName;
+            foreach (var log in MeterLogUtilities.MeterLogsToRxLogs(entries, 2))
+            {
+                Assert.True(MeterLogUtilities.WriteLogFile(dir, log.Key, "SN1", log.Value));
+            }
+            Assert.Equal(26, Directory.GetFiles(dir, "*.log").Length);
+            string d0 = t0.ToString(MeterLogUtilities.strRxDateFormat);
+            string[] rmsv1 = File.ReadAllLines(Path.Combine(dir, "RMSV1.log"));
+            Assert.Equal(new[] { ",,Filename: RMSV1.log", ",,EPA ID: SN1" }, rmsv1.Take(2));
+            Assert.Equal(new[] { ",,LogInterval: 2", d0 + "\t479\t481\t480\t", ",,LogInterval: 5" }, rmsv1.Skip(5).Take(3));
+            Assert.EndsWith("0.5\t0.5\t0.5\t", File.ReadAllLines(Path.Combine(dir, "POWERC1.log"))[6]);
+            string[] events = File.ReadAllLines(Path.Combine(dir, "Event.log"));
+            Assert.Equal(d0 + "\t0\tStart", events[events.Length - 2]);
+        }
     }
 }
