@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Resources;
 using Xunit;
@@ -9,7 +10,8 @@ namespace LoadBankUI.Tests
         [Fact]
         public void OwnerResourceGivesTheBrandTexts()
         {
-            string file = Path.Combine(TestHome.Folder, "Owner.resource");
+            string dir = Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), "branding")).FullName;
+            string file = Path.Combine(dir, "Owner.resource");
             using (var rw = new ResourceWriter(file))
             {
                 rw.AddResource("TitleText", "Acme Load Control");
@@ -26,7 +28,7 @@ namespace LoadBankUI.Tests
                 Assert.Equal("Unit#", Program.GetBrandingText("SerialNumber"));
 
                 // Without the file the program's own texts stand.
-                Program.myBranding = new RxCustomerBrand(Path.Combine(TestHome.Folder, "none.resource"));
+                Program.myBranding = new RxCustomerBrand(Path.Combine(dir, "none.resource"));
                 Assert.Equal("Loadbank Control System", Program.GetBrandingText("MainTitle"));
                 Assert.Equal("Serial#", Program.GetBrandingText("SerialNumber"));
             }

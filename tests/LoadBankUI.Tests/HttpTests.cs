@@ -54,6 +54,19 @@ namespace LoadBankUI.Tests
             Assert.Contains("/data.json", page.Content.ReadAsStringAsync().Result);
         }
 
+        [Theory]
+        [InlineData("/data.json?ALL&Type=Object", "\"ServerInfo\"")]
+        [InlineData("/REST/Loadbanks/", "\"Loadbanks\"")]
+        [InlineData("/REST/Groups/", "\"Groups\"")]
+        [InlineData("/livechart.json", "\"LiveChart\"")]
+        public void DataRoutesAreServed(string path, string lookFor)
+        {
+            var rsp = Get(path);
+            Assert.Equal(HttpStatusCode.OK, rsp.StatusCode);
+            Assert.Contains(lookFor, rsp.Content.ReadAsStringAsync().Result);
+            Assert.True(TheHTTPServer.AmIRunning());
+        }
+
         [Fact]
         public void UnknownPathIsNotFoundAndTheServerGoesOn()
         {

@@ -79,6 +79,12 @@ namespace LoadBankUI.Tests
             Assert.All(filter.aryDates, p => Assert.Equal(2024, p.Year));
         }
 
+        /// <summary>A new folder for one test's files (under the test host's HOME).</summary>
+        static string NewFolder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name)).FullName;
+        }
+
         static ConversionTaskArgument ArgsFor(string btl)
         {
             return new ConversionTaskArgument
@@ -98,7 +104,7 @@ namespace LoadBankUI.Tests
             bytes.AddRange(lr.ToBytes(1));
             bytes.AddRange(new byte[] { 0xE8, 0x03, 0, 0, 0xEE });   // an entry of no known type
             bytes.AddRange(lr.ToBytes(1));
-            string btl = Path.Combine(TestHome.Folder, "unknown-type.BTL");
+            string btl = Path.Combine(NewFolder("unknown-type"), "unknown-type.BTL");
             File.WriteAllBytes(btl, bytes.ToArray());
 
             var cta = ArgsFor(btl);
@@ -127,7 +133,7 @@ namespace LoadBankUI.Tests
             bytes.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
             bytes.AddRange(first.ToBytes(1));
             bytes.AddRange(Reading(t0.AddSeconds(2), 12.5).ToBytes(1));
-            string btl = Path.Combine(TestHome.Folder, "rx.BTL");
+            string btl = Path.Combine(NewFolder("rx"), "rx.BTL");
             File.WriteAllBytes(btl, bytes.ToArray());
 
             var cta = ArgsFor(btl);
@@ -157,7 +163,7 @@ namespace LoadBankUI.Tests
                 new MeterLogEntry { isLogInterval = true, OptionalLogIntervalSecs = 5 },
                 new MeterLogEntry { Timestamp = t0.AddSeconds(5) },
             };
-            string dir = Directory.CreateDirectory(Path.Combine(TestHome.Folder, "meterlogs")).FullName;
+            string dir = NewFolder("meterlogs");
             foreach (var log in MeterLogUtilities.MeterLogsToRxLogs(entries, 2))
             {
                 Assert.True(MeterLogUtilities.WriteLogFile(dir, log.Key, "SN1", log.Value));
