@@ -1,11 +1,9 @@
 using System;
 using System.Net;
 using System.Net.Http;
-using System.Net.Sockets;
 using System.Threading;
 using System.Windows.Forms;
 using LoadBankUI.Http;
-using NorvoRo.Loadbank;
 using Xunit;
 
 namespace LoadBankUI.Tests
@@ -91,21 +89,11 @@ namespace LoadBankUI.Tests
         [Fact]
         public void ProbeBeaconIsServedAsTemperatureDevice()
         {
-            using (var udp = new UdpClient())
+            using (new StandIn("--probe", "127.0.0.7:4242:77.5"))
             {
-                byte[] beacon = new byte[UDPLBNetworkScan.THBeaconSize];
-                BitConverter.GetBytes(4242u).CopyTo(beacon, 0);
-                BitConverter.GetBytes(77.5f).CopyTo(beacon, 4);
-                udp.Send(beacon, beacon.Length, new IPEndPoint(IPAddress.Loopback, UDPLBNetworkScan.THBeaconPort));
+                string json = fx.GetUntil("/data.json?TEMPERATURE&Type=Object", "TD4242");
+                Assert.Contains("\"ProbeID\": 4242, \"IPAddress\":\"127.0.0.7\", \"Temperature\": 77.50", json);
             }
-            THBeacon heard = null;
-            for (int i = 0; i < 50 && heard == null; i++)
-            {
-                Thread.Sleep(100);
-                heard = UDPLBNetworkScan.ReportAllTHBeacons().Find(b => b.ProbeID == 4242);
-            }
-            Assert.Equal(77.5, heard.Temperature);
-            Assert.Equal(IPAddress.Loopback, heard.IP);
         }
     }
 }
