@@ -4,6 +4,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Windows.Forms;
 using LoadBankUI.Http;
+using NorvoRo.Loadbank;
 using Xunit;
 
 namespace LoadBankUI.Tests
@@ -63,6 +64,32 @@ namespace LoadBankUI.Tests
             Assert.Equal(HttpStatusCode.OK, rsp.StatusCode);
             Assert.Contains(lookFor, rsp.Content.ReadAsStringAsync().Result);
             Assert.True(TheHTTPServer.AmIRunning());
+        }
+
+        [Fact]
+        public void DataJsonCarriesAConnectedUnitAndControlLocatesIt()
+        {
+            const string IP = "127.0.0.31";
+            using (var f = new Form())
+            using (var standIn = new StandIn("--loadbank", IP))
+            {
+                f.Show();   // the poller table is refreshed only while the program has a usable window
+                var lttc = Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(IP), Program.lttc_AsyncResult, null);
+                Nodes.Poller.AddTCPPoller(lttc);
+                try
+                {
+                    Assert.True(StandIn.WaitFor(() => lttc.doneWithSetup));
+                    Nodes.ThingsThatHappenWithoutUI("test");
+                    string json = fx.GetUntil("/data.json?ALL&Type=Object", lttc.LastModel.SerialNumber);
+                    Assert.Contains("\"TotalWatts\"", json);
+
+                    uint uIP = BitConverter.ToUInt32(IPAddress.Parse(IP).GetAddressBytes(), 0);
+                    string rsp = fx.Http.GetStringAsync("/control.cgi?LocateUnit=" + uIP + "&Seconds=5").Result;
+                    Assert.Contains("\"SerialNumber\":\"" + lttc.LastModel.SerialNumber + "\", \"Seconds\": 5", rsp);
+                    Assert.True(StandIn.WaitFor(() => standIn.Printed(IP + " blinks for 5 s")));
+                }
+                finally { Nodes.LoadBanks.RemoveAllLoadBanksByIP(IPAddress.Parse(IP), true); }
+            }
         }
 
         [Fact]

@@ -15,6 +15,8 @@ namespace LoadBankUI.Tests
     public sealed class StandIn : IDisposable
     {
         private readonly Process process;
+        /// <summary>What the stand-in printed after "ready", a line each (e.g. "127.0.0.2 blinks for 5 s").</summary>
+        private readonly List<string> lines = new List<string>();
 
         public StandIn(params string[] args)
         {
@@ -42,7 +44,11 @@ namespace LoadBankUI.Tests
             {
                 throw new InvalidOperationException("DeviceStandIn " + arguments + " stopped before it was ready");
             }
-            process.StandardOutput.ReadToEndAsync();
+            new System.Threading.Thread(() =>
+            {
+                string printed;
+                while ((printed = process.StandardOutput.ReadLine()) != null) { lock (lines) { lines.Add(printed); } }
+            }) { IsBackground = true }.Start();
 
             foreach (IPEndPoint ep in endpoints)
             {
@@ -69,6 +75,11 @@ namespace LoadBankUI.Tests
                 System.Threading.Thread.Sleep(50);
             }
             return true;
+        }
+
+        public bool Printed(string line)
+        {
+            lock (lines) { return lines.Contains(line); }
         }
 
         public void Dispose()
