@@ -90,7 +90,7 @@ namespace LoadBankUI.Tests
             return new ConversionTaskArgument
             {
                 fiLoadbankBTL = new FileInfo(btl),
-                diOutputDirectory = new DirectoryInfo(Path.Combine(Path.GetDirectoryName(btl), Path.GetFileNameWithoutExtension(btl))),
+                diOutputDirectory = new DirectoryInfo(NewFolder("out-" + Path.GetFileNameWithoutExtension(btl))),
                 strOutputCSVFilename = "out.csv",
                 ct = new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token
             };
@@ -176,6 +176,65 @@ namespace LoadBankUI.Tests
             Assert.EndsWith("0.5\t0.5\t0.5\t", File.ReadAllLines(Path.Combine(dir, "POWERC1.log"))[6]);
             string[] events = File.ReadAllLines(Path.Combine(dir, "Event.log"));
             Assert.Equal(d0 + "\t0\tStart", events[events.Length - 2]);
+        }
+
+        [Fact]
+        public void TimerCallsWriteUnitAndGroupTrendLogsThatConvert()
+        {
+            string[] ips = { "127.0.0.41", "127.0.0.42" };
+            using (var f = new System.Windows.Forms.Form())
+            using (new StandIn("--loadbank", ips[0], "--loadbank", ips[1]))
+            {
+                f.Show();   // the poller table is refreshed only while the program has a usable window
+                var units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, System.Net.IPAddress.Parse(ip), Program.lttc_AsyncResult, null)).ToList();
+                try
+                {
+                    units.ForEach(u => Nodes.Poller.AddTCPPoller(u));
+                    Assert.True(StandIn.WaitFor(() => units.All(u => u.doneWithSetup)));
+                    System.Data.DataTable[] t = Nodes.Groups.GetSaveData();
+                    foreach (System.Data.DataTable dt in t) dt.Rows.Clear();
+                    System.Data.DataRow dr = t[0].NewRow(); dr["GroupName"] = "Trend"; dr["MaxKW"] = 100.0; t[0].Rows.Add(dr);
+                    foreach (var u in units) { dr = t[1].NewRow(); dr["GroupName"] = "Trend"; dr["LoadbankMAC"] = u.LastModel.MAC; t[1].Rows.Add(dr); }
+                    Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], true);
+                    SettingsHandler.Nodes.EnableTrendingLogs = true;
+                    SettingsHandler.Nodes.TrendingLogInterval = 1000;
+
+                    // Three log intervals of the main window's timers (the writer counts 500 ms a call).
+                    for (int i = 0; i < 6; i++)
+                    {
+                        Nodes.ThingsThatHappenWithoutUI("test");
+                        Nodes.LogEntryDickery();
+                        Nodes.HandleWritingTrendingLogs();
+                        Thread.Sleep(500);
+                    }
+
+                    var unit = units[0];
+                    var cta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Loadbanks(), unit.LastModel.SerialNumber + "." + BinaryTrending.File_Extension));
+                    Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+                    Assert.Equal(unit.LastModel.SerialNumber, cta.TheFile.aryLoadbankHeaderRecords[0].SerialNumber);
+                    var readings = cta.TheFile.aryLoadbankRecords.Where(r => r.EntryType == EntryTypeEnum.RegularLoadbank).ToList();
+                    Assert.Equal(3, readings.Count);
+                    Assert.All(readings, r => Assert.Equal(unit.LastPayload.VoltsAB, r.VoltsAB, 3));
+                    Assert.All(readings, r => Assert.Equal(unit.LastPayload.TemperatureF, r.OnBoardTemp, 3));
+
+                    Assert.True(BinaryTrending.StreamBinaryFileToCSVStream(cta));
+                    Assert.True(File.Exists(Path.Combine(cta.diOutputDirectory.FullName, DateTime.Now.ToString("yyyy-MM-dd") + "_out.csv")));
+                    Assert.True(cta.ConvertToRxLogs());
+                    Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
+
+                    var gcta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Groups(), "Trend." + BinaryTrending.File_Extension));
+                    Assert.True(BinaryTrending.ReadBinaryFileToObject(gcta));
+                    Assert.Equal("Trend", gcta.TheFile.aryGroupHeaderRecords[0].strGroupName);
+                    var groupReadings = gcta.TheFile.aryGroupRecords.Where(r => r.EntryType == EntryTypeEnum.RegularGroup).ToList();
+                    Assert.Equal(3, groupReadings.Count);
+                    Assert.All(groupReadings, r => { Assert.Equal(2u, r.ActiveUnits); Assert.Equal(100.0, r.MaxKW); });
+                }
+                finally
+                {
+                    SettingsHandler.Nodes.EnableTrendingLogs = false;
+                    foreach (string ip in ips) { Nodes.LoadBanks.RemoveAllLoadBanksByIP(System.Net.IPAddress.Parse(ip), true); }
+                }
+            }
         }
     }
 }
