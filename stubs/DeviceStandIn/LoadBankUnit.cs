@@ -96,34 +96,20 @@ namespace DeviceStandIn
                 case CMD.GET_CONFIG:
                     return Config.ToBytes();
                 case CMD.SET_CONFIG:
-                    LoadbankConfig lc = LoadbankConfig.FromBytes(data);
-                    if (lc.ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
                     // The unit takes its model and MAC from its config.
-                    Config = lc;
-                    Model.iModel = lc.Model;
-                    Model.SetMAC(ByteManip.HEXStringToByteArray(lc.MAC));
+                    Config = LoadbankConfig.FromBytes(data);
+                    Model.iModel = Config.Model;
+                    Model.SetMAC(ByteManip.HEXStringToByteArray(Config.MAC));
                     return new byte[0];
                 case CMD.GET_ARBITRARY:
                     return StoredBlock;
                 case CMD.SET_ARBITRARY:
-                    if (ArbitraryStorage.FromBytes(data).ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
                     StoredBlock = data;
                     return new byte[0];
                 case CMD.GET_SENSOR_CONFIG:
                     return SensorConfig.ToBytes();
                 case CMD.SET_SENSOR_CONFIG:
-                    LoadbankSensorConfig lsc = LoadbankSensorConfig.FromBytes(data);
-                    if (lsc.ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
-                    SensorConfig = lsc;
+                    SensorConfig = LoadbankSensorConfig.FromBytes(data);
                     return new byte[0];
                 case CMD.GET_SENSOR_VALUES:
                     LoadbankSensorValues lsv = new LoadbankSensorValues();

@@ -249,10 +249,8 @@ namespace NorvoRo.Loadbank
                 AvgRoundTripMS += (ms - AvgRoundTripMS) / nRoundTrips;
                 LastPayloadResponse = DateTime.Now;
 
-                byte[] data;
-                ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_SENSOR_VALUES, new byte[0], out data);
-                LoadbankSensorValues lsv = LoadbankSensorValues.FromBytes(data);
-                if (Parsed(rs, lsv.ValidParse) == ResultStatus.OK)
+                LoadbankSensorValues lsv;
+                if (Get(LBCMDS.GET_SENSOR_VALUES, LoadbankSensorValues.FromBytes, x => x.ValidParse, out lsv) == ResultStatus.OK)
                 {
                     LastSensorValues = lsv;
                 }
@@ -373,10 +371,7 @@ namespace NorvoRo.Loadbank
 
         public ResultStatus GetPayloadData(out LoadbankPayloadData lpd)
         {
-            byte[] data;
-            ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_PAYLOAD, new byte[0], out data);
-            lpd = LoadbankPayloadData.FromBytes(data);
-            rs = Parsed(rs, lpd.ValidParse);
+            ResultStatus rs = Get(LBCMDS.GET_PAYLOAD, LoadbankPayloadData.FromBytes, x => x.ValidParse, out lpd);
             if (rs == ResultStatus.OK)
             {
                 LastPayload = lpd;
@@ -386,10 +381,7 @@ namespace NorvoRo.Loadbank
 
         public ResultStatus GetModelData(out LoadbankModelData lmd)
         {
-            byte[] data;
-            ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_MODEL, new byte[0], out data);
-            lmd = LoadbankModelData.FromBytes(data);
-            rs = Parsed(rs, lmd.ValidParse);
+            ResultStatus rs = Get(LBCMDS.GET_MODEL, LoadbankModelData.FromBytes, x => x.ValidParse, out lmd);
             if (rs == ResultStatus.OK)
             {
                 LastModel = lmd;
@@ -402,10 +394,7 @@ namespace NorvoRo.Loadbank
 
         public ResultStatus GetLoadbankConfig(out LoadbankConfig lc)
         {
-            byte[] data;
-            ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_CONFIG, new byte[0], out data);
-            lc = LoadbankConfig.FromBytes(data);
-            rs = Parsed(rs, lc.ValidParse);
+            ResultStatus rs = Get(LBCMDS.GET_CONFIG, LoadbankConfig.FromBytes, x => x.ValidParse, out lc);
             if (rs == ResultStatus.OK)
             {
                 LastConfig = lc;
@@ -415,10 +404,7 @@ namespace NorvoRo.Loadbank
 
         public ResultStatus GetArbitraryStorage(out ArbitraryStorage abs)
         {
-            byte[] data;
-            ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_ARBITRARY, new byte[0], out data);
-            abs = ArbitraryStorage.FromBytes(data);
-            rs = Parsed(rs, abs.ValidParse);
+            ResultStatus rs = Get(LBCMDS.GET_ARBITRARY, ArbitraryStorage.FromBytes, x => x.ValidParse, out abs);
             if (rs == ResultStatus.OK)
             {
                 LastArbitraryStorage = abs;
@@ -429,10 +415,7 @@ namespace NorvoRo.Loadbank
 
         private ResultStatus GetSensorConfig(out LoadbankSensorConfig lsc)
         {
-            byte[] data;
-            ResultStatus rs = Transact(this._sockASYNC, LBCMDS.GET_SENSOR_CONFIG, new byte[0], out data);
-            lsc = LoadbankSensorConfig.FromBytes(data);
-            rs = Parsed(rs, lsc.ValidParse);
+            ResultStatus rs = Get(LBCMDS.GET_SENSOR_CONFIG, LoadbankSensorConfig.FromBytes, x => x.ValidParse, out lsc);
             if (rs == ResultStatus.OK)
             {
                 LastSensorConfig = lsc;
@@ -459,11 +442,19 @@ namespace NorvoRo.Loadbank
         }
 
         /// <summary>
-        /// A reply that does not parse counts as too short a reply.
+        /// Asks the unit for one of its blocks, parsed by fromBytes into value; a reply that does
+        /// not parse counts as too short a reply.
         /// </summary>
-        private static ResultStatus Parsed(ResultStatus rs, ValidParseEnum vp)
+        private ResultStatus Get<T>(LBCMDS cmd, Func<byte[], int, T> fromBytes, Func<T, ValidParseEnum> validParse, out T value)
         {
-            return (rs == ResultStatus.OK && vp == ValidParseEnum.NONE) ? ResultStatus.ERROR_INSUFFICIENT_BLOCKSIZE : rs;
+            byte[] data;
+            ResultStatus rs = Transact(this._sockASYNC, cmd, new byte[0], out data);
+            value = fromBytes(data, 0);
+            if (rs == ResultStatus.OK && validParse(value) == ValidParseEnum.NONE)
+            {
+                rs = ResultStatus.ERROR_INSUFFICIENT_BLOCKSIZE;
+            }
+            return rs;
         }
 
         /// <summary>
