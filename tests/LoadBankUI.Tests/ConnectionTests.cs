@@ -121,12 +121,23 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
-        public void ProbeOfAClosedPortAnswersAtOnceWithItsSocketError()
+        public void ProbeOfAClosedPortOrOfAnotherServiceFindsNoUnitAtOnce()
         {
             Stopwatch sw = Stopwatch.StartNew();
             LoadbankModelData lmd = LoadbankTCPThreadConnection.IsolatedGetLoadbankModelData(IPAddress.Parse("127.0.0.6"), out int err, 3000);
             Assert.Equal(ValidParseEnum.NONE, lmd.ValidParse);
             Assert.Equal((int)SocketError.ConnectionRefused, err);
+            Assert.True(sw.ElapsedMilliseconds < 1000);
+
+            // A web server on the port answers with text whose "length" is not of the framing.
+            TcpListener other = new TcpListener(IPAddress.Parse("127.0.0.7"), LoadbankTCPThreadConnection.LOADBANK_PORT);
+            other.Start();
+            other.BeginAcceptSocket(ar => other.EndAcceptSocket(ar).Send(System.Text.Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\n\r\n")), null);
+            sw.Restart();
+            lmd = LoadbankTCPThreadConnection.IsolatedGetLoadbankModelData(IPAddress.Parse("127.0.0.7"), out err, 3000);
+            other.Stop();
+            Assert.Equal(ValidParseEnum.NONE, lmd.ValidParse);
+            Assert.Equal(0, err);
             Assert.True(sw.ElapsedMilliseconds < 1000);
         }
     }
