@@ -18,6 +18,7 @@ namespace LoadBankUI.Tests
         public ListenersFixture()
         {
             SettingsHandler.HttpServer.ServerPort = TestPort;
+            SettingsHandler.HttpServer.HTTPServerOnStartup = true;
             MainForm.StartListeners();
         }
 
