@@ -240,7 +240,11 @@ namespace LoadBankUI
                         LBPairing pair = new LBPairing();
                         pair.con = dr["Obj"] as aTCPThread;
                         pair.theGo = theGo;
-                        pair.SwitchIO = (uint)dr["IOMap"];
+                        // The word sent replaces the unit's whole IO, so it keeps the unit's
+                        // control, tap and blower bits beside the picked switches.
+                        LoadbankTCPThreadConnection ltc = pair.con as LoadbankTCPThreadConnection;
+                        if (ltc != null) pair.SwitchIO = ltc.LastPayload.IO & (uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.VoltMode | SoftIOBitMask.BlowersOn);
+                        pair.SwitchIO |= (uint)dr["IOMap"];
                         pair.ToMakeKW = (double)dr["ToMakeKW"];
                         pair.ToMakeKVAR = (double)dr["ToMakeKVAR"];
                         pair.cmdWatts = (int)dr["cmdWatts"];

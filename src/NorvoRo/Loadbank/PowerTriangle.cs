@@ -74,6 +74,9 @@ namespace NorvoRo.Loadbank
         /// </summary>
         public PowerTriangle DerateValues(double volts)
         {
+            // At its own voltage the power stays as it is: through R and L it picks up rounding
+            // (10 kW gives 10.000000000000002), which a pick of steps against a request would see.
+            if (volts == SystemVolts) return CreateFromWAndVAR(volts, Frequency, W, VAR);
             return new PowerTriangle(R, L, volts, Frequency);
         }
 
