@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Data;
-using System.IO;
 using System.Linq;
 using System.Net;
 using System.Windows.Forms;
@@ -35,16 +34,14 @@ namespace LoadBankUI.Tests
             DataTable[] t = Nodes.Groups.GetSaveData();
             DataRow dr = t[2].NewRow(); dr["GroupName"] = "North"; dr["ProbeID"] = 7u; dr["OverTempDegreesF"] = 150.0; t[2].Rows.Add(dr);
             Nodes.Groups.SetDataFromSave(null, null, t[2], null, true);
-            string file = Path.Combine(Nodes.GetDocumentsStorageDirectory(), "Cluster.xml");
-            Assert.True(Nodes.SaveClusterToFile(file));
+            Assert.True(Nodes.AutoSaveCluster());
 
-            Nodes.ResetAllData();
+            // A fresh start has no groups until the auto-save file is loaded; loading twice must
+            // replace the groups, not add them again.
+            SetGroups();
             Assert.False(Nodes.Groups.GetGroupInfoFromMAC("AA01").isRealGroup);
-            Assert.Equal(0, Nodes.Groups.GetGroups().Rows.Count);
-
-            // Loading twice must replace the groups, not add them again.
-            Assert.True(Nodes.LoadClusterFromFile(file, true, true, true));
-            Assert.True(Nodes.LoadClusterFromFile(file, true, true, true));
+            Assert.True(Nodes.AutoLoadCluster());
+            Assert.True(Nodes.AutoLoadCluster());
             Assert.Equal(2, Nodes.Groups.GetGroups().Rows.Count);
             Nodes.Groups.GroupObject north = Nodes.Groups.GetGroupInfoFromMAC("AA02");
             Assert.Equal("North", north.GroupName);
@@ -53,9 +50,13 @@ namespace LoadBankUI.Tests
             Assert.Equal("South", Nodes.Groups.GetGroupInfoFromMAC("AA03").GroupName);
             Assert.Equal("--", Nodes.Groups.GetGroupInfoFromMAC("BB99").GroupName);
             Assert.Equal(150.0, (double)Nodes.Groups.GetSaveData()[2].Select("GroupName = 'North' AND ProbeID = 7")[0]["OverTempDegreesF"]);
+
+            Nodes.ResetAllData();
+            Assert.Equal(0, Nodes.Groups.GetGroups().Rows.Count);
+            Assert.Equal("--", Nodes.Groups.GetGroupInfoFromMAC("AA01").GroupName);
         }
 
-        /// <summary>Connects to the stand-in's units as the Connect page does: each gets its poller row.</summary>
+        /// <summary>Connects to the stand-in's units as the Connect page does (their poller rows are added once their group is set).</summary>
         static LoadbankTCPThreadConnection[] Connect(params string[] ips)
         {
             LoadbankTCPThreadConnection[] units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(ip), Program.lttc_AsyncResult, null)).ToArray();
