@@ -37,7 +37,7 @@ namespace DeviceStandIn
         internal LoadbankConfig Config;
         internal byte[] StoredBlock;
         internal LoadbankSensorConfig SensorConfig;
-        internal uint IO = 0;
+        internal uint IO = 0, ExtendedOutputs = 0;
         internal int CmdWatts = 0, CmdVars = 0;
         DateTime ClockSetTo = new DateTime(2000, 1, 1);
         DateTime ClockSetAt = DateTime.Now;
@@ -79,6 +79,9 @@ namespace DeviceStandIn
                     return Readings().ToBytes();
                 case CMD.SET_IO:
                     IO = BitConverter.ToUInt32(data, 0);
+                    return new byte[0];
+                case CMD.SET_EXTENDED_OUTPUTS:
+                    ExtendedOutputs = BitConverter.ToUInt32(data, 0);
                     return new byte[0];
                 case CMD.SET_POWER:
                     CmdWatts = BitConverter.ToInt32(data, 0);
@@ -176,6 +179,7 @@ namespace DeviceStandIn
                 Frequency = (float)pt.Frequency,
                 TemperatureF = AMBIENT_F + DEGREES_F_PER_KW * pt.KW,
                 IO = reported,
+                ExtendedOutputsBits = ExtendedOutputs,
                 cmdwatts = CmdWatts,
                 cmdvars = CmdVars,
                 Sockets_Active = Clients,

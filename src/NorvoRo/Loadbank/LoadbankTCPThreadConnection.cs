@@ -49,6 +49,7 @@ namespace NorvoRo.Loadbank
             GET_SENSOR_CONFIG = 150,
             SET_SENSOR_CONFIG = 152,
             GET_SENSOR_VALUES = 154,
+            SET_EXTENDED_OUTPUTS = 160,
         }
 
         /// <summary>
@@ -277,6 +278,14 @@ namespace NorvoRo.Loadbank
         public void SetLoadPower(int watts, int vars, uint delayMS, CountdownEvent syncEvent)
         {
             Enqueue(LBCMDS.SET_POWER, BitConverter.GetBytes(watts).Concat(BitConverter.GetBytes(vars)).ToArray(), delayMS, syncEvent);
+        }
+
+        /// <summary>
+        /// Queues the extended outputs word (the model-specific action features).
+        /// </summary>
+        public ResultStatus SetExtendedOutputs(uint extendedOutputs)
+        {
+            return Enqueue(LBCMDS.SET_EXTENDED_OUTPUTS, BitConverter.GetBytes(extendedOutputs), 0, null);
         }
 
         /// <summary>
