@@ -37,7 +37,7 @@ namespace DeviceStandIn
         internal LoadbankConfig Config;
         internal byte[] StoredBlock;
         internal LoadbankSensorConfig SensorConfig;
-        internal uint IO = 0;
+        internal uint IO = 0, ExtendedOutputs = 0;
         internal int CmdWatts = 0, CmdVars = 0;
         DateTime ClockSetTo = new DateTime(2000, 1, 1);
         DateTime ClockSetAt = DateTime.Now;
@@ -80,6 +80,9 @@ namespace DeviceStandIn
                 case CMD.SET_IO:
                     IO = BitConverter.ToUInt32(data, 0);
                     return new byte[0];
+                case CMD.SET_EXTENDED_OUTPUTS:
+                    ExtendedOutputs = BitConverter.ToUInt32(data, 0);
+                    return new byte[0];
                 case CMD.SET_POWER:
                     CmdWatts = BitConverter.ToInt32(data, 0);
                     CmdVars = BitConverter.ToInt32(data, 4);
@@ -96,34 +99,20 @@ namespace DeviceStandIn
                 case CMD.GET_CONFIG:
                     return Config.ToBytes();
                 case CMD.SET_CONFIG:
-                    LoadbankConfig lc = LoadbankConfig.FromBytes(data);
-                    if (lc.ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
                     // The unit takes its model and MAC from its config.
-                    Config = lc;
-                    Model.iModel = lc.Model;
-                    Model.SetMAC(ByteManip.HEXStringToByteArray(lc.MAC));
+                    Config = LoadbankConfig.FromBytes(data);
+                    Model.iModel = Config.Model;
+                    Model.SetMAC(ByteManip.HEXStringToByteArray(Config.MAC));
                     return new byte[0];
                 case CMD.GET_ARBITRARY:
                     return StoredBlock;
                 case CMD.SET_ARBITRARY:
-                    if (ArbitraryStorage.FromBytes(data).ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
                     StoredBlock = data;
                     return new byte[0];
                 case CMD.GET_SENSOR_CONFIG:
                     return SensorConfig.ToBytes();
                 case CMD.SET_SENSOR_CONFIG:
-                    LoadbankSensorConfig lsc = LoadbankSensorConfig.FromBytes(data);
-                    if (lsc.ValidParse == ValidParseEnum.NONE)
-                    {
-                        return null;
-                    }
-                    SensorConfig = lsc;
+                    SensorConfig = LoadbankSensorConfig.FromBytes(data);
                     return new byte[0];
                 case CMD.GET_SENSOR_VALUES:
                     LoadbankSensorValues lsv = new LoadbankSensorValues();
@@ -176,6 +165,7 @@ namespace DeviceStandIn
                 Frequency = (float)pt.Frequency,
                 TemperatureF = AMBIENT_F + DEGREES_F_PER_KW * pt.KW,
                 IO = reported,
+                ExtendedOutputsBits = ExtendedOutputs,
                 cmdwatts = CmdWatts,
                 cmdvars = CmdVars,
                 Sockets_Active = Clients,
