@@ -7,8 +7,22 @@ using Xunit;
 
 namespace LoadBankUI.Tests
 {
-    public class MainFormTests
+    public class MainFormTests : IDisposable
     {
+        /// <summary>The other tests' units run without the closed window's context, pages and units.</summary>
+        public void Dispose()
+        {
+            Program.frmMainForm = null;
+            Program.UIContext = null;
+            ClearUnits();
+        }
+
+        private static void ClearUnits()
+        {
+            Nodes.LoadBanks.CloseOutEveryone();
+            lock (Nodes.Poller.lock_dtPoller) { Nodes.Poller.GetPollerDataTable().Rows.Clear(); }
+        }
+
         /// <summary>Opens the main window as Main does, with the servers left off.</summary>
         internal static MainForm OpenMainForm()
         {
@@ -66,6 +80,7 @@ namespace LoadBankUI.Tests
         public void ManualAddedUnitShowsLiveReadingsTakesLoadStepsAndESTOPDropsTheLoad()
         {
             const string IP = "127.0.31.21";
+            ClearUnits();
             using (new StandIn("--loadbank", IP))
             using (MainForm f = OpenMainForm())
             {
@@ -90,7 +105,6 @@ namespace LoadBankUI.Tests
                 Assert.Equal(0.0, (double)dgv.Rows[0].Cells["Applied(KW)"].Value);
                 f.Close();
             }
-            lock (Nodes.Poller.lock_dtPoller) { Nodes.Poller.GetPollerDataTable().Rows.Clear(); }
         }
     }
 }
