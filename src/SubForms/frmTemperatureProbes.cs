@@ -19,6 +19,7 @@ namespace LoadBankUI.SubForms
         {
             this.showDetails = showDetails;
             Text = "Temperature Probes";
+            Width = 520;
             UITheme.ApplyLogoIcon(this);
             Controls.Add(dgvProbes);
             tmrRefresh.Tick += (s, e) => ShowProbes();
