@@ -30,12 +30,13 @@ namespace LoadBankUI
             }
         }
 
+        /// <summary>Signals Program.MBTCP to stop without waiting, as fits the window closing: its threads close their sockets themselves.</summary>
         public static void StopModbusServer()
         {
             if (Program.MBTCP != null)
             {
                 Program.MBTCP.ModbusRequest -= Global_MTCPRequestQueryServer_FuncCodeEvent;
-                Program.MBTCP.StopThread();
+                Program.MBTCP.QuickStopNoWait();
                 Program.MBTCP = null;
             }
         }

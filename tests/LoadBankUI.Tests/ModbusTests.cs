@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Text;
 using System.Threading;
+using NorvoRo.Loadbank;
 using Xunit;
 
 namespace LoadBankUI.Tests
@@ -85,6 +86,43 @@ namespace LoadBankUI.Tests
                 Assert.Equal("RXMS", Encoding.ASCII.GetString(reply, 2, 4));
                 Assert.Equal(Program.MODBUS_MAP_VERSION, reply[16] * 256 + reply[17]);
             }
+        }
+
+        [Fact]
+        public void ConnectedUnitShowsItsVoltsAndWatts()
+        {
+            const string IP = "127.0.0.20";
+            using (new StandIn("--loadbank", IP))
+            {
+                LoadbankTCPThreadConnection lttc = Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(IP), Program.lttc_AsyncResult, null);
+                try
+                {
+                    Assert.True(StandIn.WaitFor(() => lttc.doneWithSetup));
+                    lttc.SetIOState((uint)SoftIOBitMask.Switch1);
+                    Assert.True(StandIn.WaitFor(() => lttc.LastPayload.TotalWatts > 0));
+
+                    // One 22-register block per unit from register 200; the unit's address is its ID.
+                    byte[] unit = null;
+                    for (int slot = 0; unit == null && slot < 14; slot++)
+                    {
+                        byte[] reply = Ask(ReadRequest(4, 200 + slot * 22, 22));
+                        if (new IPAddress(new byte[] { reply[2], reply[3], reply[4], reply[5] }).ToString() == IP) unit = reply;
+                    }
+                    Assert.NotNull(unit);
+                    Assert.Equal((float)lttc.LastPayload.AverageVoltage, Float(unit, 2 + 24));
+                    Assert.Equal(lttc.LastPayload.TotalWatts, Float(unit, 2 + 36));
+                }
+                finally
+                {
+                    Nodes.LoadBanks.RemoveAllLoadBanksByIP(IPAddress.Parse(IP), true);
+                }
+            }
+        }
+
+        /// <summary>A float as two registers, most significant first.</summary>
+        private static float Float(byte[] b, int i)
+        {
+            return BitConverter.ToSingle(new byte[] { b[i + 3], b[i + 2], b[i + 1], b[i] }, 0);
         }
 
         [Fact]
