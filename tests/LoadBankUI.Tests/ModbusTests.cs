@@ -23,6 +23,7 @@ namespace LoadBankUI.Tests
             TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             SettingsHandler.ModbusServer.ServerPort = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
+            SettingsHandler.ModbusServer.TCPServerOnStartup = true;
             probe.Stop();
 
             // No window here: requests are answered on the server's own thread.
