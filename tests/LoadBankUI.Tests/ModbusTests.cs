@@ -26,7 +26,8 @@ namespace LoadBankUI.Tests
             SettingsHandler.ModbusServer.TCPServerOnStartup = true;
             probe.Stop();
 
-            // No window here: requests are answered on the server's own thread.
+            // No window here (nor one left by another test): requests are answered on the server's own thread.
+            Program.frmMainForm = null;
             SynchronizationContext.SetSynchronizationContext(null);
             MainForm.StartModbusServer();
             client.ReceiveTimeout = 5000;
