@@ -5,7 +5,6 @@ using NorvoRo.Modbus;
 using System;
 using System.Data;
 using System.Net;
-using System.Threading;
 using Velterex.SigmaAPI;
 
 namespace LoadBankUI
@@ -24,7 +23,7 @@ namespace LoadBankUI
         {
             if (SettingsHandler.ModbusServer.TCPServerOnStartup)
             {
-                Program.MBTCP = new ModbusTCPServer(SynchronizationContext.Current, IPAddress.Any, SettingsHandler.ModbusServer.ServerPort);
+                Program.MBTCP = new ModbusTCPServer(Program.UIContext, IPAddress.Any, SettingsHandler.ModbusServer.ServerPort);
                 Program.MBTCP.ModbusRequest += Global_MTCPRequestQueryServer_FuncCodeEvent;
                 Program.MBTCP.Start();
             }

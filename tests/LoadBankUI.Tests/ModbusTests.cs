@@ -3,7 +3,6 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
-using System.Threading;
 using NorvoRo.Loadbank;
 using Xunit;
 
@@ -28,7 +27,7 @@ namespace LoadBankUI.Tests
 
             // No window here (nor one left by another test): requests are answered on the server's own thread.
             Program.frmMainForm = null;
-            SynchronizationContext.SetSynchronizationContext(null);
+            Program.UIContext = null;
             MainForm.StartModbusServer();
             client.ReceiveTimeout = 5000;
             client.Connect(IPAddress.Loopback, SettingsHandler.ModbusServer.ServerPort);
