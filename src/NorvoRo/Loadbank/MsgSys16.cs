@@ -104,7 +104,10 @@ namespace NorvoRo.Loadbank.Extracted
             return msg;
         }
 
-        private static byte[] ReadExactly(Socket sock, byte[] buffer, int offset)
+        /// <summary>
+        /// Fills buffer from offset on; null when the peer closed the link first.
+        /// </summary>
+        internal static byte[] ReadExactly(Socket sock, byte[] buffer, int offset)
         {
             while (offset < buffer.Length)
             {
