@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
+using System.Net.Sockets;
 using System.Text;
 using LoadBankUI.Utility;
 using NorvoRo.Loadbank;
@@ -100,6 +102,27 @@ namespace LoadBankUI.Tests
                 Assert.True(StandIn.WaitFor(() => sttc.SocketConnected && sttc.LastPayloadResponse > sttc.LastReconnectTime));
                 Assert.Equal(1, sttc.TotalReconnectCount);
             }
+        }
+
+        [Fact]
+        public void ProbeOfAClosedPortOrOfAnotherServiceFindsNoGatewayAtOnce()
+        {
+            Stopwatch sw = Stopwatch.StartNew();
+            SigmaTCPThreadConnection.SigmaGatewayTestPayload closed = new SigmaTCPThreadConnection.SigmaGatewayTestPayload { ip = IPAddress.Parse("127.0.0.19"), ConnectTimeoutMS = 3000 };
+            SigmaTCPThreadConnection.IsolatedTestForSigmaGateway(closed);
+            Assert.False(closed.IsASigmaGateway);
+            Assert.Equal((int)SocketError.ConnectionRefused, closed.SocketErrorCode);
+
+            // A web server on the port answers with text that is no Modbus frame, and stays open.
+            TcpListener other = new TcpListener(IPAddress.Parse("127.0.0.20"), SigmaTCPThreadConnection.MODBUS_PORT);
+            other.Start();
+            other.BeginAcceptSocket(ar => other.EndAcceptSocket(ar).Send(Encoding.ASCII.GetBytes("HTTP/1.1 400 Bad Request\r\n\r\n")), null);
+            SigmaTCPThreadConnection.SigmaGatewayTestPayload web = new SigmaTCPThreadConnection.SigmaGatewayTestPayload { ip = IPAddress.Parse("127.0.0.20"), ConnectTimeoutMS = 3000 };
+            SigmaTCPThreadConnection.IsolatedTestForSigmaGateway(web);
+            other.Stop();
+            Assert.False(web.IsASigmaGateway);
+            Assert.Equal(0, web.SocketErrorCode);
+            Assert.True(sw.ElapsedMilliseconds < 1000);
         }
     }
 }

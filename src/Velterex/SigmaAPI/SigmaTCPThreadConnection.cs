@@ -337,12 +337,13 @@ namespace Velterex.SigmaAPI
             {
                 sock.Send(request.ToBytes());
                 byte[] frame = MsgSys16.ReadExactly(sock, new byte[ModbusTCP.MinSize], 0);
-                if (frame != null)
+                // A protocol other than Modbus (0) is not waited for.
+                if (frame != null && Modbus.ToUI16(frame, 2) == 0)
                 {
                     // The length counts the unit byte, already read, and the PDU.
                     frame = MsgSys16.ReadExactly(sock, frame.Concat(new byte[Modbus.ToUI16(frame, 4) - 1]).ToArray(), ModbusTCP.MinSize);
                 }
-                if (frame == null)
+                if (frame == null || Modbus.ToUI16(frame, 2) != 0)
                 {
                     sock.Close();
                     return null;
