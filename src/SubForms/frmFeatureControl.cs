@@ -6,7 +6,7 @@ namespace LoadBankUI.SubForms
 {
     /// <summary>
     /// The model-specific action features of one load bank, those its configuration gives an
-    /// extended-output mask, each shown on while the unit reports all its outputs set.
+    /// extended-output mask, each switched on and off here.
     /// </summary>
     public class frmFeatureControl : Form
     {
@@ -28,7 +28,10 @@ namespace LoadBankUI.SubForms
                     uint mask = lttc.LastHardwareConfig.GetExtendedOutputsMaskForFeature(feature);
                     if (mask != 0)
                     {
-                        panelFeatures.Controls.Add(new CheckBox { Text = feature.ToString(), Tag = mask, AutoSize = true, Appearance = Appearance.Button, AutoCheck = false });
+                        CheckBox cb = new CheckBox { Text = feature.ToString(), Tag = mask, AutoSize = true, Appearance = Appearance.Button };
+                        // Click is the user's alone; the timer below only sets Checked.
+                        cb.Click += (s, e) => lttc.SetExtendedOutputs(cb.Checked ? lttc.LastPayload.ExtendedOutputsBits | mask : lttc.LastPayload.ExtendedOutputsBits & ~mask);
+                        panelFeatures.Controls.Add(cb);
                     }
                 }
                 tmrRefresh.Tick += (s, e) => ShowStates();
