@@ -29,7 +29,7 @@ namespace LoadBankUI.SubForms
         private Button btAlarms = new Button { Size = new Size(40, 40), BackgroundImageLayout = ImageLayout.Stretch };
         private Label lblAlarmCode = new Label { AutoSize = true };
         private Label lblSwitchFlags = new Label { AutoSize = true };
-        private Button[] btSteps = new Button[16];
+        private Button[] btSteps = new Button[aHardwareConfig.MaxSwitches];
 
         public frmLoadbanks()
         {
@@ -132,7 +132,7 @@ namespace LoadBankUI.SubForms
             UITheme.UpdateSwitchButtons(btSteps, steps, alarms != 0, useSinglePhase, ref SmallestKW, ref SmallestKVAR);
             for (int i = 0; i < btSteps.Length; i++)
             {
-                bool isOn = (io & (1u << (i + 4))) != 0;
+                bool isOn = (io & aHardwareConfig.SwitchBit(i)) != 0;
                 UITheme.SetButtonState(Properties.Buttons.ResourceManager, btSteps[i], isOn ? UITheme.ButtonState.Active : UITheme.ButtonState.NotActive);
                 btSteps[i].BackColor = isOn ? UITheme.Colors.State_ON : SystemColors.Control;
             }
@@ -167,7 +167,7 @@ namespace LoadBankUI.SubForms
                 mask = mask.SetBitState(SoftIOBitMask.VoltMode, io.IsSet(SoftIOBitMask.VoltMode));
                 for (int i = 0; i < btSteps.Length; i++)
                 {
-                    uint bit = 1u << (i + 4);
+                    uint bit = aHardwareConfig.SwitchBit(i);
                     if (((io & bit) != 0) != (btSteps[i] == sender)) { mask |= bit; }
                 }
                 lttc.SetIOState(mask, SettingsHandler.Delays.IO_Switches, null);
