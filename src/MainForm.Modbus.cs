@@ -5,7 +5,6 @@ using NorvoRo.Modbus;
 using System;
 using System.Data;
 using System.Net;
-using System.Threading;
 using Velterex.SigmaAPI;
 
 namespace LoadBankUI
@@ -24,18 +23,19 @@ namespace LoadBankUI
         {
             if (SettingsHandler.ModbusServer.TCPServerOnStartup)
             {
-                Program.MBTCP = new ModbusTCPServer(SynchronizationContext.Current, IPAddress.Any, SettingsHandler.ModbusServer.ServerPort);
+                Program.MBTCP = new ModbusTCPServer(Program.UIContext, IPAddress.Any, SettingsHandler.ModbusServer.ServerPort);
                 Program.MBTCP.ModbusRequest += Global_MTCPRequestQueryServer_FuncCodeEvent;
                 Program.MBTCP.Start();
             }
         }
 
+        /// <summary>Signals Program.MBTCP to stop without waiting, as fits the window closing: its threads close their sockets themselves.</summary>
         public static void StopModbusServer()
         {
             if (Program.MBTCP != null)
             {
                 Program.MBTCP.ModbusRequest -= Global_MTCPRequestQueryServer_FuncCodeEvent;
-                Program.MBTCP.StopThread();
+                Program.MBTCP.QuickStopNoWait();
                 Program.MBTCP = null;
             }
         }

@@ -240,12 +240,11 @@ namespace LoadBankUI
                         LBPairing pair = new LBPairing();
                         pair.con = dr["Obj"] as aTCPThread;
                         pair.theGo = theGo;
-                        pair.SwitchIO = (uint)dr["IOMap"];
-                        // The word sent keeps the unit's control, blowers and volt mode bits, as
-                        // every other IO write does, so a load step does not drop the unit out of
-                        // remote mode.
-                        LoadbankTCPThreadConnection lttc = pair.con as LoadbankTCPThreadConnection;
-                        if (lttc != null) pair.SwitchIO |= lttc.LastPayload.IO & (uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.BlowersOn | SoftIOBitMask.VoltMode);
+                        // The word sent replaces the unit's whole IO, so it keeps the unit's
+                        // control, tap and blower bits beside the picked switches.
+                        LoadbankTCPThreadConnection ltc = pair.con as LoadbankTCPThreadConnection;
+                        if (ltc != null) pair.SwitchIO = ltc.LastPayload.IO & (uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.VoltMode | SoftIOBitMask.BlowersOn);
+                        pair.SwitchIO |= (uint)dr["IOMap"];
                         pair.ToMakeKW = (double)dr["ToMakeKW"];
                         pair.ToMakeKVAR = (double)dr["ToMakeKVAR"];
                         pair.cmdWatts = (int)dr["cmdWatts"];

@@ -1,8 +1,8 @@
 namespace LoadBankUI.LiveCharts
 {
     /// <summary>
-    /// The charts the live-chart window and /livechart.json draw; each keeps its own channels in
-    /// _SettingsLiveChart.ChartChannels.
+    /// The charts the live-chart window and /livechart.json draw; each keeps its own channel list
+    /// in _SettingsLiveChart.ChartChannels.
     /// </summary>
     public enum LiveChartType
     {

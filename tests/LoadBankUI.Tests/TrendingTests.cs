@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using LoadBankUI.Trending;
 using LoadBankUI.Utility;
 using NorvoRo.Loadbank;
@@ -76,6 +77,164 @@ namespace LoadBankUI.Tests
             MeterLogFilter filter = new MeterLogFilter(new System.Windows.Forms.SelectionRange(new DateTime(2024, 1, 3), new DateTime(2024, 1, 10)), false);
             Assert.Equal(new[] { 1, 2 }, filter.aryDates.Select(p => p.WeekNumber));
             Assert.All(filter.aryDates, p => Assert.Equal(2024, p.Year));
+        }
+
+        /// <summary>A new folder for one test's files (under the test host's HOME).</summary>
+        static string NewFolder(string name)
+        {
+            return Directory.CreateDirectory(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.Personal), name)).FullName;
+        }
+
+        static ConversionTaskArgument ArgsFor(string btl)
+        {
+            return new ConversionTaskArgument
+            {
+                fiLoadbankBTL = new FileInfo(btl),
+                diOutputDirectory = new DirectoryInfo(NewFolder("out-" + Path.GetFileNameWithoutExtension(btl))),
+                strOutputCSVFilename = "out.csv",
+                ct = new CancellationTokenSource(TimeSpan.FromSeconds(5)).Token
+            };
+        }
+
+        [Fact]
+        public void ReadingStopsAtAnEntryTypeItDoesNotKnow()
+        {
+            var lr = new LoadbankRecord { uiEntryDate = 1000, EntryType = EntryTypeEnum.RegularLoadbank, KW = 12.5 };
+            var bytes = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
+            bytes.AddRange(lr.ToBytes(1));
+            bytes.AddRange(new byte[] { 0xE8, 0x03, 0, 0, 0xEE });   // an entry of no known type
+            bytes.AddRange(lr.ToBytes(1));
+            string btl = Path.Combine(NewFolder("unknown-type"), "unknown-type.BTL");
+            File.WriteAllBytes(btl, bytes.ToArray());
+
+            var cta = ArgsFor(btl);
+            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            Assert.Equal(12.5, Assert.Single(cta.TheFile.aryLoadbankRecords).KW);
+        }
+
+        [Fact]
+        public void GroupRecordReadsBackWhatItWrote()
+        {
+            var gr = new GroupRecord { uiEntryDate = 1000, EntryType = EntryTypeEnum.RegularGroup, ActiveUnits = 2, TapPositionFrequency = 60, MeasuredKW = 25 };
+            byte[] data = gr.ToBytes(1);
+            var back = new GroupRecord();
+            Assert.Equal((int)GroupRecord.RecordSize, back.TryParse(data, 0));
+            Assert.Equal(60.0, back.TapPositionFrequency);
+            Assert.Equal(25.0, back.MeasuredKW);
+            Assert.Equal(2u, back.ActiveUnits);
+        }
+
+        [Fact]
+        public void ConvertedTrendLogBecomesBinaryRxLogs()
+        {
+            DateTime t0 = new DateTime(2024, 3, 5, 10, 0, 0);
+            LoadbankRecord first = Reading(t0, 50);
+            var bytes = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
+            bytes.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
+            bytes.AddRange(first.ToBytes(1));
+            bytes.AddRange(Reading(t0.AddSeconds(2), 12.5).ToBytes(1));
+            string btl = Path.Combine(NewFolder("rx"), "rx.BTL");
+            File.WriteAllBytes(btl, bytes.ToArray());
+
+            var cta = ArgsFor(btl);
+            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            Assert.True(cta.ConvertToRxLogs());
+            Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
+            using (var br = new BinaryReader(File.OpenRead(Path.Combine(cta.diOutputDirectory.FullName, "RMSV1.lgd"))))
+            {
+                Assert.Equal("RMSV1.lgd", br.ReadString());
+                Assert.Equal("", br.ReadString());   // no unit header record in this log
+                Assert.Equal(BinaryTrending.ToLogInterval(t0, 2000), br.ReadBytes(9));
+                Assert.Equal(NorvoRo.Loadbank.Extracted.ByteManip.ConvertFromNET(t0)[0], br.ReadUInt32());
+                Assert.Equal((byte)EntryTypeEnum.RegularReading, br.ReadByte());
+                Assert.Equal(new[] { 479.5f, 479.5f, 479.5f }, new[] { br.ReadSingle(), br.ReadSingle(), br.ReadSingle() });
+            }
+            byte[] events = File.ReadAllBytes(Path.Combine(cta.diOutputDirectory.FullName, "Event.lgd"));
+            Assert.Equal(RxBL.bEVSS(t0, 0, false).Concat(RxBL.bEVSS(t0.AddSeconds(2), 1, true)), events.Skip(events.Length - 18));
+        }
+
+        [Fact]
+        public void MeterLogsBecomeTextRxLogs()
+        {
+            DateTime t0 = new DateTime(2022, 6, 25, 14, 3, 7);
+            var entries = new List<MeterLogEntry>
+            {
+                new MeterLogEntry { Timestamp = t0, voltsAB = new MMAVal { min = 479, max = 481, avg = 480 }, pf = new MMAVal { min = -0.5f, max = -0.5f, avg = -0.5f } },
+                new MeterLogEntry { isLogInterval = true, OptionalLogIntervalSecs = 5 },
+                new MeterLogEntry { Timestamp = t0.AddSeconds(5) },
+            };
+            string dir = NewFolder("meterlogs");
+            foreach (var log in MeterLogUtilities.MeterLogsToRxLogs(entries, 2))
+            {
+                Assert.True(MeterLogUtilities.WriteLogFile(dir, log.Key, "SN1", log.Value));
+            }
+            Assert.Equal(26, Directory.GetFiles(dir, "*.log").Length);
+            string d0 = t0.ToString(MeterLogUtilities.strRxDateFormat);
+            string[] rmsv1 = File.ReadAllLines(Path.Combine(dir, "RMSV1.log"));
+            Assert.Equal(new[] { ",,Filename: RMSV1.log", ",,EPA ID: SN1" }, rmsv1.Take(2));
+            Assert.Equal(new[] { ",,LogInterval: 2", d0 + "\t479\t481\t480\t", ",,LogInterval: 5" }, rmsv1.Skip(5).Take(3));
+            Assert.EndsWith("0.5\t0.5\t0.5\t", File.ReadAllLines(Path.Combine(dir, "POWERC1.log"))[6]);
+            string[] events = File.ReadAllLines(Path.Combine(dir, "Event.log"));
+            Assert.Equal(d0 + "\t0\tStart", events[events.Length - 2]);
+        }
+
+        [Fact]
+        public void TimerCallsWriteUnitAndGroupTrendLogsThatConvert()
+        {
+            string[] ips = { "127.0.0.41", "127.0.0.42" };
+            using (var f = new System.Windows.Forms.Form())
+            using (new StandIn("--loadbank", ips[0], "--loadbank", ips[1]))
+            {
+                f.Show();   // the poller table is refreshed only while the program has a usable window
+                var units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, System.Net.IPAddress.Parse(ip), Program.lttc_AsyncResult, null)).ToList();
+                try
+                {
+                    units.ForEach(u => Nodes.Poller.AddTCPPoller(u));
+                    Assert.True(StandIn.WaitFor(() => units.All(u => u.doneWithSetup)));
+                    System.Data.DataTable[] t = Nodes.Groups.GetSaveData();
+                    foreach (System.Data.DataTable dt in t) dt.Rows.Clear();
+                    System.Data.DataRow dr = t[0].NewRow(); dr["GroupName"] = "Trend"; dr["MaxKW"] = 100.0; t[0].Rows.Add(dr);
+                    foreach (var u in units) { dr = t[1].NewRow(); dr["GroupName"] = "Trend"; dr["LoadbankMAC"] = u.LastModel.MAC; t[1].Rows.Add(dr); }
+                    Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], true);
+                    SettingsHandler.Nodes.EnableTrendingLogs = true;
+                    SettingsHandler.Nodes.TrendingLogInterval = 1000;
+
+                    // Three log intervals of the main window's timers (the writer counts 500 ms a call).
+                    for (int i = 0; i < 6; i++)
+                    {
+                        Nodes.ThingsThatHappenWithoutUI("test");
+                        Nodes.LogEntryDickery();
+                        Nodes.HandleWritingTrendingLogs();
+                        Thread.Sleep(500);
+                    }
+
+                    var unit = units[0];
+                    var cta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Loadbanks(), unit.LastModel.SerialNumber + "." + BinaryTrending.File_Extension));
+                    Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+                    Assert.Equal(unit.LastModel.SerialNumber, cta.TheFile.aryLoadbankHeaderRecords[0].SerialNumber);
+                    var readings = cta.TheFile.aryLoadbankRecords.Where(r => r.EntryType == EntryTypeEnum.RegularLoadbank).ToList();
+                    Assert.Equal(3, readings.Count);
+                    Assert.All(readings, r => Assert.Equal(unit.LastPayload.VoltsAB, r.VoltsAB, 3));
+                    Assert.All(readings, r => Assert.Equal(unit.LastPayload.TemperatureF, r.OnBoardTemp, 3));
+
+                    Assert.True(BinaryTrending.StreamBinaryFileToCSVStream(cta));
+                    Assert.True(File.Exists(Path.Combine(cta.diOutputDirectory.FullName, DateTime.Now.ToString("yyyy-MM-dd") + "_out.csv")));
+                    Assert.True(cta.ConvertToRxLogs());
+                    Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
+
+                    var gcta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Groups(), "Trend." + BinaryTrending.File_Extension));
+                    Assert.True(BinaryTrending.ReadBinaryFileToObject(gcta));
+                    Assert.Equal("Trend", gcta.TheFile.aryGroupHeaderRecords[0].strGroupName);
+                    var groupReadings = gcta.TheFile.aryGroupRecords.Where(r => r.EntryType == EntryTypeEnum.RegularGroup).ToList();
+                    Assert.Equal(3, groupReadings.Count);
+                    Assert.All(groupReadings, r => { Assert.Equal(2u, r.ActiveUnits); Assert.Equal(100.0, r.MaxKW); });
+                }
+                finally
+                {
+                    SettingsHandler.Nodes.EnableTrendingLogs = false;
+                    foreach (string ip in ips) { Nodes.LoadBanks.RemoveAllLoadBanksByIP(System.Net.IPAddress.Parse(ip), true); }
+                }
+            }
         }
     }
 }
