@@ -95,7 +95,7 @@ namespace LoadBankUI.Tests
                 DataTable cxs = Nodes.Cxs.dtListing.Clone();
                 cxs.ImportRow(cxRow);
 
-                ScriptRunArguments sra = Script(cxs, new object[] { "Half", "Scripted", 60.0 }, new object[] { "Full", "Scripted", 150.0 });
+                ScriptRunArguments sra = Script(cxs, new object[] { "Full", "Scripted", 550.0 }, new object[] { "Part", "Scripted", 200.0 });
                 Task run = new Task(Runner.ScriptRunner, sra);
                 Task stop = run.ContinueWith(t => Runner.Cx_PerformScriptStop(sra, t));
                 // Each unit's kW, each time it changes, until a while after the end.
@@ -108,15 +108,16 @@ namespace LoadBankUI.Tests
                 Thread.Sleep(1500);
                 sample();
 
-                // The switches the group's units hold make what each step asks, as near as they can.
-                Assert.Equal(new[] { 0.0, 5.0, 0.0 }, loads[0]);
-                Assert.Equal(new[] { 0.0, 50.0, 150.0 }, loads[1]);
-                Assert.Equal(150, Program.ptLastScriptStep.KW, 6);
+                // The group's units make what each step asks: the second (700 kW of switches) up
+                // to its 600 A limit, the first the rest.
+                Assert.Equal(new[] { 0.0, 60.0, 0.0 }, loads[0]);
+                Assert.Equal(new[] { 0.0, 490.0, 200.0 }, loads[1]);
+                Assert.Equal(200, Program.ptLastScriptStep.KW, 6);
                 Assert.All(units, u => Assert.True(u.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode) && u.LastPayload.IO.IsSet(SoftIOBitMask.Fans)));
 
                 Assert.Equal(MonitorSampleState.Run, cx.GetLoggingState());
                 Assert.Equal((int)SwellStates.Empty, cx.GetSwellState().State);
-                Assert.Equal(new[] { "[Half] => 60KW for 2s [Scripted => 60KW]", "STEADY: [Half] => 60KW for 2s [Scripted => 60KW]", "[Full] => 150KW for 2s [Scripted => 150KW]", "STEADY: [Full] => 150KW for 2s [Scripted => 150KW]" },
+                Assert.Equal(new[] { "[Full] => 550KW for 2s [Scripted => 550KW]", "STEADY: [Full] => 550KW for 2s [Scripted => 550KW]", "[Part] => 200KW for 2s [Scripted => 200KW]", "STEADY: [Part] => 200KW for 2s [Scripted => 200KW]" },
                     RecorderNotes("127.0.14.25"));
                 Nodes.Cxs.RemoveEntry(cxRow);
                 Disconnect(units);
