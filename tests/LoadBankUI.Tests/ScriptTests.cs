@@ -10,6 +10,7 @@ using LoadBankUI.Scripting;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;
 using NorvoRo.SimpleCx;
+using Velterex.SigmaAPI;
 using Xunit;
 
 namespace LoadBankUI.Tests
@@ -61,8 +62,11 @@ namespace LoadBankUI.Tests
             foreach (LoadbankTCPThreadConnection lttc in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(lttc, true);
         }
 
-        /// <summary>Joins the units, puts them in the group and in the poller, in remote mode with blowers on.</summary>
-        internal static LoadbankTCPThreadConnection[] ConnectGroup(string groupName, params string[] ips)
+        /// <summary>
+        /// Joins the load banks, in remote mode with blowers on, and the Sigma gateway, and puts
+        /// them in the group and in the poller.
+        /// </summary>
+        private static aTCPThread[] ConnectGroup(string groupName, string sigmaIP, params string[] ips)
         {
             DataTable[] t = Nodes.Groups.GetSaveData();
             foreach (DataTable dt in t) dt.Rows.Clear();
@@ -76,17 +80,26 @@ namespace LoadBankUI.Tests
                 Nodes.LoadBanks.SetBlowers(lttc, true);
                 Assert.True(StandIn.WaitFor(() => lttc.LastPayload.IO.IsSet(SoftIOBitMask.Fans)));
             }
+            SigmaTCPThreadConnection sigma = Nodes.LoadBanks.AddSigmaToDiscovered(null, IPAddress.Parse(sigmaIP));
+            Assert.True(StandIn.WaitFor(() => sigma.LastPayload.ValidParse == ValidParseEnum.Full));
+            dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = sigma.MAC; t[1].Rows.Add(dr);
             Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], false);
             foreach (LoadbankTCPThreadConnection lttc in units) Assert.True(Nodes.Poller.AddTCPPoller(lttc));
-            return units;
+            Assert.True(Nodes.Poller.AddTCPPoller(sigma));
+            return units.Concat(new aTCPThread[] { sigma }).ToArray();
+        }
+
+        private static double KW(aTCPThread unit)
+        {
+            return (unit as LoadbankTCPThreadConnection)?.LastPayload.KW ?? ((SigmaTCPThreadConnection)unit).LastPayload.KW;
         }
 
         [Fact]
         public void ScriptStepsLoadTheGroupsUnitsAndMarkTheRecorder()
         {
-            using (new StandIn("--loadbank", "127.0.14.21", "--loadbank", "127.0.14.22", "--cx", "127.0.14.25"))
+            using (new StandIn("--loadbank", "127.0.14.21", "--loadbank", "127.0.14.22", "--sigma", "127.0.14.23", "--cx", "127.0.14.25"))
             {
-                LoadbankTCPThreadConnection[] units = ConnectGroup("Scripted", "127.0.14.21", "127.0.14.22");
+                aTCPThread[] units = ConnectGroup("Scripted", "127.0.14.23", "127.0.14.21", "127.0.14.22");
                 Nodes.Cxs.AddCx("127.0.14.25");
                 DataRow cxRow = Nodes.Cxs.dtListing.Rows.Cast<DataRow>().Single(r => r["Cx IP"].ToString() == "127.0.14.25");
                 CxHandler cx = (CxHandler)cxRow["Obj"];
@@ -95,12 +108,12 @@ namespace LoadBankUI.Tests
                 DataTable cxs = Nodes.Cxs.dtListing.Clone();
                 cxs.ImportRow(cxRow);
 
-                ScriptRunArguments sra = Script(cxs, new object[] { "Full", "Scripted", 550.0 }, new object[] { "Part", "Scripted", 200.0 });
+                ScriptRunArguments sra = Script(cxs, new object[] { "Full", "Scripted", 1000.0 }, new object[] { "Part", "Scripted", 300.0 });
                 Task run = new Task(Runner.ScriptRunner, sra);
                 Task stop = run.ContinueWith(t => Runner.Cx_PerformScriptStop(sra, t));
                 // Each unit's kW, each time it changes, until a while after the end.
-                List<double>[] loads = units.Select(u => new List<double> { u.LastPayload.KW }).ToArray();
-                Action sample = () => { for (int i = 0; i < units.Length; i++) if (units[i].LastPayload.KW != loads[i].Last()) loads[i].Add(units[i].LastPayload.KW); };
+                List<double>[] loads = units.Select(u => new List<double> { KW(u) }).ToArray();
+                Action sample = () => { for (int i = 0; i < units.Length; i++) if (KW(units[i]) != loads[i].Last()) loads[i].Add(KW(units[i])); };
                 run.Start();
                 for (int n = 0; n < 200 && !stop.Wait(100); n++) sample();
                 Assert.True(stop.IsCompleted);
@@ -108,19 +121,21 @@ namespace LoadBankUI.Tests
                 Thread.Sleep(1500);
                 sample();
 
-                // The group's units make what each step asks: the second (700 kW of switches) up
-                // to its 600 A limit, the first the rest.
-                Assert.Equal(new[] { 0.0, 60.0, 0.0 }, loads[0]);
-                Assert.Equal(new[] { 0.0, 490.0, 200.0 }, loads[1]);
-                Assert.Equal(200, Program.ptLastScriptStep.KW, 6);
-                Assert.All(units, u => Assert.True(u.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode) && u.LastPayload.IO.IsSet(SoftIOBitMask.Fans)));
+                // The group's units make what each step asks: the second load bank (700 kW of
+                // switches) up to its 600 A limit, then the gateway (500 kW), then the first.
+                Assert.Equal(new[] { 0.0, 10.0, 0.0 }, loads[0]);
+                Assert.Equal(new[] { 0.0, 490.0, 300.0 }, loads[1]);
+                Assert.Equal(new[] { 0.0, 500.0, 0.0 }, loads[2]);
+                Assert.Equal(300, Program.ptLastScriptStep.KW, 6);
+                Assert.All(units.Take(2).Cast<LoadbankTCPThreadConnection>(), u => Assert.True(u.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode) && u.LastPayload.IO.IsSet(SoftIOBitMask.Fans)));
 
                 Assert.Equal(MonitorSampleState.Run, cx.GetLoggingState());
                 Assert.Equal((int)SwellStates.Empty, cx.GetSwellState().State);
-                Assert.Equal(new[] { "[Full] => 550KW for 2s [Scripted => 550KW]", "STEADY: [Full] => 550KW for 2s [Scripted => 550KW]", "[Part] => 200KW for 2s [Scripted => 200KW]", "STEADY: [Part] => 200KW for 2s [Scripted => 200KW]" },
+                Assert.Equal(new[] { "[Full] => 1000KW for 2s [Scripted => 1000KW]", "STEADY: [Full] => 1000KW for 2s [Scripted => 1000KW]", "[Part] => 300KW for 2s [Scripted => 300KW]", "STEADY: [Part] => 300KW for 2s [Scripted => 300KW]" },
                     RecorderNotes("127.0.14.25"));
                 Nodes.Cxs.RemoveEntry(cxRow);
-                Disconnect(units);
+                Disconnect(units.Take(2).Cast<LoadbankTCPThreadConnection>().ToArray());
+                Nodes.LoadBanks.RemoveAllLoadBanksByObject((SigmaTCPThreadConnection)units[2], true);
             }
         }
 
