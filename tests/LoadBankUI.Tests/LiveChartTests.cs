@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Text.RegularExpressions;
+using System.Windows.Forms;
 using LoadBankUI.LiveCharts;
 using NorvoRo.Loadbank;
 using Xunit;
@@ -76,20 +77,26 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
-        public void WorkerSamplesALoadedUnitAndTheScriptStepIntoTheChartJson()
+        public void WorkerSamplesALoadedUnitItsGroupAndTheScriptStepIntoTheChartJson()
         {
             using (new StandIn("--loadbank", "127.0.14.41"))
+            using (Form main = new Form())
             {
                 LoadbankTCPThreadConnection unit = ScriptTests.Connect("127.0.14.41");
+                ScriptTests.Group("Charted", unit.LastModel.MAC);
+                Assert.True(Nodes.Poller.AddTCPPoller(unit));
                 unit.SetIOState((uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.Switch5));
                 Assert.True(StandIn.WaitFor(() => unit.LastPayload.KW == 50));
+                // The main window's timer brings the group's totals up to date (while it is open).
+                main.Show();
+                Nodes.ThingsThatHappenWithoutUI("test");
                 // A script is running; its last step asked for 120 kW.
                 Program.ptLastScriptStep = PowerTriangle.CreateFakeTriangleFromNaNVolts(120000, 0);
                 Program.ScriptRunningState = true;
 
                 _SettingsLiveChart settings = Program.LiveChartSettings;
                 settings.Last_MinutesIntoThePast = settings.Last_TotalMinutesToShow = 1;
-                settings.SetChannelsForType(LiveChartType.GroupStack, new[] { new ChannelDesc("LB", "MeasuredKW", unit.LastModel.MAC, "unit"), new ChannelDesc("SCRIPT", "AppliedKW", "", "script") });
+                settings.SetChannelsForType(LiveChartType.GroupStack, new[] { new ChannelDesc("LB", "MeasuredKW", unit.LastModel.MAC, "unit"), ChannelDesc.G("MeasuredKW", "Charted"), new ChannelDesc("SCRIPT", "AppliedKW", "", "script") });
                 LiveChartHandler.StartThread(null, null);
                 Assert.True(StandIn.WaitFor(() => LiveChartHandler.GetDataForLB(unit.LastModel.MAC).Length >= 2));
                 LiveChartHandler.StopThread();
@@ -97,6 +104,7 @@ namespace LoadBankUI.Tests
 
                 string json = LiveChartHandler.ChartDataToJSON(LiveChartType.GroupStack);
                 Assert.All(XValues(json, "unit").Split(','), v => Assert.Equal("50.0", v.Trim()));
+                Assert.All(XValues(json, "Charted_MeasuredKW").Split(','), v => Assert.Equal("50.0", v.Trim()));
                 Assert.All(XValues(json, "script").Split(','), v => Assert.Equal("120.0", v.Trim()));
                 ScriptTests.Disconnect(unit);
             }

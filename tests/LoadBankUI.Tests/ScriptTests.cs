@@ -62,19 +62,28 @@ namespace LoadBankUI.Tests
             foreach (LoadbankTCPThreadConnection lttc in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(lttc, true);
         }
 
+        /// <summary>Adds the group, of the units with these MACs, to the groups there are.</summary>
+        internal static void Group(string groupName, params string[] macs)
+        {
+            DataTable[] t = Nodes.Groups.GetSaveData();
+            foreach (DataTable dt in t) dt.Rows.Clear();
+            DataRow dr = t[0].NewRow(); dr["GroupName"] = groupName; t[0].Rows.Add(dr);
+            foreach (string mac in macs)
+            {
+                dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = mac; t[1].Rows.Add(dr);
+            }
+            Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], false);
+        }
+
         /// <summary>
         /// Joins the load banks, in remote mode with blowers on, and the Sigma gateway, and puts
         /// them in the group and in the poller.
         /// </summary>
         private static aTCPThread[] ConnectGroup(string groupName, string sigmaIP, params string[] ips)
         {
-            DataTable[] t = Nodes.Groups.GetSaveData();
-            foreach (DataTable dt in t) dt.Rows.Clear();
-            DataRow dr = t[0].NewRow(); dr["GroupName"] = groupName; t[0].Rows.Add(dr);
             LoadbankTCPThreadConnection[] units = ips.Select(Connect).ToArray();
             foreach (LoadbankTCPThreadConnection lttc in units)
             {
-                dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = lttc.LastModel.MAC; t[1].Rows.Add(dr);
                 Nodes.LoadBanks.SetRemoteMode(lttc, true);
                 Assert.True(StandIn.WaitFor(() => lttc.LastPayload.IO.IsSet(SoftIOBitMask.RemoteMode)));
                 Nodes.LoadBanks.SetBlowers(lttc, true);
@@ -82,8 +91,7 @@ namespace LoadBankUI.Tests
             }
             SigmaTCPThreadConnection sigma = Nodes.LoadBanks.AddSigmaToDiscovered(null, IPAddress.Parse(sigmaIP));
             Assert.True(StandIn.WaitFor(() => sigma.LastPayload.ValidParse == ValidParseEnum.Full));
-            dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = sigma.MAC; t[1].Rows.Add(dr);
-            Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], false);
+            Group(groupName, units.Select(u => u.LastModel.MAC).Concat(new[] { sigma.MAC }).ToArray());
             foreach (LoadbankTCPThreadConnection lttc in units) Assert.True(Nodes.Poller.AddTCPPoller(lttc));
             Assert.True(Nodes.Poller.AddTCPPoller(sigma));
             return units.Concat(new aTCPThread[] { sigma }).ToArray();
