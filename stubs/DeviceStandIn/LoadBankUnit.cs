@@ -152,7 +152,7 @@ namespace DeviceStandIn
             uint reported = IO | (uint)SoftIOBitMask.MasterPower;
             reported = reported.SetBitState(SoftIOBitMask.Fans, IO.IsSet(SoftIOBitMask.BlowersOn));
             reported = reported.SetBitState(SoftIOBitMask.RemoteMode, IO.IsSet(SoftIOBitMask.SystemInControl));
-            return new LoadbankPayloadData
+            return ThreePhase.Wired(new LoadbankPayloadData
             {
                 VoltsAB = (float)pt.SystemVolts,
                 VoltsBC = (float)pt.SystemVolts,
@@ -170,7 +170,7 @@ namespace DeviceStandIn
                 cmdvars = CmdVars,
                 Sockets_Active = Clients,
                 Sockets_Max = MAX_CLIENTS,
-            };
+            }, pt);
         }
     }
 }
