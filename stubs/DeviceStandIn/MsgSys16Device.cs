@@ -31,6 +31,8 @@ namespace DeviceStandIn
         protected void Listen(int port)
         {
             TcpListener listener = new TcpListener(IP, port);
+            // A stand-in killed with clients connected leaves its port in TIME_WAIT: the next one may bind anyway.
+            listener.Server.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
             listener.Start();
             Console.WriteLine("listening " + IP + ":" + port);
             new Thread(() => { while (true) { Socket client = listener.AcceptSocket(); new Thread(() => Serve(client)) { IsBackground = true }.Start(); } }) { IsBackground = true }.Start();
