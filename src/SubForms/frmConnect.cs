@@ -2,7 +2,6 @@ using System;
 using System.Data;
 using System.Drawing;
 using System.Net;
-using System.Net.NetworkInformation;
 using System.Windows.Forms;
 using LoadBankUI.Utility;
 using NorvoRo.Loadbank.Extracted;
@@ -42,9 +41,9 @@ namespace LoadBankUI.SubForms
             btRemoveEntry.Click += btRemoveEntry_Click;
             btMaintenance.Click += btMaintenance_Click;
             dgvLoadbanks.Sorted += (s, e) => UITheme.SaveSortColumn(dgvLoadbanks, c => SettingsHandler.Connection.SortColumn = c, d => SettingsHandler.Connection.SortDirection = d);
-            NetworkAddressChangedEventHandler onAddressChanged = (s, e) => BeginInvoke(new Action(() => CommonThingsForConnectScreens.UpdateNetworkList(ddlNetworkLists, DiscoverIPs.GetAllAvailableNetworkIPs(false, false))));
-            NetworkChange.NetworkAddressChanged += onAddressChanged;
-            Disposed += (s, e) => NetworkChange.NetworkAddressChanged -= onAddressChanged;
+            // The adapter list is merged afresh each time the page is chosen (Mono's NetworkChange
+            // events close descriptors that are not theirs, so they are not used).
+            EnabledChanged += (s, e) => { if (Enabled) { CommonThingsForConnectScreens.UpdateNetworkList(ddlNetworkLists, DiscoverIPs.GetAllAvailableNetworkIPs(false, false)); } };
         }
 
         protected override void OnLoad(EventArgs e)

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
@@ -15,47 +14,47 @@ namespace LoadBankUI.Tests
     public sealed class StandIn : IDisposable
     {
         private readonly Process process;
-        /// <summary>What the stand-in printed after "ready", a line each (e.g. "127.0.0.2 blinks for 5 s").</summary>
-        private readonly List<string> lines = new List<string>();
+        /// <summary>What the stand-in prints goes to this file, not a pipe: under Mono a pipe's
+        /// descriptor closed under a reader can be handed to the next stand-in's output.</summary>
+        private readonly string output = Path.GetTempFileName();
 
         public StandIn(params string[] args)
         {
             string exe = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "DeviceStandIn.exe");
-            bool onMono = Type.GetType("Mono.Runtime") != null;
             string arguments = string.Join(" ", args);
-            ProcessStartInfo psi = new ProcessStartInfo(onMono ? "mono" : exe, onMono ? "\"" + exe + "\" " + arguments : arguments)
+            process = Process.Start(new ProcessStartInfo("sh", "-c 'exec mono \"" + exe + "\" " + arguments + " > \"" + output + "\"'") { UseShellExecute = false });
+            try
             {
-                UseShellExecute = false,
-                RedirectStandardOutput = true,
-            };
-            process = Process.Start(psi);
-
-            List<IPEndPoint> endpoints = new List<IPEndPoint>();
-            string line;
-            while ((line = process.StandardOutput.ReadLine()) != null && line != "ready")
-            {
-                if (line.StartsWith("listening "))
+                if (!WaitFor(() => Printed("ready") || process.HasExited, 30000) || process.HasExited)
                 {
-                    string[] ipPort = line.Substring("listening ".Length).Split(':');
-                    endpoints.Add(new IPEndPoint(IPAddress.Parse(ipPort[0]), int.Parse(ipPort[1])));
+                    throw new InvalidOperationException("DeviceStandIn " + arguments + " stopped before it was ready");
+                }
+                foreach (string line in Lines())
+                {
+                    if (line.StartsWith("listening "))
+                    {
+                        string[] ipPort = line.Substring("listening ".Length).Split(':');
+                        using (TcpClient client = new TcpClient())
+                        {
+                            client.Connect(new IPEndPoint(IPAddress.Parse(ipPort[0]), int.Parse(ipPort[1])));
+                        }
+                    }
                 }
             }
-            if (line == null)
+            catch
             {
-                throw new InvalidOperationException("DeviceStandIn " + arguments + " stopped before it was ready");
+                // A stand-in left running would answer the next test with this one's state.
+                Dispose();
+                throw;
             }
-            new System.Threading.Thread(() =>
-            {
-                string printed;
-                while ((printed = process.StandardOutput.ReadLine()) != null) { lock (lines) { lines.Add(printed); } }
-            }) { IsBackground = true }.Start();
+        }
 
-            foreach (IPEndPoint ep in endpoints)
+        private string[] Lines()
+        {
+            using (FileStream fs = new FileStream(output, FileMode.Open, FileAccess.Read, FileShare.ReadWrite))
+            using (StreamReader sr = new StreamReader(fs))
             {
-                using (TcpClient client = new TcpClient())
-                {
-                    client.Connect(ep);
-                }
+                return sr.ReadToEnd().Split(new[] { '\n' }, StringSplitOptions.RemoveEmptyEntries);
             }
         }
 
@@ -77,9 +76,10 @@ namespace LoadBankUI.Tests
             return true;
         }
 
+        /// <summary>Whether the stand-in has printed this line (e.g. "127.0.0.2 blinks for 5 s").</summary>
         public bool Printed(string line)
         {
-            lock (lines) { return lines.Contains(line); }
+            return Array.IndexOf(Lines(), line) >= 0;
         }
 
         public void Dispose()
@@ -90,6 +90,7 @@ namespace LoadBankUI.Tests
             }
             process.WaitForExit();
             process.Dispose();
+            File.Delete(output);
         }
     }
 }
