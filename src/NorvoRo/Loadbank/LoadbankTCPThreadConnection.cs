@@ -22,8 +22,6 @@ namespace NorvoRo.Loadbank
         /// The TCP port a load bank answers on.
         /// </summary>
         public const ushort LOADBANK_PORT = 10001;
-        private const double SECONDS_BETWEEN_POLLS = 1.0;
-        private const double MINIMUM_RECONNECT_MS = 3000.0;
         /// <summary>
         /// A unit whose clock is further off than this has it set to the PC's.
         /// </summary>
@@ -66,8 +64,6 @@ namespace NorvoRo.Loadbank
 
         private readonly object lock_cmdLocker = new object();
         private readonly Queue<QueuedCommand> qCommands = new Queue<QueuedCommand>();
-        private DateTime dtLastReconnectAttempt = DateTime.MinValue;
-        private bool everConnected = false;
         private volatile bool PollingOn = true;
         private volatile bool Trigger_RefreshPeripheralConfig = false;
         private int iCommandsSetIO = 0;
@@ -97,19 +93,13 @@ namespace NorvoRo.Loadbank
         public int MessagesWaiting { get { lock (qCommands) { return qCommands.Count; } } }
         public double MaxRoundTripMS { get; private set; } = 0;
         public double AvgRoundTripMS { get; private set; } = 0;
-        public int TotalReconnectCount { get; private set; } = 0;
-        public int FailedConnectionAttempts { get; private set; } = 0;
         /// <summary>
         /// Commands that got no proper reply.
         /// </summary>
         public int TriggerTimeoutCount { get; private set; } = 0;
-        public DateTime LastPayloadResponse { get; private set; } = DateTime.MinValue;
-        public DateTime LastReconnectTime { get; private set; } = DateTime.MinValue;
+        public override string SerialNumber { get { return LastModel.SerialNumber; } }
 
         public event EventHandler<LoadbankEventArgs> AsyncResult;
-        public event EventHandler<ExceptionEventArgs> DeviceError;
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessage;
-        public event EventHandler<DeviceIPAndMessageEventArgs> ReconnectedMessage;
         public event EventHandler<DeviceIPAndMessageEventArgs> TimeResetOnRTC;
 
         #region CONSTRUCTORS
@@ -127,80 +117,22 @@ namespace NorvoRo.Loadbank
         }
         #endregion
 
-        protected override void ThreadWorker(object arg)
-        {
-            while (this.ThreadKeepGoing)
-            {
-                try
-                {
-                    WorkerPass();
-                }
-                catch (Exception e)
-                {
-                    Raise(DeviceError, new ExceptionEventArgs { Message = "ThreadWorker", Error = e });
-                }
-                mARE.WaitOne(tsLoopSleep);
-            }
-            DropQueuedCommands();
-            DisconnectSocket();
-        }
-
         /// <summary>
-        /// One pass of the loop: while connected, the queued commands, a requested sensor config
-        /// read and the poll that is due; else a reconnect every MINIMUM_RECONNECT_MS.
+        /// The loop's poll, held while SetSocketStyle(false).
         /// </summary>
-        private void WorkerPass()
+        protected override void Poll()
         {
-            if (this.SocketConnected)
+            if (PollingOn)
             {
-                RunQueuedCommands();
-                if (Trigger_RefreshPeripheralConfig)
-                {
-                    Trigger_RefreshPeripheralConfig = false;
-                    LoadbankSensorConfig lsc;
-                    GetSensorConfig(out lsc);
-                }
-                if (PollingOn && (DateTime.Now - this.LastPollTime).TotalSeconds >= SECONDS_BETWEEN_POLLS)
-                {
-                    LastPollTime = DateTime.Now;
-                    PollReadings();
-                }
-                if (!this.SocketConnected)
-                {
-                    ConsoleWriteLine(_ipaddress, "connection lost");
-                    Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connection lost" });
-                    Raise(AsyncResult, new LoadbankEventArgs { EventType = LoadbankEventType.CloseConnection });
-                }
-            }
-            else
-            {
-                DropQueuedCommands();
-                if ((DateTime.Now - dtLastReconnectAttempt).TotalMilliseconds >= MINIMUM_RECONNECT_MS)
-                {
-                    dtLastReconnectAttempt = DateTime.Now;
-                    if (ConnectSocket())
-                    {
-                        OnConnected();
-                    }
-                    else
-                    {
-                        FailedConnectionAttempts++;
-                    }
-                }
+                PollReadings();
             }
         }
 
         /// <summary>
-        /// Reads what the unit is, sets its clock when it has drifted, and tells of a reconnect.
+        /// Reads what the unit is and sets its clock when it has drifted.
         /// </summary>
-        private void OnConnected()
+        protected override void ReadSetup()
         {
-            LastReconnectTime = DateTime.Now;
-            if (everConnected)
-            {
-                TotalReconnectCount++;
-            }
-
             LoadbankModelData lmd;
             LoadbankConfig lc;
             ArbitraryStorage abs;
@@ -211,14 +143,11 @@ namespace NorvoRo.Loadbank
             GetSensorConfig(out lsc);
             CheckRTC();
             PollReadings();
+        }
 
-            Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connected" });
-            if (everConnected)
-            {
-                Raise(ReconnectedMessage, new DeviceIPAndMessageEventArgs { SerialNumber = LastModel.SerialNumber, theIP = _ipaddress, Message = "reconnect #" + TotalReconnectCount });
-            }
-            everConnected = true;
-            doneWithSetup = true;
+        protected override void OnConnectionLost()
+        {
+            Raise(AsyncResult, new LoadbankEventArgs { EventType = LoadbankEventType.CloseConnection });
         }
 
         private void CheckRTC()
@@ -310,7 +239,10 @@ namespace NorvoRo.Loadbank
             return ResultStatus.OK;
         }
 
-        private void RunQueuedCommands()
+        /// <summary>
+        /// The queued commands in order, then the sensor config read when one was asked for.
+        /// </summary>
+        protected override void RunQueued()
         {
             QueuedCommand qc;
             while ((qc = Dequeue()) != null)
@@ -324,12 +256,18 @@ namespace NorvoRo.Loadbank
                 CountBusy(qc.CMD, -1);
                 qc.SyncEvent?.Signal();
             }
+            if (Trigger_RefreshPeripheralConfig)
+            {
+                Trigger_RefreshPeripheralConfig = false;
+                LoadbankSensorConfig lsc;
+                GetSensorConfig(out lsc);
+            }
         }
 
         /// <summary>
         /// Commands left when the link dropped are not sent; their callers are released.
         /// </summary>
-        private void DropQueuedCommands()
+        protected override void DropQueued()
         {
             QueuedCommand qc;
             while ((qc = Dequeue()) != null)
@@ -489,7 +427,7 @@ namespace NorvoRo.Loadbank
                         rs = ResultStatus.ERROR_INVALID_RETURN;
                         TriggerTimeoutCount++;
                         Communication.ClearSocket(sock);
-                        Raise(DeviceError, new ExceptionEventArgs { Message = cmd + " got no reply" });
+                        RaiseDeviceError(cmd + " got no reply");
                     }
                 }
             }
@@ -532,24 +470,6 @@ namespace NorvoRo.Loadbank
                 DisconnectSocket(tempsocket, ip);
             }
             return lmd;
-        }
-
-        /// <summary>
-        /// Events go through the UI's context when there is one, else out on this thread.
-        /// </summary>
-        private void Raise<T>(EventHandler<T> handler, T e) where T : EventArgs
-        {
-            if (handler != null)
-            {
-                if (UIContext != null)
-                {
-                    UIContext.Post(o => handler(this, e), null);
-                }
-                else
-                {
-                    handler(this, e);
-                }
-            }
         }
     }
 }

@@ -7,8 +7,9 @@ namespace NorvoRo.Loadbank.Extracted
 {
     /// <summary>
     /// Base of the device connections: one socket to one device, worked by one background thread
-    /// that the derived class's constructor starts and whose ThreadWorker is the derived class's
-    /// polling loop.
+    /// that the derived class's constructor starts. Its ThreadWorker is the polling loop of the
+    /// load banks and Sigma gateways, which fill in its steps (RunQueued, Poll, ...); CxHandler
+    /// runs a loop of its own.
     /// </summary>
     public abstract class aTCPThread
     {
@@ -17,6 +18,8 @@ namespace NorvoRo.Loadbank.Extracted
         /// How long ConnectSocket waits for a device that does not answer.
         /// </summary>
         public const int CONNECT_TIMEOUT_MS = 1500;
+        private const double SECONDS_BETWEEN_POLLS = 1.0;
+        private const double MINIMUM_RECONNECT_MS = 3000.0;
         #endregion
 
         protected IPAddress _ipaddress = IPAddress.None;
@@ -34,6 +37,8 @@ namespace NorvoRo.Loadbank.Extracted
 
         private Thread _thread = null;
         private volatile bool _ThreadKeepGoing = false;
+        private DateTime dtLastReconnectAttempt = DateTime.MinValue;
+        private bool everConnected = false;
 
         public DateTime LastPollTime { get; protected set; } = DateTime.MinValue;
         public SynchronizationContext UIContext { get; protected set; }
@@ -50,6 +55,18 @@ namespace NorvoRo.Loadbank.Extracted
         public IPAddress TheIPAddress { get { return _ipaddress; } }
         public string IPAddressString { get { return _ipaddress?.ToString() ?? ""; } }
         public bool ThreadKeepGoing { get { return _ThreadKeepGoing; } }
+        public int TotalReconnectCount { get; private set; } = 0;
+        public int FailedConnectionAttempts { get; private set; } = 0;
+        public DateTime LastPayloadResponse { get; protected set; } = DateTime.MinValue;
+        public DateTime LastReconnectTime { get; private set; } = DateTime.MinValue;
+        /// <summary>
+        /// The device's serial number, as the reconnect message names it.
+        /// </summary>
+        public virtual string SerialNumber { get { return ""; } }
+
+        public event EventHandler<ExceptionEventArgs> DeviceError;
+        public event EventHandler<DeviceMessageEventArgs> DeviceMessage;
+        public event EventHandler<DeviceIPAndMessageEventArgs> ReconnectedMessage;
 
         #region THREAD
         protected void StartThread(object arg)
@@ -64,7 +81,108 @@ namespace NorvoRo.Loadbank.Extracted
         /// <summary>
         /// The polling loop: it runs while ThreadKeepGoing and sleeps on mARE between passes.
         /// </summary>
-        protected abstract void ThreadWorker(object arg);
+        protected virtual void ThreadWorker(object arg)
+        {
+            while (this.ThreadKeepGoing)
+            {
+                try
+                {
+                    WorkerPass();
+                }
+                catch (Exception e)
+                {
+                    Raise(DeviceError, new ExceptionEventArgs { Message = "ThreadWorker", Error = e });
+                }
+                mARE.WaitOne(tsLoopSleep);
+            }
+            DropQueued();
+            DisconnectSocket();
+        }
+
+        /// <summary>
+        /// One pass of the loop: while connected, what is queued and the poll that is due; else a
+        /// reconnect every MINIMUM_RECONNECT_MS.
+        /// </summary>
+        private void WorkerPass()
+        {
+            if (this.SocketConnected)
+            {
+                RunQueued();
+                if ((DateTime.Now - this.LastPollTime).TotalSeconds >= SECONDS_BETWEEN_POLLS)
+                {
+                    LastPollTime = DateTime.Now;
+                    Poll();
+                }
+                if (!this.SocketConnected)
+                {
+                    ConsoleWriteLine(_ipaddress, "connection lost");
+                    Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connection lost" });
+                    OnConnectionLost();
+                }
+            }
+            else
+            {
+                DropQueued();
+                if ((DateTime.Now - dtLastReconnectAttempt).TotalMilliseconds >= MINIMUM_RECONNECT_MS)
+                {
+                    dtLastReconnectAttempt = DateTime.Now;
+                    if (ConnectSocket())
+                    {
+                        OnConnected();
+                    }
+                    else
+                    {
+                        FailedConnectionAttempts++;
+                    }
+                }
+            }
+        }
+
+        /// <summary>
+        /// Reads what the device is (ReadSetup) and tells of a reconnect.
+        /// </summary>
+        private void OnConnected()
+        {
+            LastReconnectTime = DateTime.Now;
+            if (everConnected)
+            {
+                TotalReconnectCount++;
+            }
+            ReadSetup();
+
+            Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connected" });
+            if (everConnected)
+            {
+                Raise(ReconnectedMessage, new DeviceIPAndMessageEventArgs { SerialNumber = SerialNumber, theIP = _ipaddress, Message = "reconnect #" + TotalReconnectCount });
+            }
+            everConnected = true;
+            doneWithSetup = true;
+        }
+
+        /// <summary>
+        /// Sends what callers queued; each pass of the loop while connected, before the poll.
+        /// </summary>
+        protected virtual void RunQueued() { }
+
+        /// <summary>
+        /// What is queued when the link is down or the thread ends is not sent later.
+        /// </summary>
+        protected virtual void DropQueued() { }
+
+        /// <summary>
+        /// Reads the device's readings; once a second while connected.
+        /// </summary>
+        protected virtual void Poll() { }
+
+        /// <summary>
+        /// What a (re)connect reads before the device counts as set up: a poll.
+        /// </summary>
+        protected virtual void ReadSetup()
+        {
+            Poll();
+        }
+
+        protected virtual void OnConnectionLost() { }
 
         /// <summary>
         /// Tells the thread to finish without waiting for it.
@@ -124,6 +242,19 @@ namespace NorvoRo.Loadbank.Extracted
             }
         }
         #endregion
+
+        protected void RaiseDeviceError(string message)
+        {
+            Raise(DeviceError, new ExceptionEventArgs { Message = message });
+        }
+
+        /// <summary>
+        /// Events go through the UI's context when there is one, else out on this thread.
+        /// </summary>
+        protected void Raise<T>(EventHandler<T> handler, T e)
+        {
+            EventSync.SyncEvent(UIContext, handler, this, e);
+        }
 
         /// <summary>
         /// One console line per device event; errors go to the error stream.

@@ -25,8 +25,6 @@ namespace Velterex.SigmaAPI
         /// </summary>
         public const int MODBUS_PORT = 502;
         private const byte UNIT_ADDRESS = 1;
-        private const double SECONDS_BETWEEN_POLLS = 1.0;
-        private const double MINIMUM_RECONNECT_MS = 3000.0;
         /// <summary>
         /// Steps of each kind ProduceWattSteps gives at most: the group load selection has a
         /// switch bit for sixteen.
@@ -51,8 +49,6 @@ namespace Velterex.SigmaAPI
         #endregion
 
         private readonly Queue<KeyValuePair<ushort, byte[]>> qWrites = new Queue<KeyValuePair<ushort, byte[]>>();
-        private DateTime dtLastReconnectAttempt = DateTime.MinValue;
-        private bool everConnected = false;
         private ushort transactionID = 0;
 
         public SigmaReadings LastPayload { get; private set; } = new SigmaReadings();
@@ -66,17 +62,9 @@ namespace Velterex.SigmaAPI
         /// The name the poller table gives the gateway (its primary load bank's model and size).
         /// </summary>
         public string ModelName { get; set; } = "";
-        public string SerialNumber { get { return LastVersion.SerialNumber; } }
+        public override string SerialNumber { get { return LastVersion.SerialNumber; } }
         public string Version { get { return LastVersion.Version; } }
         public string MAC { get { return LastVersion.MAC; } }
-        public int TotalReconnectCount { get; private set; } = 0;
-        public int FailedConnectionAttempts { get; private set; } = 0;
-        public DateTime LastPayloadResponse { get; private set; } = DateTime.MinValue;
-        public DateTime LastReconnectTime { get; private set; } = DateTime.MinValue;
-
-        public event EventHandler<ExceptionEventArgs> DeviceError;
-        public event EventHandler<DeviceMessageEventArgs> DeviceMessage;
-        public event EventHandler<DeviceIPAndMessageEventArgs> ReconnectedMessage;
 
         #region CONSTRUCTORS
         /// <summary>
@@ -92,89 +80,23 @@ namespace Velterex.SigmaAPI
         }
         #endregion
 
-        protected override void ThreadWorker(object arg)
-        {
-            while (this.ThreadKeepGoing)
-            {
-                try
-                {
-                    WorkerPass();
-                }
-                catch (Exception e)
-                {
-                    Raise(DeviceError, new ExceptionEventArgs { Message = "ThreadWorker", Error = e });
-                }
-                mARE.WaitOne(tsLoopSleep);
-            }
-            DisconnectSocket();
-        }
-
         /// <summary>
-        /// One pass of the loop: while connected, the queued writes and the poll that is due; else
-        /// a reconnect every MINIMUM_RECONNECT_MS.
+        /// Commands left when the link dropped are not sent later.
         /// </summary>
-        private void WorkerPass()
+        protected override void DropQueued()
         {
-            if (this.SocketConnected)
+            lock (qWrites)
             {
-                WriteQueued();
-                if ((DateTime.Now - this.LastPollTime).TotalSeconds >= SECONDS_BETWEEN_POLLS)
-                {
-                    LastPollTime = DateTime.Now;
-                    Poll();
-                }
-                if (!this.SocketConnected)
-                {
-                    ConsoleWriteLine(_ipaddress, "connection lost");
-                    Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connection lost" });
-                }
-            }
-            else
-            {
-                // Commands left when the link dropped are not sent later.
-                lock (qWrites)
-                {
-                    qWrites.Clear();
-                }
-                if ((DateTime.Now - dtLastReconnectAttempt).TotalMilliseconds >= MINIMUM_RECONNECT_MS)
-                {
-                    dtLastReconnectAttempt = DateTime.Now;
-                    if (ConnectSocket())
-                    {
-                        OnConnected();
-                    }
-                    else
-                    {
-                        FailedConnectionAttempts++;
-                    }
-                }
+                qWrites.Clear();
             }
         }
 
-        private void OnConnected()
-        {
-            LastReconnectTime = DateTime.Now;
-            if (everConnected)
-            {
-                TotalReconnectCount++;
-            }
-            Poll();
-
-            Raise(DeviceMessage, new DeviceMessageEventArgs { Message = "Connected" });
-            if (everConnected)
-            {
-                Raise(ReconnectedMessage, new DeviceIPAndMessageEventArgs { SerialNumber = SerialNumber, theIP = _ipaddress, Message = "reconnect #" + TotalReconnectCount });
-            }
-            everConnected = true;
-            doneWithSetup = true;
-        }
-
-        private void Poll()
+        protected override void Poll()
         {
             byte[] regs = ReadRegisters(this._sockASYNC, ++transactionID, 0, REG_SET_LOAD);
             if (regs == null)
             {
-                Raise(DeviceError, new ExceptionEventArgs { Message = "poll got no reply" });
+                RaiseDeviceError("poll got no reply");
                 return;
             }
             LastVersion = SigmaVersion.FromRegisters(regs);
@@ -232,7 +154,7 @@ namespace Velterex.SigmaAPI
         /// <summary>
         /// Writes what is queued, in order; the registers are read back on the same pass.
         /// </summary>
-        private void WriteQueued()
+        protected override void RunQueued()
         {
             while (true)
             {
@@ -247,7 +169,7 @@ namespace Velterex.SigmaAPI
                 }
                 if (!WriteRegisters(this._sockASYNC, ++transactionID, w.Key, w.Value))
                 {
-                    Raise(DeviceError, new ExceptionEventArgs { Message = "write of register " + w.Key + " got no reply" });
+                    RaiseDeviceError("write of register " + w.Key + " got no reply");
                 }
                 LastPollTime = DateTime.MinValue;
             }
@@ -385,11 +307,6 @@ namespace Velterex.SigmaAPI
             public int ConnectTimeoutMS = CONNECT_TIMEOUT_MS;
             public int SocketErrorCode = 0;
             public bool IsASigmaGateway = false;
-        }
-
-        private void Raise<T>(EventHandler<T> handler, T e)
-        {
-            EventSync.SyncEvent(UIContext, handler, this, e);
         }
     }
 }
