@@ -467,8 +467,8 @@ namespace NorvoRo.Loadbank
                 {
                     lmd = LoadbankModelData.FromBytes(MsgSys16.GetData(response));
                 }
-                DisconnectSocket(tempsocket, ip);
             }
+            DisconnectSocket(tempsocket, ip);
             return lmd;
         }
     }

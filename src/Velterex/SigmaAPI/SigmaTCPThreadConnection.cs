@@ -294,8 +294,8 @@ namespace Velterex.SigmaAPI
             if (tempsocket.Connected)
             {
                 payload.IsASigmaGateway = ReadRegisters(tempsocket, 1, 0, REG_SET_LOAD) != null;
-                DisconnectSocket(tempsocket, payload.ip);
             }
+            DisconnectSocket(tempsocket, payload.ip);
         }
 
         /// <summary>
