@@ -5,6 +5,7 @@ using NorvoRo.Modbus;
 using System;
 using System.Data;
 using System.Net;
+using System.Net.Sockets;
 using Velterex.SigmaAPI;
 
 namespace LoadBankUI
@@ -79,7 +80,14 @@ namespace LoadBankUI
                 }
             }
 
-            e.WhoFrom.Send(res.ToBytes());
+            try
+            {
+                e.WhoFrom.Send(res.ToBytes());
+            }
+            catch (Exception ex) when (ex is SocketException || ex is ObjectDisposedException)
+            {
+                // The client left before its answer (the request is answered on the UI thread).
+            }
         }
 
         /// <summary>
