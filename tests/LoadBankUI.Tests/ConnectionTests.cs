@@ -39,10 +39,10 @@ namespace LoadBankUI.Tests
             owner.Dispose();
         }
 
-        private static DataRow PollerRow(LoadbankTCPThreadConnection lttc)
+        internal static DataRow PollerRow(aTCPThread unit)
         {
             Nodes.Poller.UpdatePollerDataTable("test", false);
-            return Nodes.Poller.GetPollerDataTable().Rows.Cast<DataRow>().Single(r => r["Obj"] == lttc);
+            return Nodes.Poller.GetPollerDataTable().Rows.Cast<DataRow>().Single(r => r["Obj"] == unit);
         }
 
         [Fact]

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Diagnostics;
-using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
@@ -39,12 +38,6 @@ namespace LoadBankUI.Tests
             scan.Dispose();
         }
 
-        private static DataRow PollerRow(SigmaTCPThreadConnection sttc)
-        {
-            Nodes.Poller.UpdatePollerDataTable("test", false);
-            return Nodes.Poller.GetPollerDataTable().Rows.Cast<DataRow>().Single(r => r["Obj"] == sttc);
-        }
-
         [Fact]
         public void ScannedGatewayIsPolledTakesAGroupLoadAndItsTapAndRejectsTheLoadOnESTOP()
         {
@@ -56,7 +49,7 @@ namespace LoadBankUI.Tests
                 sttc = Assert.Single(Nodes.LoadBanks.GetActiveSigmaLoadBanks());
                 Assert.Equal(IP, sttc.IPAddressString);
                 Assert.True(StandIn.WaitFor(() => sttc.LastPayload.ValidParse == ValidParseEnum.Full));
-                DataRow row = PollerRow(sttc);
+                DataRow row = ConnectionTests.PollerRow(sttc);
                 Assert.Equal("SG000018", row["Serial#"]);
                 Assert.Equal("SLB500_625KVA", row["Model"]);
                 Assert.Equal("480", row["Mode"]);
@@ -75,7 +68,7 @@ namespace LoadBankUI.Tests
                 Assert.Equal(65.0, sr.Making.KVAR, 3);
                 sttc.TriggerSetLoad(pairs[0].ToMakeKW, pairs[0].ToMakeKVAR, 0);
                 Assert.True(StandIn.WaitFor(() => Math.Abs(sttc.LastPayload.KW - 335.0) < 0.01));
-                row = PollerRow(sttc);
+                row = ConnectionTests.PollerRow(sttc);
                 Assert.Equal(335.0, (double)row["Avg KW"], 1);
                 Assert.Equal(65.0, (double)row["Avg KVAR"], 1);
                 Assert.Equal(335.0, (double)row["Applied(KW)"], 1);
@@ -88,14 +81,14 @@ namespace LoadBankUI.Tests
                 Assert.True(StandIn.WaitFor(() => sttc.LastSetup.NominalVolts == 240));
                 sttc.TriggerSetLoad(50, 0, 0);
                 Assert.True(StandIn.WaitFor(() => Math.Abs(sttc.LastPayload.KW - 200.0) < 0.01));
-                row = PollerRow(sttc);
+                row = ConnectionTests.PollerRow(sttc);
                 Assert.Equal("240", row["Mode"]);
                 Assert.Equal(50.0, (double)row["Applied(KW)"], 1);
             }
 
             Assert.True(StandIn.WaitFor(() => !sttc.SocketConnected));
-            Assert.StartsWith("!!!", (string)PollerRow(sttc)["IPAddress"]);
-            Assert.True(double.IsNaN((double)PollerRow(sttc)["Avg KW"]));
+            Assert.StartsWith("!!!", (string)ConnectionTests.PollerRow(sttc)["IPAddress"]);
+            Assert.True(double.IsNaN((double)ConnectionTests.PollerRow(sttc)["Avg KW"]));
 
             using (new StandIn("--sigma", IP))
             {
