@@ -124,8 +124,8 @@ namespace LoadBankUI.Tests
             File.WriteAllBytes(path, image);
 
             FirmwareInfo fi = Firmware.GetInfoForFirmware(path);
-            Assert.Equal("Loadbank_K64.bin", fi.Name);
             Assert.Equal("1.1.15 Oct 24 2023 10:49:01", fi.BuildDate);
+            Assert.Equal("Loadbank_K64.bin 1.1.15 Oct 24 2023 10:49:01", fi.ToString());
             Assert.Equal("Loadbank_K64.bin", Firmware.DefaultFirmwareName(BoardRevision.lbModel32));
             Directory.Delete(Path.GetDirectoryName(path), true);
         }

@@ -15,6 +15,12 @@ namespace NorvoRo.Loadbank
         /// (the form Program's version lists hold); empty when the image has none.
         /// </summary>
         public string BuildDate { get; set; }
+
+        /// <summary>How Program's version text and the maintenance page list an image.</summary>
+        public override string ToString()
+        {
+            return Name + " " + BuildDate;
+        }
     }
 
     public static class Firmware
