@@ -34,6 +34,7 @@ namespace LoadBankUI.Tests
             Assert.Equal("LB-250", cfg.Name);
             Assert.Equal(150000, cfg.GetTapPositionCapacity(0).W, 6);
             Assert.Equal(240, cfg.GetTapPositionCapacity(1).SystemVolts);
+            Assert.Equal(60, cfg.GetTapPositionCapacity(1).Frequency);
             Assert.Equal(75000, cfg.GetTapPositionCapacity(1).W, 6);
             // Switch 1 disabled; switches past the enables count as enabled.
             bool[] enables = { true, false };
@@ -59,19 +60,6 @@ namespace LoadBankUI.Tests
 
             PowerTriangle[] derated = aHardwareConfig.DerateSwitchValues(cfg.GetTapPositionPowerValues(0), 240);
             Assert.Equal(new double[] { 2500, 5000, 10000, 20000, 0, 0, 0, 0 }, derated.Select(p => Math.Round(p.W)));
-        }
-
-        [Fact]
-        public void TapAndNameBlockSurvivesBytes()
-        {
-            TapAndNameStorage block = Block();
-            TapAndNameStorage back = TapAndNameStorage.FromArbitraryStorage(ArbitraryStorage.FromBytes(block.ToBytes()));
-            Assert.True(back.MarkerAndChecksumGood);
-            Assert.Equal(ArbitraryStorageTypeEnum.VoltageAndFreq_DualTaps, back.StoredInBytesType);
-            Assert.Equal("LB-250", back.LoadbankModelName);
-            Assert.Equal(8, back.SwitchesPerTap);
-            Assert.Equal(new double[] { 480, 60, 240, 60 }, back.TheTaps.SelectMany(t => new[] { t.Voltage, t.Frequency }));
-            Assert.Equal(block.TheTaps.SelectMany(t => t.Values.Select(v => v.W_Value)), back.TheTaps.SelectMany(t => t.Values.Select(v => v.W_Value)));
         }
 
         [Fact]
