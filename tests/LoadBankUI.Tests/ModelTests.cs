@@ -149,7 +149,7 @@ namespace LoadBankUI.Tests
             Assert.Equal(ValidParseEnum.Valid, back.ValidParse);
             Assert.Equal("0123456789AB", back.MAC);
             Assert.Equal(new object[] { 12, "SN-17", (ushort)1 }, new object[] { back.Model, back.RxSerialNumber, back.UARTStopBits });
-            Assert.Equal(ValidParseEnum.NONE, LoadbankConfig.FromBytes(lc.ToBytes(), 1).ValidParse);
+            Assert.Equal(ValidParseEnum.NONE, LoadbankConfig.FromBytes(lc.ToBytes().Skip(1).ToArray()).ValidParse);
         }
 
         [Fact]

@@ -37,13 +37,13 @@ namespace NorvoRo.Loadbank
             return (byte[])Data.Clone();
         }
 
-        /// <summary>Takes BlockSize bytes from index; fewer leave ValidParse at NONE.</summary>
-        public static ArbitraryStorage FromBytes(byte[] data, int index = 0)
+        /// <summary>Takes the first BlockSize bytes; fewer leave ValidParse at NONE.</summary>
+        public static ArbitraryStorage FromBytes(byte[] data)
         {
             ArbitraryStorage abs = new ArbitraryStorage();
-            if (data != null && data.Length - index >= BlockSize)
+            if (data != null && data.Length >= BlockSize)
             {
-                Array.Copy(data, index, abs.Data, 0, BlockSize);
+                Array.Copy(data, abs.Data, BlockSize);
                 abs.ValidParse = ValidParseEnum.Valid;
             }
             return abs;

@@ -78,28 +78,28 @@ namespace NorvoRo.Loadbank
             return b.ToArray();
         }
 
-        /// <summary>Fewer than Size bytes from index leave ValidParse at NONE.</summary>
-        public static LoadbankConfig FromBytes(byte[] data, int index = 0)
+        /// <summary>Fewer than Size bytes leave ValidParse at NONE.</summary>
+        public static LoadbankConfig FromBytes(byte[] data)
         {
             LoadbankConfig lc = new LoadbankConfig();
-            if (data != null && data.Length - index >= Size)
+            if (data != null && data.Length >= Size)
             {
-                lc.ConfigVersion = BitConverter.ToInt32(data, index);
-                lc.Model = BitConverter.ToInt32(data, index + 4);
-                Array.Copy(data, index + 8, lc.MACBytes, 0, 6);
-                lc.RxSerialNumber = ByteManip.ByteArrayToChoppedString(data, index + 14, 16);
-                lc.LogInterval = BitConverter.ToUInt16(data, index + 30);
-                lc.SlaveMode = data[index + 32];
-                lc.SlaveSerialNumber = ByteManip.ByteArrayToChoppedString(data, index + 33, 16);
-                lc.MeterChoice = data[index + 49];
-                lc.Zone1_ON_MS = BitConverter.ToUInt16(data, index + 50);
-                lc.Zone1_OFF_MS = BitConverter.ToUInt16(data, index + 52);
-                lc.Zone2_ON_MS = BitConverter.ToUInt16(data, index + 54);
-                lc.Zone2_OFF_MS = BitConverter.ToUInt16(data, index + 56);
-                lc.Zone1_CoilCount = data[index + 58];
-                lc.AmpLimit = BitConverter.ToUInt16(data, index + 59);
-                lc.UARTBaud = BitConverter.ToUInt16(data, index + 61);
-                lc.UARTStopBits = BitConverter.ToUInt16(data, index + 63);
+                lc.ConfigVersion = BitConverter.ToInt32(data, 0);
+                lc.Model = BitConverter.ToInt32(data, 4);
+                Array.Copy(data, 8, lc.MACBytes, 0, 6);
+                lc.RxSerialNumber = ByteManip.ByteArrayToChoppedString(data, 14, 16);
+                lc.LogInterval = BitConverter.ToUInt16(data, 30);
+                lc.SlaveMode = data[32];
+                lc.SlaveSerialNumber = ByteManip.ByteArrayToChoppedString(data, 33, 16);
+                lc.MeterChoice = data[49];
+                lc.Zone1_ON_MS = BitConverter.ToUInt16(data, 50);
+                lc.Zone1_OFF_MS = BitConverter.ToUInt16(data, 52);
+                lc.Zone2_ON_MS = BitConverter.ToUInt16(data, 54);
+                lc.Zone2_OFF_MS = BitConverter.ToUInt16(data, 56);
+                lc.Zone1_CoilCount = data[58];
+                lc.AmpLimit = BitConverter.ToUInt16(data, 59);
+                lc.UARTBaud = BitConverter.ToUInt16(data, 61);
+                lc.UARTStopBits = BitConverter.ToUInt16(data, 63);
                 lc.ValidParse = ValidParseEnum.Valid;
             }
             return lc;

@@ -71,18 +71,18 @@ namespace NorvoRo.Loadbank
             return b.ToArray();
         }
 
-        /// <summary>Fewer than Size bytes from index leave ValidParse at NONE.</summary>
-        public static LoadbankModelData FromBytes(byte[] data, int index = 0)
+        /// <summary>Fewer than Size bytes leave ValidParse at NONE.</summary>
+        public static LoadbankModelData FromBytes(byte[] data)
         {
             LoadbankModelData lmd = new LoadbankModelData();
-            if (data != null && data.Length - index >= Size)
+            if (data != null && data.Length >= Size)
             {
-                lmd.SerialNumber = ByteManip.ByteArrayToChoppedString(data, index, 16);
-                lmd.SetMAC(data, index + 16);
-                lmd.Version = ByteManip.ByteArrayToChoppedString(data, index + 22, 32);
-                lmd.iModel = BitConverter.ToInt32(data, index + 54);
-                lmd._BoardGeneration = BitConverter.ToUInt32(data, index + 58);
-                byte features = data[index + 62];
+                lmd.SerialNumber = ByteManip.ByteArrayToChoppedString(data, 0, 16);
+                lmd.SetMAC(data, 16);
+                lmd.Version = ByteManip.ByteArrayToChoppedString(data, 22, 32);
+                lmd.iModel = BitConverter.ToInt32(data, 54);
+                lmd._BoardGeneration = BitConverter.ToUInt32(data, 58);
+                byte features = data[62];
                 lmd.UseSetPowerWithSetIO = (features & 1) != 0;
                 lmd.supportsCANBusPortConfig = (features & 2) != 0;
                 lmd.supportsSensorConfig = (features & 4) != 0;

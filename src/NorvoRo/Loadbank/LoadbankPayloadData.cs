@@ -81,31 +81,31 @@ namespace NorvoRo.Loadbank
             return b.ToArray();
         }
 
-        /// <summary>Fewer than Size bytes from index leave ValidParse at NONE.</summary>
-        public static LoadbankPayloadData FromBytes(byte[] data, int index = 0)
+        /// <summary>Fewer than Size bytes leave ValidParse at NONE.</summary>
+        public static LoadbankPayloadData FromBytes(byte[] data)
         {
             LoadbankPayloadData lpd = new LoadbankPayloadData();
-            if (data != null && data.Length - index >= Size)
+            if (data != null && data.Length >= Size)
             {
-                lpd.VoltsAB = BitConverter.ToSingle(data, index);
-                lpd.VoltsBC = BitConverter.ToSingle(data, index + 4);
-                lpd.VoltsCA = BitConverter.ToSingle(data, index + 8);
-                lpd.CurrentA = BitConverter.ToSingle(data, index + 12);
-                lpd.CurrentB = BitConverter.ToSingle(data, index + 16);
-                lpd.CurrentC = BitConverter.ToSingle(data, index + 20);
-                lpd.TotalWatts = BitConverter.ToSingle(data, index + 24);
-                lpd.TotalVAR = BitConverter.ToSingle(data, index + 28);
-                lpd.Frequency = BitConverter.ToSingle(data, index + 32);
-                lpd.TemperatureF = BitConverter.ToSingle(data, index + 36);
-                lpd.IO = BitConverter.ToUInt32(data, index + 40);
-                lpd.Alarms = BitConverter.ToUInt32(data, index + 44);
-                lpd.ExtendedOutputsBits = BitConverter.ToUInt32(data, index + 48);
-                lpd.ExtendedInputsBits = BitConverter.ToUInt32(data, index + 52);
-                lpd.cmdwatts = BitConverter.ToInt32(data, index + 56);
-                lpd.cmdvars = BitConverter.ToInt32(data, index + 60);
-                lpd.Sockets_Active = BitConverter.ToInt32(data, index + 64);
-                lpd.Sockets_Max = BitConverter.ToInt32(data, index + 68);
-                lpd.supportsExtendedInputs = data[index + 72] != 0;
+                lpd.VoltsAB = BitConverter.ToSingle(data, 0);
+                lpd.VoltsBC = BitConverter.ToSingle(data, 4);
+                lpd.VoltsCA = BitConverter.ToSingle(data, 8);
+                lpd.CurrentA = BitConverter.ToSingle(data, 12);
+                lpd.CurrentB = BitConverter.ToSingle(data, 16);
+                lpd.CurrentC = BitConverter.ToSingle(data, 20);
+                lpd.TotalWatts = BitConverter.ToSingle(data, 24);
+                lpd.TotalVAR = BitConverter.ToSingle(data, 28);
+                lpd.Frequency = BitConverter.ToSingle(data, 32);
+                lpd.TemperatureF = BitConverter.ToSingle(data, 36);
+                lpd.IO = BitConverter.ToUInt32(data, 40);
+                lpd.Alarms = BitConverter.ToUInt32(data, 44);
+                lpd.ExtendedOutputsBits = BitConverter.ToUInt32(data, 48);
+                lpd.ExtendedInputsBits = BitConverter.ToUInt32(data, 52);
+                lpd.cmdwatts = BitConverter.ToInt32(data, 56);
+                lpd.cmdvars = BitConverter.ToInt32(data, 60);
+                lpd.Sockets_Active = BitConverter.ToInt32(data, 64);
+                lpd.Sockets_Max = BitConverter.ToInt32(data, 68);
+                lpd.supportsExtendedInputs = data[72] != 0;
                 lpd.ValidParse = ValidParseEnum.Valid;
             }
             return lpd;

@@ -81,18 +81,18 @@ namespace NorvoRo.Loadbank
             return b.ToArray();
         }
 
-        /// <summary>Fewer than Size bytes from index leave ValidParse at NONE.</summary>
-        public static LoadbankSensorConfig FromBytes(byte[] data, int index = 0)
+        /// <summary>Fewer than Size bytes leave ValidParse at NONE.</summary>
+        public static LoadbankSensorConfig FromBytes(byte[] data)
         {
             LoadbankSensorConfig lsc = new LoadbankSensorConfig();
-            if (data != null && data.Length - index >= Size)
+            if (data != null && data.Length >= Size)
             {
-                lsc.Version = BitConverter.ToInt32(data, index);
-                lsc.Test = BitConverter.ToUInt32(data, index + 4);
-                lsc.Status = BitConverter.ToInt32(data, index + 8);
+                lsc.Version = BitConverter.ToInt32(data, 0);
+                lsc.Test = BitConverter.ToUInt32(data, 4);
+                lsc.Status = BitConverter.ToInt32(data, 8);
                 for (int i = 0; i < SensorCount; i++)
                 {
-                    int idx = index + 12 + i * LoadbankSensorConfigItem.Size;
+                    int idx = 12 + i * LoadbankSensorConfigItem.Size;
                     lsc.Sensors[i] = new LoadbankSensorConfigItem((SupportedSensorType)data[idx], BitConverter.ToInt32(data, idx + 1), BitConverter.ToInt32(data, idx + 5),
                         BitConverter.ToSingle(data, idx + 9), BitConverter.ToSingle(data, idx + 13), BitConverter.ToSingle(data, idx + 17), BitConverter.ToSingle(data, idx + 21));
                 }
@@ -175,16 +175,16 @@ namespace NorvoRo.Loadbank
             return b.ToArray();
         }
 
-        /// <summary>Fewer than Size bytes from index leave ValidParse at NONE.</summary>
-        public static LoadbankSensorValues FromBytes(byte[] data, int index = 0)
+        /// <summary>Fewer than Size bytes leave ValidParse at NONE.</summary>
+        public static LoadbankSensorValues FromBytes(byte[] data)
         {
             LoadbankSensorValues lsv = new LoadbankSensorValues();
-            if (data != null && data.Length - index >= Size)
+            if (data != null && data.Length >= Size)
             {
-                lsv.Status = BitConverter.ToInt32(data, index);
+                lsv.Status = BitConverter.ToInt32(data, 0);
                 for (int i = 0; i < lsv.Values.Length; i++)
                 {
-                    lsv.Values[i] = BitConverter.ToSingle(data, index + 4 + 4 * i);
+                    lsv.Values[i] = BitConverter.ToSingle(data, 4 + 4 * i);
                 }
                 lsv.ValidParse = ValidParseEnum.Valid;
             }

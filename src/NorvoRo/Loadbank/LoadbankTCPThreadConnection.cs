@@ -454,11 +454,11 @@ namespace NorvoRo.Loadbank
         /// Asks the unit for one of its blocks, parsed by fromBytes into value; a reply that does
         /// not parse counts as too short a reply.
         /// </summary>
-        private ResultStatus Get<T>(LBCMDS cmd, Func<byte[], int, T> fromBytes, Func<T, ValidParseEnum> validParse, out T value)
+        private ResultStatus Get<T>(LBCMDS cmd, Func<byte[], T> fromBytes, Func<T, ValidParseEnum> validParse, out T value)
         {
             byte[] data;
             ResultStatus rs = Transact(this._sockASYNC, cmd, new byte[0], out data);
-            value = fromBytes(data, 0);
+            value = fromBytes(data);
             if (rs == ResultStatus.OK && validParse(value) == ValidParseEnum.NONE)
             {
                 rs = ResultStatus.ERROR_INSUFFICIENT_BLOCKSIZE;

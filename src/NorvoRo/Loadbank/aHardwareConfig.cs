@@ -98,7 +98,7 @@ namespace NorvoRo.Loadbank
         }
 
         /// <summary>The table the config dialog fills its model tree from.</summary>
-        public static DataTable GetAllowedLoadbankModels(LoadbankModelData lm, bool IncludeUnitsModel = false)
+        public static DataTable GetAllowedLoadbankModels(LoadbankModelData lm, bool IncludeUnitsModel)
         {
             return GetAllowedModelsAndSubModels(lm, IncludeUnitsModel, true);
         }
