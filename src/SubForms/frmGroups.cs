@@ -34,9 +34,8 @@ namespace LoadBankUI.SubForms
 
         public void RefreshFromPoller()
         {
-            // Loading a cluster file replaces the table.
-            DataTable dtGroups = Nodes.Groups.GetGroups();
-            if (bsGroups.DataSource != dtGroups) { bsGroups.DataSource = dtGroups; }
+            // GetGroups builds the table afresh, with the groups' latest totals.
+            bsGroups.DataSource = Nodes.Groups.GetGroups();
             CommonThingsForConnectScreens.RedrawBoundGrid(dgvInGroup, Program.oSavedSelectionForGroupsInGroup);
         }
 
