@@ -36,8 +36,6 @@ namespace NorvoRo.CustomControls
         }
 
         public Color TextBoxInactiveBackColor { get; set; }
-        /// <summary>Back colour of the text box the keys type into.</summary>
-        public Color TextBoxActiveBackColor { get; set; } = Color.LightYellow;
         public TextBox TextBoxForUse { get; set; }
         /// <summary>Empties the text box when the keypad is shown for it.</summary>
         public bool ClearOnShow { get; set; }
@@ -90,7 +88,7 @@ namespace NorvoRo.CustomControls
             TextBoxForUse = tb;
             if (tb != null)
             {
-                tb.BackColor = TextBoxActiveBackColor;
+                tb.BackColor = Color.LightYellow;
                 tb.KeyPress += TextBox_KeyPress;
                 if (ClearOnShow) { tb.Text = ""; }
             }
