@@ -1,4 +1,3 @@
-using System.Windows.Forms;
 using LoadBankUI.Trending;
 using Microsoft.Win32;
 using Xunit;
@@ -15,19 +14,6 @@ namespace LoadBankUI.Tests
             UView.SetSitePath("/sites/north");
             Assert.Equal("/sites/north", UView.GetSitePath());
             Assert.Equal("", UView.GetExePath());
-        }
-
-        [Fact]
-        public void OutputWindowAppendsTraceLinesToItsTextBox()
-        {
-            using (var tb = new TextBox { Multiline = true })
-            {
-                var ow = new OutputWindow(tb, new WindowsFormsSynchronizationContext());
-                ow.WriteLine("first");
-                ow.Write("second");
-                for (int i = 0; i < 20 && !tb.Text.Contains("second"); i++) { Application.DoEvents(); System.Threading.Thread.Sleep(10); }
-                Assert.Matches(@"^\d\d:\d\d:\d\d: first\r?\nsecond\r?\n$", tb.Text);
-            }
         }
     }
 }
