@@ -29,27 +29,29 @@ namespace LoadBankUI.Tests
             };
         }
 
-        [Fact]
-        public void BinaryTrendLogReadsBackAndSplitsIntoDailyCsv()
+        /// <summary>
+        /// A unit's trend log as Pushup_Loadbank lays it out: file header, log interval (2 s), then
+        /// a 50 kW reading at t0 and a 12.5 kW one secondsLater; read back.
+        /// </summary>
+        static ConversionTaskArgument TrendLog(string name, DateTime t0, int secondsLater)
         {
-            // A unit log as Pushup_Loadbank lays it out: file header, log interval, then readings.
-            DateTime day1 = new DateTime(2024, 3, 5, 23, 59, 58);
-            LoadbankRecord first = Reading(day1, 50);
+            LoadbankRecord first = Reading(t0, 50);
             List<byte> file = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
             file.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
             file.AddRange(first.ToBytes(1));
-            file.AddRange(Reading(day1.AddSeconds(4), 12.5).ToBytes(1));
-            string dir = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
-            string btl = Path.Combine(dir, "SN1." + BinaryTrending.File_Extension);
+            file.AddRange(Reading(t0.AddSeconds(secondsLater), 12.5).ToBytes(1));
+            string btl = Path.Combine(NewFolder(name), name + "." + BinaryTrending.File_Extension);
             File.WriteAllBytes(btl, file.ToArray());
-
-            ConversionTaskArgument cta = new ConversionTaskArgument
-            {
-                fiLoadbankBTL = new FileInfo(btl),
-                diOutputDirectory = new DirectoryInfo(dir),
-                strOutputCSVFilename = "SN1.csv",
-            };
+            ConversionTaskArgument cta = ArgsFor(btl);
             Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            return cta;
+        }
+
+        [Fact]
+        public void BinaryTrendLogReadsBackAndSplitsIntoDailyCsv()
+        {
+            DateTime day1 = new DateTime(2024, 3, 5, 23, 59, 58);
+            ConversionTaskArgument cta = TrendLog("SN1", day1, 4);
             List<LoadbankRecord> read = cta.TheFile.aryLoadbankRecords;
             Assert.Equal("LogInterval RegularLoadbank RegularLoadbank", string.Join(" ", read.Select(r => r.EntryType)));
             Assert.Equal(2000u, read[0].LogIntervalMS);
@@ -62,12 +64,11 @@ namespace LoadBankUI.Tests
 
             // One CSV a day: the reading after midnight opens the next day's file.
             Assert.True(BinaryTrending.StreamBinaryFileToCSVStream(cta));
-            string[] day1Csv = File.ReadAllLines(Path.Combine(dir, "2024-03-05_SN1.csv"));
-            string[] day2Csv = File.ReadAllLines(Path.Combine(dir, "2024-03-06_SN1.csv"));
+            string[] day1Csv = File.ReadAllLines(Path.Combine(cta.diOutputDirectory.FullName, "2024-03-05_out.csv"));
+            string[] day2Csv = File.ReadAllLines(Path.Combine(cta.diOutputDirectory.FullName, "2024-03-06_out.csv"));
             Assert.Equal(2, day1Csv.Length);
             Assert.StartsWith("2024-03-05 23:59:58, RegularLoadbank, 480, 60,", day1Csv[1]);
             Assert.StartsWith("2024-03-06 00:00:02, RegularLoadbank,", day2Csv[1]);
-            Directory.Delete(dir, true);
         }
 
         [Fact]
@@ -113,31 +114,10 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
-        public void GroupRecordReadsBackWhatItWrote()
-        {
-            var gr = new GroupRecord { uiEntryDate = 1000, EntryType = EntryTypeEnum.RegularGroup, ActiveUnits = 2, TapPositionFrequency = 60, MeasuredKW = 25 };
-            byte[] data = gr.ToBytes(1);
-            var back = new GroupRecord();
-            Assert.Equal((int)GroupRecord.RecordSize, back.TryParse(data, 0));
-            Assert.Equal(60.0, back.TapPositionFrequency);
-            Assert.Equal(25.0, back.MeasuredKW);
-            Assert.Equal(2u, back.ActiveUnits);
-        }
-
-        [Fact]
         public void ConvertedTrendLogBecomesBinaryRxLogs()
         {
             DateTime t0 = new DateTime(2024, 3, 5, 10, 0, 0);
-            LoadbankRecord first = Reading(t0, 50);
-            var bytes = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
-            bytes.AddRange(BinaryTrending.ConvertToLogInterval(first.ToBytes(1), 2000));
-            bytes.AddRange(first.ToBytes(1));
-            bytes.AddRange(Reading(t0.AddSeconds(2), 12.5).ToBytes(1));
-            string btl = Path.Combine(NewFolder("rx"), "rx.BTL");
-            File.WriteAllBytes(btl, bytes.ToArray());
-
-            var cta = ArgsFor(btl);
-            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            var cta = TrendLog("rx", t0, 2);
             Assert.True(cta.ConvertToRxLogs());
             Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
             using (var br = new BinaryReader(File.OpenRead(Path.Combine(cta.diOutputDirectory.FullName, "RMSV1.lgd"))))
@@ -186,16 +166,11 @@ namespace LoadBankUI.Tests
             using (new StandIn("--loadbank", ips[0], "--loadbank", ips[1]))
             {
                 f.Show();   // the poller table is refreshed only while the program has a usable window
-                var units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, System.Net.IPAddress.Parse(ip), Program.lttc_AsyncResult, null)).ToList();
+                var units = ips.Select(ScriptTests.Connect).ToArray();
                 try
                 {
-                    units.ForEach(u => Nodes.Poller.AddTCPPoller(u));
-                    Assert.True(StandIn.WaitFor(() => units.All(u => u.doneWithSetup)));
-                    System.Data.DataTable[] t = Nodes.Groups.GetSaveData();
-                    foreach (System.Data.DataTable dt in t) dt.Rows.Clear();
-                    System.Data.DataRow dr = t[0].NewRow(); dr["GroupName"] = "Trend"; dr["MaxKW"] = 100.0; t[0].Rows.Add(dr);
-                    foreach (var u in units) { dr = t[1].NewRow(); dr["GroupName"] = "Trend"; dr["LoadbankMAC"] = u.LastModel.MAC; t[1].Rows.Add(dr); }
-                    Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], true);
+                    foreach (var u in units) Nodes.Poller.AddTCPPoller(u);
+                    GroupsTests.SetGroups(("Trend", 100, false, units.Select(u => u.LastModel.MAC).ToArray()));
                     SettingsHandler.Nodes.EnableTrendingLogs = true;
                     SettingsHandler.Nodes.TrendingLogInterval = 1000;
 
@@ -219,20 +194,18 @@ namespace LoadBankUI.Tests
 
                     Assert.True(BinaryTrending.StreamBinaryFileToCSVStream(cta));
                     Assert.True(File.Exists(Path.Combine(cta.diOutputDirectory.FullName, DateTime.Now.ToString("yyyy-MM-dd") + "_out.csv")));
-                    Assert.True(cta.ConvertToRxLogs());
-                    Assert.Equal(27, cta.diOutputDirectory.GetFiles("*.lgd").Length);
 
                     var gcta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Groups(), "Trend." + BinaryTrending.File_Extension));
                     Assert.True(BinaryTrending.ReadBinaryFileToObject(gcta));
                     Assert.Equal("Trend", gcta.TheFile.aryGroupHeaderRecords[0].strGroupName);
                     var groupReadings = gcta.TheFile.aryGroupRecords.Where(r => r.EntryType == EntryTypeEnum.RegularGroup).ToList();
                     Assert.Equal(3, groupReadings.Count);
-                    Assert.All(groupReadings, r => { Assert.Equal(2u, r.ActiveUnits); Assert.Equal(100.0, r.MaxKW); });
+                    Assert.All(groupReadings, r => { Assert.Equal(2u, r.ActiveUnits); Assert.Equal(60.0, r.TapPositionFrequency); Assert.Equal(100.0, r.MaxKW); });
                 }
                 finally
                 {
                     SettingsHandler.Nodes.EnableTrendingLogs = false;
-                    foreach (string ip in ips) { Nodes.LoadBanks.RemoveAllLoadBanksByIP(System.Net.IPAddress.Parse(ip), true); }
+                    ScriptTests.Disconnect(units);
                 }
             }
         }
