@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using System.Net;
 using System.Windows.Forms;
 using NorvoRo.Loadbank;
 using NorvoRo.Loadbank.Extracted;
@@ -12,7 +11,7 @@ namespace LoadBankUI.Tests
     public class GroupsTests
     {
         /// <summary>Sets the groups (name, max kW, single phase, its units' MACs) as a load would.</summary>
-        static void SetGroups(params (string Name, double MaxKW, bool SinglePhase, string[] MACs)[] groups)
+        internal static void SetGroups(params (string Name, double MaxKW, bool SinglePhase, string[] MACs)[] groups)
         {
             DataTable[] t = Nodes.Groups.GetSaveData();
             foreach (DataTable dt in t) dt.Rows.Clear();
@@ -57,22 +56,7 @@ namespace LoadBankUI.Tests
         }
 
         /// <summary>Connects to the stand-in's units as the Connect page does (their poller rows are added once their group is set).</summary>
-        static LoadbankTCPThreadConnection[] Connect(params string[] ips)
-        {
-            LoadbankTCPThreadConnection[] units = ips.Select(ip => Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(ip), Program.lttc_AsyncResult, null)).ToArray();
-            Assert.True(StandIn.WaitFor(() => units.All(u => u.doneWithSetup)));
-            return units;
-        }
-
-        static void Disconnect(LoadbankTCPThreadConnection[] units)
-        {
-            lock (Nodes.Poller.lock_dtPoller)
-            {
-                DataTable dtPoller = Nodes.Poller.GetPollerDataTable();
-                foreach (DataRow dr in dtPoller.Select().Where(r => units.Contains(r["Obj"]))) dtPoller.Rows.Remove(dr);
-            }
-            foreach (LoadbankTCPThreadConnection u in units) Nodes.LoadBanks.RemoveAllLoadBanksByIP(u.TheIPAddress, true);
-        }
+        static LoadbankTCPThreadConnection[] Connect(params string[] ips) => ips.Select(ScriptTests.Connect).ToArray();
 
         /// <summary>Sends the unit the IO word and waits until it reports it.</summary>
         static void SetIO(LoadbankTCPThreadConnection unit, SoftIOBitMask io)
@@ -117,7 +101,7 @@ namespace LoadBankUI.Tests
                 finally
                 {
                     SettingsHandler.Nodes.EnableTrendingLogs = logging;
-                    Disconnect(units);
+                    ScriptTests.Disconnect(units);
                 }
             }
         }
@@ -161,7 +145,7 @@ namespace LoadBankUI.Tests
                 }
                 finally
                 {
-                    Disconnect(units);
+                    ScriptTests.Disconnect(units);
                 }
             }
         }

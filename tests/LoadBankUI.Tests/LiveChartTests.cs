@@ -83,7 +83,7 @@ namespace LoadBankUI.Tests
             using (Form main = new Form())
             {
                 LoadbankTCPThreadConnection unit = ScriptTests.Connect("127.0.14.41");
-                ScriptTests.Group("Charted", unit.LastModel.MAC);
+                GroupsTests.SetGroups(("Charted", 0, false, new[] { unit.LastModel.MAC }));
                 Assert.True(Nodes.Poller.AddTCPPoller(unit));
                 unit.SetIOState((uint)(SoftIOBitMask.SystemInControl | SoftIOBitMask.Switch5));
                 Assert.True(StandIn.WaitFor(() => unit.LastPayload.KW == 50));

@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using System.Net;
 using System.Windows.Forms;
 using NorvoRo.Dialogs;
 using NorvoRo.Loadbank;
@@ -24,10 +23,9 @@ namespace LoadBankUI.Tests
             Program.myBranding = new RxCustomerBrand("Owner.resource");
             using (new StandIn("--loadbank", IP_FIRST, "--loadbank", IP))
             {
-                LoadbankTCPThreadConnection lttc = Nodes.LoadBanks.AddLoadBankToDiscovered(null, IPAddress.Parse(IP), Program.lttc_AsyncResult, null);
+                LoadbankTCPThreadConnection lttc = ScriptTests.Connect(IP);
                 try
                 {
-                    Assert.True(StandIn.WaitFor(() => lttc.doneWithSetup));
                     string serial = lttc.LastModel.SerialNumber;
                     string saved = null;
                     using (dlgLoadBankConfig dlg = new dlgLoadBankConfig { LoadBank = lttc })
@@ -70,7 +68,7 @@ namespace LoadBankUI.Tests
                 }
                 finally
                 {
-                    Nodes.LoadBanks.RemoveAllLoadBanksByIP(IPAddress.Parse(IP), true);
+                    ScriptTests.Disconnect(lttc);
                 }
             }
         }

@@ -56,23 +56,18 @@ namespace LoadBankUI.Tests
             return lttc;
         }
 
-        /// <summary>Drops the units from the program first, so the stand-in is not the one to close their links.</summary>
+        /// <summary>
+        /// Drops the units and their poller rows from the program first, so the stand-in is not
+        /// the one to close their links.
+        /// </summary>
         internal static void Disconnect(params LoadbankTCPThreadConnection[] units)
         {
-            foreach (LoadbankTCPThreadConnection lttc in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(lttc, true);
-        }
-
-        /// <summary>Adds the group, of the units with these MACs, to the groups there are.</summary>
-        internal static void Group(string groupName, params string[] macs)
-        {
-            DataTable[] t = Nodes.Groups.GetSaveData();
-            foreach (DataTable dt in t) dt.Rows.Clear();
-            DataRow dr = t[0].NewRow(); dr["GroupName"] = groupName; t[0].Rows.Add(dr);
-            foreach (string mac in macs)
+            lock (Nodes.Poller.lock_dtPoller)
             {
-                dr = t[1].NewRow(); dr["GroupName"] = groupName; dr["LoadbankMAC"] = mac; t[1].Rows.Add(dr);
+                DataTable dtPoller = Nodes.Poller.GetPollerDataTable();
+                foreach (DataRow dr in dtPoller.Select().Where(r => units.Contains(r["Obj"]))) dtPoller.Rows.Remove(dr);
             }
-            Nodes.Groups.SetDataFromSave(t[0], t[1], t[2], t[3], false);
+            foreach (LoadbankTCPThreadConnection lttc in units) Nodes.LoadBanks.RemoveAllLoadBanksByObject(lttc, true);
         }
 
         /// <summary>
@@ -91,7 +86,7 @@ namespace LoadBankUI.Tests
             }
             SigmaTCPThreadConnection sigma = Nodes.LoadBanks.AddSigmaToDiscovered(null, IPAddress.Parse(sigmaIP));
             Assert.True(StandIn.WaitFor(() => sigma.LastPayload.ValidParse == ValidParseEnum.Full));
-            Group(groupName, units.Select(u => u.LastModel.MAC).Concat(new[] { sigma.MAC }).ToArray());
+            GroupsTests.SetGroups((groupName, 0, false, units.Select(u => u.LastModel.MAC).Concat(new[] { sigma.MAC }).ToArray()));
             foreach (LoadbankTCPThreadConnection lttc in units) Assert.True(Nodes.Poller.AddTCPPoller(lttc));
             Assert.True(Nodes.Poller.AddTCPPoller(sigma));
             return units.Concat(new aTCPThread[] { sigma }).ToArray();
