@@ -116,16 +116,16 @@ namespace LoadBankUI
             if (!Double.IsNaN(AB) && !Double.IsNaN(BC) && !Double.IsNaN(CA))
             {
                 //http://www.wolframalpha.com/input/?i=Y-D%3A+R1+%2B+R2+%3D+AB%3B+R2+%2B+R3+%3D+BC%3B+R1+%2B+R3%3D+CA
-                //   R1   =   → -(CA^2 + (-2 BC - 2 AB) CA + BC^2 - 2 AB BC + AB^2)/(2 CA + 2 BC - 2 AB)
-                //   R2   =   → -(CA^2 - 2 (BC + AB) CA + BC^2 - 2 AB BC + AB^2)/(2 CA - 2 BC + 2 AB)
-                //   R3   =   → (CA^2 + (-2 BC - 2 AB) CA + BC^2 - 2 AB BC + AB^2)/(2 CA - 2 BC - 2 AB)
+                //   R1   =   → (AB + CA - BC)/2
+                //   R2   =   → (AB + BC - CA)/2
+                //   R3   =   → (BC + CA - AB)/2
 
-                ret.R1 = -1.0 * (Math.Pow(CA, 2) + (-2.0 * BC - 2.0 * AB) * CA + Math.Pow(BC, 2) - 2.0 * AB * BC + Math.Pow(AB, 2)) / (2.0 * CA + 2.0 * BC - 2.0 * AB);
-                // The numerator equals (AB+BC-CA)^2 - 4*AB*BC, which reduces to R2 = (AB+BC-CA)/2.
-                // Example: AB = 3, BC = 5, CA = 4 gives R1 = 1, R2 = 2, R3 = 3. A zero denominator
-                // yields infinity or NaN rather than an exception.
-                ret.R2 = -1.0 * (Math.Pow(CA, 2) + (-2.0 * BC - 2.0 * AB) * CA + Math.Pow(BC, 2) - 2.0 * AB * BC + Math.Pow(AB, 2)) / (2.0 * CA - 2.0 * BC + 2.0 * AB);
-                ret.R3 = 1.0 * (Math.Pow(CA, 2) + (-2.0 * BC - 2.0 * AB) * CA + Math.Pow(BC, 2) - 2.0 * AB * BC + Math.Pow(AB, 2)) / (2.0 * CA - 2.0 * BC - 2.0 * AB);
+                ret.R1 = (AB + CA - BC) / 2.0;
+                // Each leg is half of the two readings that include it, less the opposite reading.
+                // Example: AB = 3, BC = 5, CA = 4 gives R1 = 1, R2 = 2, R3 = 3. The divisor is
+                // the constant 2, so no reading can cause a division by zero.
+                ret.R2 = (AB + BC - CA) / 2.0;
+                ret.R3 = (BC + CA - AB) / 2.0;
             }
             return ret;
         }

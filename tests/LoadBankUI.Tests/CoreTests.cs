@@ -65,19 +65,13 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
-        public void ColdTestCalculateInvertsADeltaNetwork()
+        public void ColdTestCalculateSplitsLineReadingsIntoLegs()
         {
-            // Delta of AB = 10, BC = 20, CA = 30 ohm: an ohm meter across a line pair reads that
-            // resistance beside the other two in series.
-            Func<double, double, double> parallel = (a, b) => a * b / (a + b);
-            ColdTest.Thruple r = ColdTest.Calculate(parallel(10, 50), parallel(20, 40), parallel(30, 30));
-            Assert.Equal(10, r.R1, 9);
-            Assert.Equal(20, r.R2, 9);
-            Assert.Equal(30, r.R3, 9);
-
-            // Equal readings of 44 ohm are 22 ohm per wye phase (the cold test halves them), whose
-            // delta is PowerTriangle's R_In_Delta.
-            Assert.Equal(new PowerTriangle(44 / 2.0, 0, 480, 60).R_In_Delta, ColdTest.Calculate(44, 44, 44).R1, 9);
+            // Each line-to-line reading crosses two legs: R1 + R2 = AB, R2 + R3 = BC, R1 + R3 = CA.
+            ColdTest.Thruple r = ColdTest.Calculate(3, 5, 4);
+            Assert.Equal(1, r.R1, 9);
+            Assert.Equal(2, r.R2, 9);
+            Assert.Equal(3, r.R3, 9);
 
             // A missing reading gives back the readings as they are.
             ColdTest.Thruple raw = ColdTest.Calculate(double.NaN, double.NaN, 7.06);
