@@ -108,7 +108,7 @@ namespace LoadBankUI
 
 
         /// <summary>
-        /// Merges a fresh adapter list into the drop-down by matching adapters on nic.Id. An
+        /// Merges a fresh adapter list into the drop-down by matching adapters on nic.Id and IP. An
         /// existing item keeps its object identity, so the current selection survives a refresh.
         /// </summary>
         public static void UpdateNetworkList(ComboBox ddlNetworkLists, NetworkAndIP[] naps)
@@ -123,7 +123,7 @@ namespace LoadBankUI
                     NetworkAndIP nap2 = null;
                     foreach (NetworkAndIP nap in naps)
                     {
-                        if (nap1.nic.Id == nap.nic.Id)
+                        if (nap1.nic.Id == nap.nic.Id && nap1.ip.Equals(nap.ip))
                         {
                             nap2 = nap;
                             break;
@@ -154,7 +154,7 @@ namespace LoadBankUI
                 bool bfnd = false;
                 foreach (NetworkAndIP nap2 in ddlNetworkLists.Items)
                 {
-                    if (nap1.nic.Id == nap2.nic.Id) { bfnd = true; }
+                    if (nap1.nic.Id == nap2.nic.Id && nap1.ip.Equals(nap2.ip)) { bfnd = true; }
                 }
                 if (!bfnd) { naps_to_Remove.Add(nap1); }
             }
