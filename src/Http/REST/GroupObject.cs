@@ -32,9 +32,9 @@ namespace LoadBankUI.Http.REST
         public void AppendJSON(StringBuilder sbJSON)
         {
             sbJSON.AppendLine("{");
-            // GroupName is inserted without escaping, so a quote in the name would make the JSON
-            // invalid.
-            sbJSON.AppendFormat("\"GroupName\":\"{0}\"", this.GroupName);
+            // GroupName is escaped, so a quote or backslash in the name keeps the JSON
+            // valid.
+            sbJSON.AppendFormat("\"GroupName\":\"{0}\"", Nodes.EscapeJson(this.GroupName));
             sbJSON.AppendFormat(", \"VoltMode\":{0}", Nodes.D2J(VoltMode));
             sbJSON.AppendFormat(", \"TapPositionFrequency\":{0}", Nodes.D2J(TapPositionFrequency));
             sbJSON.AppendFormat(", \"RatedVoltage\":{0}", Nodes.D2J(RatedVoltage));
