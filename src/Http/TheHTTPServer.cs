@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -76,6 +77,9 @@ namespace LoadBankUI.Http {
 
 		private static void TaskLoop() {
 			Console.WriteLine(DateTime.Now.ToString() + " ::: TheHTTPServer => Loop:Started");
+			// Every reply is built on this thread; JSON numbers need a decimal point whatever the
+			// host's locale.
+			System.Threading.Thread.CurrentThread.CurrentCulture = CultureInfo.InvariantCulture;
 			while(KeepGoing) {
 				try {
 					if(listener?.IsListening ?? false) {
@@ -84,7 +88,7 @@ namespace LoadBankUI.Http {
 					}
 				} catch(Exception ee) {
 					Console.WriteLine(DateTime.Now.ToString() + " ::: " + $"TheHTTPServer({KeepGoing})=>{ee}");
-					KeepGoing = false;
+					if(!(listener?.IsListening ?? false)) { KeepGoing = false; }
 				}
 			}
 			Console.WriteLine(DateTime.Now.ToString() + " ::: TheHTTPServer => Loop:Ended");
@@ -126,7 +130,8 @@ namespace LoadBankUI.Http {
 		public static byte[] GetLogo() {
 			byte[] abPNGBytes = new byte[0];
 			// the left - top image may be null.
-			using(Bitmap bmpOrg = MainForm.DetermineLogo()!) {
+			using(Bitmap? bmpOrg = MainForm.DetermineLogo()) {
+				if(bmpOrg == null) { return abPNGBytes; }
 				using(MemoryStream msT = new MemoryStream()) {
 					bmpOrg.Save(msT, System.Drawing.Imaging.ImageFormat.Png);
 					abPNGBytes = msT.ToArray();
@@ -450,6 +455,10 @@ namespace LoadBankUI.Http {
 									var iTotal = 0;
 									while(iTotal < ContentLengthBytes) {
 										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
+										if(iReadActual <= 0) {
+											Array.Resize(ref contentData, iTotal);
+											break;
+										}
 										iTotal += iReadActual;
 									}
 								}
@@ -480,6 +489,10 @@ namespace LoadBankUI.Http {
 									var iTotal = 0;
 									while(iTotal < ContentLengthBytes) {
 										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
+										if(iReadActual <= 0) {
+											Array.Resize(ref contentData, iTotal);
+											break;
+										}
 										iTotal += iReadActual;
 									}
 								}
@@ -510,6 +523,10 @@ namespace LoadBankUI.Http {
 									var iTotal = 0;
 									while(iTotal < ContentLengthBytes) {
 										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
+										if(iReadActual <= 0) {
+											Array.Resize(ref contentData, iTotal);
+											break;
+										}
 										iTotal += iReadActual;
 									}
 								}
@@ -528,7 +545,8 @@ namespace LoadBankUI.Http {
 				} else if(htmlPath.StartsWith("/Files/")) {
 					try {
 						var fileToRead = Path.GetFullPath("Http" + htmlPath);
-						var fileExists = File.Exists(fileToRead);
+						var filesRoot = Path.GetFullPath(Path.Combine("Http", "Files")) + Path.DirectorySeparatorChar;
+						var fileExists = fileToRead.StartsWith(filesRoot, StringComparison.OrdinalIgnoreCase) && File.Exists(fileToRead);
 						if(fileExists) {
 							contentData = File.ReadAllBytes(fileToRead);
 							contentContentType = ContentTypeByExtension(fileToRead);
@@ -658,12 +676,19 @@ namespace LoadBankUI.Http {
 			}
 		}
 
+		private static bool IsWithinBase(string strBaseDir, string path) {
+			if(!path.StartsWith(strBaseDir, StringComparison.InvariantCultureIgnoreCase)) { return false; }
+			if(path.Length == strBaseDir.Length || strBaseDir.EndsWith("\\") || strBaseDir.EndsWith("/")) { return true; }
+			var c = path[strBaseDir.Length];
+			return c == Path.DirectorySeparatorChar || c == Path.AltDirectorySeparatorChar;
+		}
+
 		private static string FigureOutWhat(string strBaseDir, string strAdjPath, bool CaseSensitive, bool CheckForIndexHTML, out string path2) {
 			string ret = "Error";
 			Uri path;
 			bool b = Uri.TryCreate(strBaseDir + strAdjPath, UriKind.Absolute, out path);
 			path2 = path.LocalPath;
-			if(path2.StartsWith(strBaseDir, StringComparison.InvariantCultureIgnoreCase)) {
+			if(IsWithinBase(strBaseDir, path2)) {
 				if(Directory.Exists(path2)) {
 
 					if(CaseSensitive) {
