@@ -382,7 +382,7 @@ namespace LoadBankUI.Modbus
         /// <summary>
         /// The Response count for just this data set
         /// </summary>
-        public const ushort TheByteCount = 50;
+        public const ushort TheByteCount = 42;
 
         public float AverageVoltage = 0f;
         public float AverageFrequency = 0f;
