@@ -152,7 +152,8 @@ namespace LoadBankUI.Modbus
 		/// </summary>
 		public void StopThread()
 		{
-			if (myT != null)
+			var t = myT;
+			if (t != null)
 			{
 				// gracefully stop my accept thread
 				ThreadKeepGoing = false;
@@ -161,12 +162,12 @@ namespace LoadBankUI.Modbus
 				// Waits up to 1.8 s. After that it aborts only a thread still in Running state and
 				// then closes the socket itself, because the aborted worker will not reach
 				// DisconnectSocket.
-				if (!myT.Join(tsThreadStop))
+				if (!t.Join(tsThreadStop))
 				{
 					// then make sure it's totally dead already...
-					if (myT.ThreadState == System.Threading.ThreadState.Running)
+					if (t.ThreadState == System.Threading.ThreadState.Running)
 					{
-						myT.Abort();
+						t.Abort();
 						DisconnectSocket();
 					}
 				}
@@ -278,9 +279,16 @@ namespace LoadBankUI.Modbus
 							if( msgsize > 0 && msgsize < 255)
 							{
 								byte[] moredata = new byte[msgsize];
-								// A single Receive may return fewer bytes than requested; the
-								// return value is not checked.
-								int RCV_RESPONSE_2 = client.Receive(moredata);
+								// A single Receive may return fewer bytes than requested, so
+								// keep reading until the whole message has arrived.
+								int RCV_RESPONSE_2 = 0;
+								while (RCV_RESPONSE_2 < msgsize)
+								{
+									int got = client.Receive(moredata, RCV_RESPONSE_2, msgsize - RCV_RESPONSE_2, SocketFlags.None);
+									if (got <= 0)
+										break;
+									RCV_RESPONSE_2 += got;
+								}
 								tcp.Message = moredata;
 							}
 

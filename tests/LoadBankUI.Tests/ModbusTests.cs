@@ -90,6 +90,23 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
+        public void RequestArrivingInTwoSegmentsIsReadWhole()
+        {
+            // The header and function code come first, the address and count a moment later.
+            byte[] frame = { 0, 99, 0, 0, 0, 6, 1, 3, 0, 0, 0, 12 };
+            NetworkStream ns = client.GetStream();
+            client.NoDelay = true;
+            ns.Write(frame, 0, 8);
+            System.Threading.Thread.Sleep(300);
+            ns.Write(frame, 8, 4);
+
+            byte[] header = Read(ns, 7);
+            Assert.Equal(99, header[1]);
+            byte[] reply = Read(ns, header[4] * 256 + header[5] - 1);
+            Assert.Equal("RXMS", Encoding.ASCII.GetString(reply, 2, 4));
+        }
+
+        [Fact]
         public void ConnectedUnitShowsItsVoltsAndWatts()
         {
             const string IP = "127.0.0.20";
