@@ -44,9 +44,8 @@ namespace NorvoRo.Modbus
 				case FunctionCode.Encapsulated_Interface_Transport:
 					if (meiType == MEITypeEnum.ReadDeviceID)
 					{
-						// The MEI request is parsed with the read-holding layout, so CMD becomes
-						// 43 and isGood() returns false.
-						retval = new ReadHoldingRequestPDU(data, StartingIndex);
+						// The MEI request is parsed with the read-device-identification layout.
+						retval = new ReadDeviceIDPDU(data, StartingIndex);
 					}
 					break;
 				default:
