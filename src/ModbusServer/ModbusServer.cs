@@ -451,7 +451,7 @@ namespace LoadBankUI.ModbusServer
             int retVal = 0;
             Variation v = Variation.MSR;
 
-            int minBytesNecessary = TheByteCount;
+            int minBytesNecessary = (9 * 4) + (3 * 2);
             if ((data.Length - startIDX) >= minBytesNecessary)
             {
                 Int32 buildIndex = startIDX;
@@ -484,8 +484,8 @@ namespace LoadBankUI.ModbusServer
                 this.UnitsInAlarm = Modbus.ToUI16(data, buildIndex);
                 buildIndex += 2;
 
-                // The trailing padding word is only read when two extra bytes beyond TheByteCount
-                // are present; otherwise 48 bytes are consumed and 48 is returned.
+                // The trailing padding word is only read when two extra bytes beyond the first 42
+                // are present; otherwise 42 bytes are consumed and 42 is returned.
                 if ((data.Length - startIDX) >= minBytesNecessary + 2)
                 {
                     this._Unused2 = Modbus.ToUI16(data, buildIndex);
