@@ -144,7 +144,8 @@ namespace LoadBankUI.ModbusServer
 
 		public void StopThread()
 		{
-			if( myT != null )
+			var t = myT;
+			if( t != null )
 			{
 				ThreadKeepGoing = false;
 				mreTimeToEnd.Set();
@@ -153,10 +154,10 @@ namespace LoadBankUI.ModbusServer
 
 				// Waits up to 1.8 seconds; the socket is only closed here when the thread had to
 				// be aborted, since a normal exit closes it in ThreadWorker.
-				var bNoJoin = myT.Join(tsThreadStop);
-				if( (!bNoJoin) && ( myT.ThreadState == System.Threading.ThreadState.Running ) )
+				var bNoJoin = t.Join(tsThreadStop);
+				if( (!bNoJoin) && ( t.ThreadState == System.Threading.ThreadState.Running ) )
 				{
-					myT.Abort();
+					t.Abort();
 					DisconnectSocket( );
 				}
 			}
@@ -259,7 +260,13 @@ namespace LoadBankUI.ModbusServer
 								{
 									var _RecBuffer = new byte[ _RestOfPacket_Length ];
 									// Go ahead and read that many bytes....
-									var s_numrec = my_sock.Receive( _RecBuffer );
+									var s_numrec = 0;
+									while( s_numrec < _RestOfPacket_Length )
+									{
+										var n = my_sock.Receive( _RecBuffer, s_numrec, _RestOfPacket_Length - s_numrec, SocketFlags.None );
+										if( n <= 0 ) break; // peer closed the connection
+										s_numrec += n;
+									}
 									// take above "received" bytes as the message bytes
 									mtcp.Message = _RecBuffer;
 								}
