@@ -879,9 +879,10 @@ namespace LoadBankUI
                             mask2 = mask2.SetBitState(SoftIOBitMask.BlowersOn, BlowersOn);
                             mask2 = mask2.SetBitState(SoftIOBitMask.VoltMode, is240);
 
-                            // The same event is reused for the second command. Reset(1) and then
-                            // AddCount(1) again give a count of 2.
-                            ce_SetIO.Reset(1);
+                            // A new event is used for the second command, so late signals from the
+                            // first commands cannot reach it. Starting at 1 and then AddCount(1)
+                            // again give a count of 2.
+                            ce_SetIO = new CountdownEvent(1);
                             ce_SetIO.AddCount(1);
 
                             lttc.SetIOState(mask2, BinaryIterTimeMS, ce_SetIO);
