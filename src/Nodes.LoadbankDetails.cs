@@ -166,16 +166,17 @@ namespace LoadBankUI {
             /// <param name="strMAC">MAC address</param>
             /// <returns>Null if not found or entry if found.</returns>
             private static DetailObject FindDetailsFromMAC(string strMAC) {
-                // The scan runs without taking the lock, so it can overlap a concurrent append or
-                // clear.
+                // The scan runs under the lock, so it cannot overlap a concurrent append or clear.
                 DetailObject oDo = null;
 
                 // First match wins and the comparison is exact and case-sensitive, so "aa:bb" and
                 // "AA:BB" count as different units.
-                foreach (DetailObject o in aryDetails) {
-                    if (o.MACAddress.Equals(strMAC)) {
-                        oDo = o;
-                        break;
+                lock (lock_dtLoadbankDetails) {
+                    foreach (DetailObject o in aryDetails) {
+                        if (o.MACAddress.Equals(strMAC)) {
+                            oDo = o;
+                            break;
+                        }
                     }
                 }
                 return oDo;
