@@ -126,7 +126,7 @@ namespace LoadBankUI
 		//----------------------------------------------------------------------------
 		private static void AdjustDisplayedRow(DataGridView dgv, int RowIDX)
 		{
-			if (dgv != null && dgv.Rows.Count > 0 && dgv.Rows.Count >= RowIDX && RowIDX > -1)
+			if (dgv != null && dgv.Rows.Count > 0 && dgv.Rows.Count > RowIDX && RowIDX > -1)
 			{
 				dgv.FirstDisplayedScrollingRowIndex = RowIDX;
 			}
@@ -180,7 +180,7 @@ namespace LoadBankUI
 					// matching row becomes both selected and current.
 					foreach (DataGridViewRow dgvRow in dgv.Rows)
 					{
-						if (dgvRow.Cells[strColName].Value.Equals(colValue))
+						if (object.Equals(dgvRow.Cells[strColName].Value, colValue))
 						{
 							dgvRow.Selected = true;
 							dgv.CurrentCell = dgvRow.Cells[0];
