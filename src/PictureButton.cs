@@ -510,6 +510,17 @@ namespace LoadBankUI
         #endregion
 
 
+		/// <summary>
+		/// Raises the <see cref="Control.EnabledChanged" /> event and shows the style for the new state.
+		/// </summary>
+		/// <param name="e">An <see cref="EventArgs" /> that contains the event data.</param>
+		protected override void OnEnabledChanged(EventArgs e)
+			{
+			base.OnEnabledChanged(e);
+			UpdateImageByState();
+			}
+
+
 		// non-public methods
 		#region UpdateImageByState
 
