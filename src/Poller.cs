@@ -486,7 +486,7 @@ namespace LoadBankUI
 
                                 // Units whose IO value is above 8 are collected, but the list is
                                 // only cleared afterwards and never acted on.
-                                if ((LBC.LastPayload.IO > 8))
+                                if ((LBC.LastPayload != null && LBC.LastPayload.IO > 8))
                                 {
                                     lbcsWithByteDataAssertions.Add(LBC);
                                 }
