@@ -1018,11 +1018,15 @@ namespace LoadBankUI
             {
                 Verb = "runas"
             };
-            Process p = Process.Start(psi);
-            // Waits at most 5000 ms for the new process to reach its message loop, then returns
-            // either way.
-            p.WaitForInputIdle(5000);
-            p.Refresh();
+            try
+            {
+                Process p = Process.Start(psi);
+                // Waits at most 5000 ms for the new process to reach its message loop, then returns
+                // either way.
+                p.WaitForInputIdle(5000);
+                p.Refresh();
+            }
+            catch (Win32Exception ex) { Trace.WriteLine("RestartAsAdmin() => " + ex.Message); }
         }
         #endregion Restart As ADmin
 
