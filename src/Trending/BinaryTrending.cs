@@ -99,6 +99,7 @@ namespace LoadBankUI.Trending
 			int index_read = 0;
 			uint uiEntryDate = 0;
 			EntryTypeEnum entryType = EntryTypeEnum.Empty;
+			StreamWriter sw = null;
 
 			int PeekData = 0;
 			int LastProgress = 0;
@@ -127,7 +128,7 @@ namespace LoadBankUI.Trending
 						bool HeaderOK = (parse > 0) & isBTL & VersionIsSupported;
 						if (HeaderOK)
 						{
-							StreamWriter sw = null;
+							sw = null;
 							// Every record body is read into this buffer after the 5 byte prefix,
 							// so no body plus prefix may exceed 256 bytes.
 							const int peekSize_Max = 256;//This is to be set to the biggest data subunit peek size required.
@@ -315,6 +316,13 @@ namespace LoadBankUI.Trending
 				cta.eeFailure = e;
 				cta.ReadingSourceFilePassed = false;
 				cta.CreatingSecondaryFilesPassed = false;
+				try
+				{
+					sw?.Dispose();
+				}
+				catch (Exception)
+				{
+				}
 			}
 
 			return cta.ReadingSourceFilePassed;
