@@ -203,8 +203,8 @@ namespace LoadBankUI.Trending
                     args.RxFiles["Event.lgd"].Write(RxBL.bEVSS(args.dtMin, uiPaySlot++, false));
                     args.RxFiles["Event.lgd"].Write(RxBL.bEVSS(args.dtMax, uiPaySlot++, true));
 
-                    // Each writer is flushed and closed only on success; after an exception the
-                    // writers are left open.
+                    // Each writer is flushed and closed here on success; after an exception the
+                    // catch below closes them.
                     foreach (var strRxFilename in args.RxFiles.Keys)
                     {
                         BinaryWriter bw = args.RxFiles[strRxFilename];
@@ -223,6 +223,16 @@ namespace LoadBankUI.Trending
                 args.eeFailure = ee;
                 args.CreatingSecondaryFilesPassed = false;
                 Console.WriteLine(DateTime.Now.ToString() + " ::: ConvertToRxLogs() => " + ee.ToString());
+                foreach (var bwOpen in args.RxFiles.Values)
+                {
+                    try
+                    {
+                        bwOpen?.Dispose();
+                    }
+                    catch (Exception)
+                    {
+                    }
+                }
             }
             return args.CreatingSecondaryFilesPassed;
         }
