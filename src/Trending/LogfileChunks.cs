@@ -100,7 +100,7 @@ namespace LoadBankUI.Trending
 		#region FileLog - TryParse() / ToBytes()
 		/// <summary>
 		/// Returns the bytes consumed: 109 for RegularLoadbank, 9 for LogInterval, 5 for any other
-		/// type and 0 when fewer than 5 bytes remain.
+		/// type and 0 when fewer than 5 bytes remain or a RegularLoadbank entry is incomplete.
 		/// </summary>
 		public int TryParse(uint FileVersion, byte[] data, int startIDX)
 		{
@@ -113,8 +113,8 @@ namespace LoadBankUI.Trending
 			// the previous record's values.
 			Clear();
 
-			// This length test covers only the 5-byte prefix, so the payload reads below depend on
-			// the buffer already holding the whole entry.
+			// This length test covers only the 5-byte prefix. A RegularLoadbank entry's full
+			// length is checked before its payload is read.
 			if (data.Length >= (startIDX + tokenStackSize))
 			{
 				uiEntryDate = BitConverter.ToUInt32(data, iCurrentPosition);
@@ -126,6 +126,11 @@ namespace LoadBankUI.Trending
 				// field tags.
 				if (EntryType == EntryTypeEnum.RegularLoadbank)
 				{
+					if (data.Length < startIDX + RecordSize)
+					{
+						Clear();
+						return 0;
+					}
 					// Readings are kept as double in memory but stored as 4-byte floats, so a
 					// write and read back keeps only float precision.
 					SystemVolts = BitConverter.ToSingle(data, iCurrentPosition); iCurrentPosition += 4;

@@ -98,7 +98,7 @@ namespace LoadBankUI.Tests
         }
 
         [Fact]
-        public void ReadingStopsAtAnEntryTypeItDoesNotKnow()
+        public void ReadingStopsAtAnUnknownEntryOrACutOffRecord()
         {
             var lr = new LoadbankRecord { uiEntryDate = 1000, EntryType = EntryTypeEnum.RegularLoadbank, KW = 12.5 };
             var bytes = new List<byte>(new BinaryTrending.CommonFileHeader(1).ToBytes());
@@ -109,6 +109,14 @@ namespace LoadBankUI.Tests
             File.WriteAllBytes(btl, bytes.ToArray());
 
             var cta = ArgsFor(btl);
+            Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
+            Assert.Equal(12.5, Assert.Single(cta.TheFile.aryLoadbankRecords).KW);
+
+            // A last record cut short, as by an interrupted write: the records before it are read.
+            bytes.RemoveRange(bytes.Count - lr.ToBytes(1).Length - 5, 5);
+            bytes.RemoveRange(bytes.Count - 10, 10);
+            File.WriteAllBytes(btl, bytes.ToArray());
+            cta = ArgsFor(btl);
             Assert.True(BinaryTrending.ReadBinaryFileToObject(cta));
             Assert.Equal(12.5, Assert.Single(cta.TheFile.aryLoadbankRecords).KW);
         }
