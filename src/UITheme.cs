@@ -309,14 +309,13 @@ namespace LoadBankUI {
                     bool IsPNGImage = PNGMagic.Equals(uiHeader);
 
                     if (IsPNGImage) {
-                        // The Bitmap is built from a stream that this using block disposes on
-                        // exit, and GDI+ expects a stream-based Bitmap's stream to stay open for
-                        // the Bitmap's whole life, so later use of the returned image relies on
-                        // that.
+                        // The Bitmap is built from its own stream, which is left open, because
+                        // GDI+ expects a stream-based Bitmap's stream to stay open for the
+                        // Bitmap's whole life.
                         using (MemoryStream imageStream = new MemoryStream()) {
                             imageStream.Write(ary, (int)ide.dwImageOffset, (int)ide.dwBytesInRes);
                             imageStream.Seek(0, SeekOrigin.Begin);
-                            Bitmap img = new Bitmap(imageStream);
+                            Bitmap img = new Bitmap(new MemoryStream(imageStream.ToArray()));
 
                             SetPropertyItems(img, ide.wBitCount);
 
