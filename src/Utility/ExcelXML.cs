@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
+using System.Security;
 
 namespace LoadBankUI.Utility
 {
@@ -108,10 +109,9 @@ namespace LoadBankUI.Utility
                 StringBuilder sb = new StringBuilder("");
 
                 sb.AppendLine("<DocumentProperties xmlns=\"urn: schemas - microsoft - com:office: office\">");
-                // Values are inserted as given with no XML escaping, so an author containing '<'
-                // or '&' yields markup Excel may reject.
-                sb.AppendFormat("<{0}>{1}</{0}>","Author", strAuthor).AppendLine();
-                sb.AppendFormat("<{0}>{1}</{0}>", "LastAuthor", strAuthor).AppendLine();
+                // The author is XML-escaped before it is inserted.
+                sb.AppendFormat("<{0}>{1}</{0}>","Author", SecurityElement.Escape(strAuthor)).AppendLine();
+                sb.AppendFormat("<{0}>{1}</{0}>", "LastAuthor", SecurityElement.Escape(strAuthor)).AppendLine();
                 // The DateTime is formatted with the current culture's default pattern.
                 sb.AppendFormat("<{0}>{1}</{0}>", "Created", CreationDate).AppendLine();
                 sb.AppendFormat("<{0}>{1}</{0}>", "LastSaved", ModifiedDate).AppendLine();
@@ -234,9 +234,8 @@ namespace LoadBankUI.Utility
 
                     foreach (DataColumn dc in cols)
                     {
-                        // Column names are written without escaping, so names with XML special
-                        // characters produce invalid markup.
-                        sb.AppendFormat("<Cell><Data ss:Type=\"String\">{0}</Data></Cell>", dc.ColumnName).AppendLine();
+                        // Column names are XML-escaped before they are written.
+                        sb.AppendFormat("<Cell><Data ss:Type=\"String\">{0}</Data></Cell>", SecurityElement.Escape(dc.ColumnName)).AppendLine();
                     }
                     sb.AppendLine("</Row>");
 
@@ -293,7 +292,7 @@ namespace LoadBankUI.Utility
                             sb.AppendFormat("<Cell ss:StyleID=\"{0}\">", dataStyle);
                             if (isnull == false)
                             {
-                                sb.AppendFormat("<Data ss:Type=\"{0}\">{1}</Data>", dataCellType, valueout);
+                                sb.AppendFormat("<Data ss:Type=\"{0}\">{1}</Data>", dataCellType, SecurityElement.Escape(valueout));
                             }
                             sb.Append("</Cell>");
                             sb.AppendLine();
@@ -316,7 +315,7 @@ namespace LoadBankUI.Utility
                 {
                     name = "Sheet" + count.ToString();
                 }
-                sb.AppendFormat("<Worksheet ss:Name=\"{0}\">", name).AppendLine();
+                sb.AppendFormat("<Worksheet ss:Name=\"{0}\">", SecurityElement.Escape(name)).AppendLine();
                 sb.AppendLine(DataTable2XML(dt, opts));
                 sb.AppendLine(WorkSheetOptions());
                 sb.AppendLine("</Worksheet>");

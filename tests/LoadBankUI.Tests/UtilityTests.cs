@@ -24,7 +24,8 @@ namespace LoadBankUI.Tests
             var dt = new DataTable("Readings");
             dt.Columns.Add("When", typeof(DateTime));
             dt.Columns.Add("KW", typeof(double));
-            dt.Rows.Add(new DateTime(2024, 3, 5, 14, 3, 7), double.NaN);
+            dt.Columns.Add("Note", typeof(string));
+            dt.Rows.Add(new DateTime(2024, 3, 5, 14, 3, 7), double.NaN, "Bank A & B");
             dt.Rows.Add(new DateTime(2024, 3, 5, 14, 3, 9), 12.5);
 
             var doc = new XmlDocument();
@@ -33,11 +34,12 @@ namespace LoadBankUI.Tests
             ns.AddNamespace("ss", "urn:schemas-microsoft-com:office:spreadsheet");
             Assert.Equal("Readings", doc.SelectSingleNode("//ss:Worksheet/@ss:Name", ns).Value);
             var data = doc.SelectNodes("//ss:Row/ss:Cell/ss:Data", ns);
-            // Header (2 cells), a date and an empty NaN cell, a date and a number.
-            Assert.Equal(5, data.Count);
-            Assert.Equal("2024-03-05T14:03:07", data[2].InnerText);
-            Assert.Equal("DateTime", data[2].Attributes["ss:Type"].Value);
-            Assert.Equal("Number", data[4].Attributes["ss:Type"].Value);
+            // Header (3 cells), a date, an empty NaN cell and a note, a date and a number.
+            Assert.Equal(7, data.Count);
+            Assert.Equal("2024-03-05T14:03:07", data[3].InnerText);
+            Assert.Equal("DateTime", data[3].Attributes["ss:Type"].Value);
+            Assert.Equal("Bank A & B", data[4].InnerText);
+            Assert.Equal("Number", data[6].Attributes["ss:Type"].Value);
         }
 
         [Fact]
