@@ -82,7 +82,7 @@ namespace LoadBankUI.Utility {
             // week begun in the previous year.
             int YD = dyear - ((d + 6) % 7);
             int DOW = 1 + (YD + 6) % 7;
-            int num = YD / 7;
+            int num = 1 + (YD - ((DOW > 4) ? DOW - 7 : DOW)) / 7;
             year = y;
             week = num;
             if ((num == 0)) {
@@ -90,7 +90,7 @@ namespace LoadBankUI.Utility {
                 week = 52;
                 // The previous year has 53 weeks when its Jan 1 fell on a Thursday, or on a
                 // Wednesday in a leap year; DOW encodes this from YD.
-                if ((DOW == 3) || ((DOW == 4) || (isLeap(year) && (DOW == 2)))) {
+                if ((DOW == 4) || (isLeap(year) && (DOW == 3))) {
                     week = 53;
                 }
             }
@@ -249,14 +249,14 @@ namespace LoadBankUI.Utility {
             return TheDayOfWeek(dt.Year, dt.Month, dt.Day);
         }
         /// <summary>
-        /// Returns the zero based day of the year modulo 7
+        /// Returns the zero based day of the week, Monday being 0
         /// </summary>
         /// <param name="y">Year</param>
         /// <param name="m">Month (January is 1)</param>
         /// <param name="d">Day of Month</param>
         /// <returns>w0</returns>
         public static int SDOW(int y, int m, int d) {
-            int w0 = (DP(y, m) + d - 1) % 7;
+            int w0 = (WhatDayOfWeekIsJanuaryFirst(y) + 6 + DP(y, m) + d - 1) % 7;
             return w0;
         }
         /// <summary>
@@ -286,7 +286,7 @@ namespace LoadBankUI.Utility {
             }
 
             // Umrechnung von 0 (Montag) bis 6 (Sonntag) auf 1 (Montag) bis 7 (Sonntag)
-            int ww = ((SDOW(y, 1, 1) < 4) ? 1 : 0) + 4 * (m - 1) + (2 * (m - 1) + (d - 1) + w1 - wd + 6) * 36 / 256;
+            int ww = ((w1 < 4) ? 1 : 0) + 4 * (m - 1) + (2 * (m - 1) + (d - 1) + w1 - wd + 6) * 36 / 256;
 
             return ww;
         }
@@ -382,7 +382,7 @@ namespace LoadBankUI.Utility {
             if ((num == 0)) {
                 year--;
                 week = 52;
-                if ((DOW == 3) || ((DOW == 4) || (isLeap(year) && (DOW == 2)))) {
+                if ((DOW == 4) || (isLeap(year) && (DOW == 3))) {
                     week = 53;
                 }
             }
