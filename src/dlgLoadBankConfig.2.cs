@@ -254,8 +254,8 @@ namespace LoadBankUI
             }
 
             // The save goes ahead only if a full config was last read from the unit. The baud and
-            // stop-bit checks only add messages; they do not block the save.
-            bool PasstheSanityChecks = ((lttc?.LastConfig != null && lttc.LastConfig.ValidParse == ValidParseEnum.FullParse) && IsSelectedProperly && IsDefinedPowerMeter);
+            // stop-bit checks also block the save.
+            bool PasstheSanityChecks = ((lttc?.LastConfig != null && lttc.LastConfig.ValidParse == ValidParseEnum.FullParse) && IsSelectedProperly && IsDefinedPowerMeter && IsDefinedBaud && IsDefinedStop);
             if (PasstheSanityChecks)
             {
                 int Model = (int)sel;
@@ -460,18 +460,16 @@ namespace LoadBankUI
                 uint uintResponse = 0;
                 if (tb != null && !string.IsNullOrEmpty(strResponse))
                 {
-                    // Text that does not parse as uint, such as a decimal, writes 0 without
-                    // clamping, so a minimum like 2 s can be bypassed.
-                    if (uint.TryParse(strResponse, out uintResponse))
+                    // Text that does not parse as uint, such as a decimal, is taken as 0 and
+                    // then clamped like any other value.
+                    uint.TryParse(strResponse, out uintResponse);
+                    if (uintResponse > MaxValue)
                     {
-                        if (uintResponse > MaxValue)
-                        {
-                            uintResponse = MaxValue;
-                        }
-                        if (uintResponse < MinValue)
-                        {
-                            uintResponse = MinValue;
-                        }
+                        uintResponse = MaxValue;
+                    }
+                    if (uintResponse < MinValue)
+                    {
+                        uintResponse = MinValue;
                     }
                     tb.Text = uintResponse.ToString();
                 }
