@@ -449,7 +449,7 @@ namespace LoadBankUI
                 if (dRAddr == DialogResult.OK)
                 {
                     SupportedHWConfigs model = GetSelectedModelAsENUM();
-                    SelectLoadbankModelFrom(new CustomPreBuiltModel(SupportedHWConfigs.Model2_2tap_105_2, new IgnoreTheABS(), PowerMeterTypeEnum.NoPowerMeter_0, 0));
+                    SelectLoadbankModelFrom(new CustomPreBuiltModel(model, new IgnoreTheABS(), PowerMeterTypeEnum.NoPowerMeter_0, 0));
                 }
             }
         }
