@@ -206,8 +206,11 @@ namespace LoadBankUI {
             lock (aryTrackingLB) {
                 foreach (aTCPThread con in aryTrackingLB.Keys) {
                     trackingLB tlb = aryTrackingLB[con];
-                    // The tracker is averaged even if nothing was added this interval; cleared
-                    // sums over a count of 0 then divide to NaN or infinity.
+                    // A tracker with nothing added this interval is skipped, so cleared sums are
+                    // never divided by a count of 0.
+                    if (tlb.countLB == 0) {
+                        continue;
+                    }
                     LoadbankRecord lr = AverageLoadbankRecords2(dtEntry, tlb);
 
                     // Do we ask for the outbut stuff?

@@ -190,6 +190,9 @@ namespace LoadBankUI.Tests
                         Nodes.HandleWritingTrendingLogs();
                         Thread.Sleep(500);
                     }
+                    // An interval in which nothing was sampled writes no reading.
+                    Nodes.HandleWritingTrendingLogs();
+                    Nodes.HandleWritingTrendingLogs();
 
                     var unit = units[0];
                     var cta = ArgsFor(Path.Combine(Nodes.GetTrendingDirectory_Loadbanks(), unit.LastModel.SerialNumber + "." + BinaryTrending.File_Extension));
