@@ -166,6 +166,21 @@ namespace LoadBankUI
             }
             return jsonMath;
         }
+        /// <summary>
+        /// Escapes text for a JSON string, so a quote or backslash in a name keeps the JSON valid.
+        /// </summary>
+        public static string EscapeJson(string s)
+        {
+            if (s == null) return "";
+            var sb = new System.Text.StringBuilder(s.Length);
+            foreach (char c in s)
+            {
+                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
+                else if (c < 0x20) sb.AppendFormat("\\u{0:x4}", (int)c);
+                else sb.Append(c);
+            }
+            return sb.ToString();
+        }
 
         /// <summary>
         /// Device events arrive from the connection threads, so every access to the shared message
@@ -864,9 +879,10 @@ namespace LoadBankUI
                             mask2 = mask2.SetBitState(SoftIOBitMask.BlowersOn, BlowersOn);
                             mask2 = mask2.SetBitState(SoftIOBitMask.VoltMode, is240);
 
-                            // The same event is reused for the second command. Reset(1) and then
-                            // AddCount(1) again give a count of 2.
-                            ce_SetIO.Reset(1);
+                            // A new event is used for the second command, so late signals from the
+                            // first commands cannot reach it. Starting at 1 and then AddCount(1)
+                            // again give a count of 2.
+                            ce_SetIO = new CountdownEvent(1);
                             ce_SetIO.AddCount(1);
 
                             lttc.SetIOState(mask2, BinaryIterTimeMS, ce_SetIO);
