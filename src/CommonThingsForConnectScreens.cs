@@ -113,8 +113,8 @@ namespace LoadBankUI
         /// </summary>
         public static void UpdateNetworkList(ComboBox ddlNetworkLists, NetworkAndIP[] naps)
         {
-            List<NetworkAndIP> naps_to_Add = new List<NetworkAndIP>();
             List<NetworkAndIP> naps_to_Remove = new List<NetworkAndIP>();
+            List<NetworkAndIP> naps_to_Add = new List<NetworkAndIP>();
             for (int x = 0; x < ddlNetworkLists.Items.Count; x++)
             {
                 NetworkAndIP nap1 = ddlNetworkLists.Items[x] as NetworkAndIP;
@@ -131,7 +131,7 @@ namespace LoadBankUI
                     }
                     if (nap2 == null)
                     {
-                        naps_to_Add.Add(nap1);
+                        naps_to_Remove.Add(nap1);
                     }
                     else
                     {
@@ -156,15 +156,15 @@ namespace LoadBankUI
                 {
                     if (nap1.nic.Id == nap2.nic.Id && nap1.ip.Equals(nap2.ip)) { bfnd = true; }
                 }
-                if (!bfnd) { naps_to_Remove.Add(nap1); }
+                if (!bfnd) { naps_to_Add.Add(nap1); }
             }
 
-            foreach (NetworkAndIP nap in naps_to_Add)
+            foreach (NetworkAndIP nap in naps_to_Remove)
             {
                 ddlNetworkLists.Items.Remove(nap);
             }
 
-            foreach (NetworkAndIP nap in naps_to_Remove)
+            foreach (NetworkAndIP nap in naps_to_Add)
             {
                 ddlNetworkLists.Items.Add(nap);
             }
