@@ -758,9 +758,9 @@ namespace LoadBankUI
             // leaves the mode locked.
             if (pb == pbAdmin)
             {
-                bool isProperlyLockedOverall = isUnlocked;
+                bool wasUnlocked = isUnlocked;
                 bool isUnlockedOverall = false;
-                if (!isProperlyLockedOverall)
+                if (!wasUnlocked)
                 {
 
                     InputBox ipt = UITheme.InputBox();
