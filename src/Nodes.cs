@@ -456,7 +456,7 @@ namespace LoadBankUI
 		public static void HandleWritingTrendingLogs()
 		{
 			bool AreWeWritingTrendingLogs = SettingsHandler.Nodes.EnableTrendingLogs;
-			uint WriteTrendingSecondsPeriod = SettingsHandler.Nodes.TrendingLogInterval;
+			uint WriteTrendingPeriodMS = SettingsHandler.Nodes.TrendingLogInterval;
 
 			var t1 = TimeSpan.Zero; //maxLB1;
 			var t2 = TimeSpan.Zero; //maxGrp1;
@@ -497,10 +497,10 @@ namespace LoadBankUI
 			//+++++++++++++++++++++++++++++++++++++++++++
 			if (FLAG_WriteTheLogInterval)
 			{
-				hurpLog.WriteLoadbankLogIntervals(WriteTrendingSecondsPeriod);
+				hurpLog.WriteLoadbankLogIntervals(WriteTrendingPeriodMS);
 				t1 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-				hurpLog.WriteGroupLogIntervals(WriteTrendingSecondsPeriod);
+				hurpLog.WriteGroupLogIntervals(WriteTrendingPeriodMS);
 				t2 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
 				FLAG_WriteTheLogInterval = false;
@@ -515,13 +515,13 @@ namespace LoadBankUI
 				// Each call adds 500 to the counter. Entries are written once the counter reaches
 				// TrendingLogInterval, and then it starts again from zero.
 				GroupUpdateMS += 500;
-				if (GroupUpdateMS >= WriteTrendingSecondsPeriod)
+				if (GroupUpdateMS >= WriteTrendingPeriodMS)
 				{
 					DateTime dtNow = DateTime.Now;
-					hurpLog.WriteLoadbankEntriesToFiles(dtNow, WriteTrendingSecondsPeriod);
+					hurpLog.WriteLoadbankEntriesToFiles(dtNow, WriteTrendingPeriodMS);
 					t3 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-					hurpLog.WriteGroupEntriesToFiles(WriteTrendingSecondsPeriod);
+					hurpLog.WriteGroupEntriesToFiles(WriteTrendingPeriodMS);
 					t4 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
 					GroupUpdateMS = 0;
