@@ -24,7 +24,7 @@ namespace LoadBankUI
 		/// Counts toward the next trending write. It is reset after each write or when the interval
 		/// is corrected.
 		/// </summary>
-		static uint GroupUpdateMS;
+		static uint TrendingWriteElapsedMS;
 
 		/// <summary>
 		/// Built once by the static constructor and never changed afterwards.
@@ -486,7 +486,7 @@ namespace LoadBankUI
 			{
 				// Resetting the counter here makes the next regular write wait a full period from
 				// this call.
-				GroupUpdateMS = 0U;
+				TrendingWriteElapsedMS = 0U;
 				FLAG_CorrectTheLoggingInterval = false;
 			}
 
@@ -514,8 +514,8 @@ namespace LoadBankUI
 			{
 				// Each call adds 500 to the counter. Entries are written once the counter reaches
 				// TrendingLogInterval, and then it starts again from zero.
-				GroupUpdateMS += 500;
-				if (GroupUpdateMS >= WriteTrendingPeriodMS)
+				TrendingWriteElapsedMS += 500;
+				if (TrendingWriteElapsedMS >= WriteTrendingPeriodMS)
 				{
 					DateTime dtNow = DateTime.Now;
 					hurpLog.WriteLoadbankEntriesToFiles(dtNow, WriteTrendingPeriodMS);
@@ -524,7 +524,7 @@ namespace LoadBankUI
 					hurpLog.WriteGroupEntriesToFiles(WriteTrendingPeriodMS);
 					t4 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-					GroupUpdateMS = 0;
+					TrendingWriteElapsedMS = 0;
 
 				}
 			}
