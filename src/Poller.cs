@@ -460,7 +460,7 @@ namespace LoadBankUI
             /// </summary>
             public static void RunESTOPOnEveryone()
             {
-                uint extendedOutput = 0;
+                uint ioDelayMS = 0;
                 AutoResetEvent wait = new AutoResetEvent(false);
 
                 lock (lock_dtPoller)
@@ -509,7 +509,7 @@ namespace LoadBankUI
                                         LBC.SetLoadPower(0, 0, 0, null);
                                     }
 
-                                    var resSetIO = LBC.SetIOState(newState, extendedOutput, null);
+                                    var resSetIO = LBC.SetIOState(newState, ioDelayMS, null);
 
                                 #endregion LOADBANK TCP CONNECTION ESTOP
                             }
@@ -544,7 +544,7 @@ namespace LoadBankUI
                                     LBC.SetLoadPower(0, 0, 0, null);
                                 }
 
-                                var resSetIO = LBC.SetIOState(newState, extendedOutput, null);
+                                var resSetIO = LBC.SetIOState(newState, ioDelayMS, null);
                             }
 
                             lbcsStillInThemiddleOfSettingLoads.Clear();
