@@ -521,7 +521,6 @@ namespace LoadBankUI
                                 Velterex.SigmaAPI.SigmaTCPThreadConnection STC = o as Velterex.SigmaAPI.SigmaTCPThreadConnection;
                                 if (STC != null)
                                 {
-                                    // Case 3111
                                     STC.TriggerRejectLoad();
                                 }
 
