@@ -356,14 +356,14 @@ namespace LoadBankUI
 
                 if (use_session_assignments) //T=use group remote temp setup assignments from last config file, F=use whatever
                 {
-                    string Report_WithColorCode_SerialNumber = lmd?.MAC ?? "";
+                    string strMAC = lmd?.MAC ?? "";
                     // A missing MAC or one that is all zeros is only traced. The group lookup
                     // still runs with that value.
-                    if (Report_WithColorCode_SerialNumber == "" || Report_WithColorCode_SerialNumber == "000000000000")
+                    if (strMAC == "" || strMAC == "000000000000")
                     {
                         Trace.WriteLine("AddLoadBankToDiscovered() Did not get MAC in time for: " + ip);
                     }
-                    Groups.GroupObject go = Groups.GetGroupInfoFromMAC(Report_WithColorCode_SerialNumber);
+                    Groups.GroupObject go = Groups.GetGroupInfoFromMAC(strMAC);
 
                     bool Checked_HardSetLoad = false;
                     if (assign_colorCode_group && go.isRealGroup)
