@@ -318,7 +318,7 @@ namespace LoadBankUI
 
             public static SigmaTCPThreadConnection AddSigmaToDiscovered(SynchronizationContext ThreadInvokerContext, IPAddress ip)
             {
-                SigmaTCPThreadConnection theSigma = new SigmaTCPThreadConnection(ThreadInvokerContext, ip, 502);
+                SigmaTCPThreadConnection theSigma = new SigmaTCPThreadConnection(ThreadInvokerContext, ip, SigmaTCPThreadConnection.MODBUS_PORT);
 
                 lock (Lock_ActiveLoadBanks)
                 {
