@@ -365,17 +365,17 @@ namespace LoadBankUI
                     }
                     Groups.GroupObject go = Groups.GetGroupInfoFromMAC(strMAC);
 
-                    bool Checked_HardSetLoad = false;
+                    bool applyGroupTemperatureSetup = false;
                     if (assign_colorCode_group && go.isRealGroup)
                     {
-                        Checked_HardSetLoad = true;
+                        applyGroupTemperatureSetup = true;
                     }
                     if (assign_noColorCode_group && !go.isRealGroup)
                     {
-                        Checked_HardSetLoad = true;
+                        applyGroupTemperatureSetup = true;
                     }
 
-                    if (Checked_HardSetLoad)
+                    if (applyGroupTemperatureSetup)
                     {
                         List<aTCPThread> Connected = new List<aTCPThread>();
                         Connected.Add(lttc);
