@@ -218,9 +218,9 @@ namespace LoadBankUI
                         if (AddCx == true)
                         {
                             AutoResetEvent are = new AutoResetEvent(false);
-                            // The handler is created on port 6606 and signals the event once it is
+                            // The handler is created on port RX_SOFTWARE_PORT and signals the event once it is
                             // ready.
-                            CxHandler CurrentCx = new CxHandler(Program.UIContext, strIP, 6606, are);
+                            CxHandler CurrentCx = new CxHandler(Program.UIContext, strIP, CxHandler.RX_SOFTWARE_PORT, are);
                             // Waits up to 2 seconds. The whole wait happens inside the table lock,
                             // so other table users block for that long.
                             bool OurIsSet = are.WaitOne(2000);
