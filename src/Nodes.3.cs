@@ -257,8 +257,8 @@ namespace LoadBankUI
                             if (CurrentCx != null)
                             {
                                 MonitorSampleState mss = CurrentCx._Cached_SampleState;
-                                SwellStateType bleh = CurrentCx._Cached_SwellState;
-                                SwellStates ss = (SwellStates)bleh.State;
+                                SwellStateType swellState = CurrentCx._Cached_SwellState;
+                                SwellStates ss = (SwellStates)swellState.State;
 
                                 StorageSizeType sst = CurrentCx._Cached_StorageSize;
                                 DispValsType vals = CurrentCx._Cached_DisplayValues;
