@@ -94,8 +94,8 @@ namespace LoadBankUI
 
 		public LoadbankTCPThreadConnection ltcLB = null;
 
-		public int RelaxStepWaitMS = 5000;
-		public int RegularStepWaitMS = 5000;
+		public int RelaxStepWaitMS = Default_RelaxStepWaitMS;
+		public int RegularStepWaitMS = Default_RegularStepWaitMS;
 
 		public double Allowed_Resistance_ErrorPerDec = 0;
 		public double Allowed_Resistance_Unit_Error = 0;
