@@ -331,8 +331,7 @@ namespace LoadBankUI {
 
 					if (true) {
 						UInt32 AppliedIO = 0;
-						UInt32 ioNumber = IOMap;
-						PowerTriangle ptSelect = WhatDoesThisMake(SwitchSet, ioNumber);
+						PowerTriangle ptSelect = WhatDoesThisMake(SwitchSet, IOMap);
 						double apply_KW = ptSelect.KW;
 						double apply_KVAR = ptSelect.KVAR;
 						if (UseSinglePhase) {
