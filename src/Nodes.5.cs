@@ -359,11 +359,11 @@ namespace LoadBankUI {
 							if (!IOMap.IsSet(sioWhat)) {
 								double ThisKW = ptNow.KW;
 								double ThisKVAR = ptNow.KVAR;
-								double ThisChamps = ptNow.SystemAmps;
+								double ThisAmps = ptNow.SystemAmps;
 								if (UseSinglePhase) {
 									ThisKW = ptNow.SinglePhaseForKW;
 									ThisKVAR = ptNow.SinglePhaseForKVAR;
-									ThisChamps = ptNow.SinglePhaseForAmps;
+									ThisAmps = ptNow.SinglePhaseForAmps;
 								}
 
 								double MoreKWWeCanStillApply = (_KWMake - MakingKW);
@@ -375,7 +375,7 @@ namespace LoadBankUI {
 									// Amps are floored before the compare, so a switch that would
 									// put the total at 100.9 A still passes a 100 A limit. An
 									// AmpLimit of zero means no limit.
-									double ProposedAmps = Math.Floor(CurrentAmps + ThisChamps);
+									double ProposedAmps = Math.Floor(CurrentAmps + ThisAmps);
 									if (ProposedAmps > AmpLimit) {
 										KWokay = false;
 									}
