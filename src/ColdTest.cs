@@ -372,8 +372,7 @@ namespace LoadBankUI
                     System.Threading.Thread.Sleep(100);
                     Application.DoEvents();
                 }
-                double vel = GetValueForTestPosition(ltcOhm, ctp);
-                ret = vel;
+                ret = GetValueForTestPosition(ltcOhm, ctp);
             }
             return ret;
         }
