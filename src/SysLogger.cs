@@ -78,10 +78,9 @@ namespace LoadBankUI
                     if (LocalSender == null) { LocalSender = new UdpClient(); }
 
                     // Thread assignments
-                    ParameterizedThreadStart LoopDone = new ParameterizedThreadStart(ThreadLoop);
                     // Start is called on whatever thread object exists; calling it on one that is
                     // already running throws.
-                    tSysLog = new Thread(LoopDone);
+                    tSysLog = new Thread(ThreadLoop);
                 }
                 // Start thread
                 tSysLog.Start(null);
