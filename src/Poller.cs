@@ -369,7 +369,7 @@ namespace LoadBankUI
                             }
 
                             sbJSON.Append(", \"CurrentSwitches\": [");
-                            ToJSON(sbJSON, (PowerTriangle[])lpStepsCx);
+                            ToJSON(sbJSON, lpStepsCx);
                             sbJSON.AppendLine("]");
                         }
 
