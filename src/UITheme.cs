@@ -612,7 +612,7 @@ namespace LoadBankUI {
                 // non-null.
                 Bitmap objImage = (Bitmap)Properties.Buttons.ResourceManager.GetObject(strImage);
 
-                bt.BackgroundImage = (Bitmap)objImage;
+                bt.BackgroundImage = objImage;
                 bt.BackgroundImageLayout = ImageLayout.Center;
 
                 // Caption text is kept when no image exists, so the button still shows a label.
