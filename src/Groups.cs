@@ -151,13 +151,13 @@ namespace LoadBankUI
                 CreateAColumn(dtGroups, "OffsetKVAR", typeof(double), (double)0);
                 // NaN defaults mark design limits and readings as not set, unlike the offsets,
                 // whose default is zero.
-                CreateAColumn(dtGroups, "DesignMaxKW", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "DesignMaxKVAR", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "MakeSchemaFail", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "AppliedKW", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "MeasuredKW", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "AppliedKVAR", typeof(double), (double)double.NaN);
-                CreateAColumn(dtGroups, "MeasuredKVAR", typeof(double), (double)double.NaN);
+                CreateAColumn(dtGroups, "DesignMaxKW", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "DesignMaxKVAR", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "MakeSchemaFail", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "AppliedKW", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "MeasuredKW", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "AppliedKVAR", typeof(double), double.NaN);
+                CreateAColumn(dtGroups, "MeasuredKVAR", typeof(double), double.NaN);
                 CreateAColumn(dtGroups, "UseSinglePhaseMode", typeof(bool), false);
 
 
