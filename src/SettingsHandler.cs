@@ -370,7 +370,7 @@ namespace LoadBankUI
                 get { return TimeSpan.FromMilliseconds(TrendingLogInterval); }
                 // Fractions below one millisecond are cut off; 1.5 s stores 1500, and negative or
                 // very large spans overflow the UInt32 cast.
-                set { TrendingLogInterval = (UInt32)(value.TotalSeconds * (double)1000.00); }
+                set { TrendingLogInterval = (UInt32)(value.TotalSeconds * 1000.00); }
             }
             public static bool AutoSaveConfigurationOnChange = true;
             public static bool AutoLoadConfigurationOnStartup = true;
