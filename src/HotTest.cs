@@ -64,12 +64,12 @@ namespace LoadBankUI
                 if (!areCancel.IsCancellationRequested)
                 {
                     bool gotOffset = false;
-                    LoadbankPayloadData wantngsDontWantOtherPayload = this.ltcLB.LastPayload;
+                    LoadbankPayloadData lastPayload = this.ltcLB.LastPayload;
                     // The offset is taken only from a validly parsed payload with no load steps
                     // enabled; otherwise it is reported as unavailable and left null.
-                    if (wantngsDontWantOtherPayload.ValidParse == ValidParseEnum.VALID && !wantngsDontWantOtherPayload.hasLoadStepsEnabled)
+                    if (lastPayload.ValidParse == ValidParseEnum.VALID && !lastPayload.hasLoadStepsEnabled)
                     {
-                        this.lpdNoLoads = wantngsDontWantOtherPayload;
+                        this.lpdNoLoads = lastPayload;
                         sb.AppendLine(Offset_ToString());
                         gotOffset = true;
                     }
