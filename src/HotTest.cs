@@ -149,10 +149,10 @@ namespace LoadBankUI
                             if (areCancel.IsCancellationRequested)
                                 break;
 
-                            LoadbankPayloadData wantngsDontWantOtherPayload = this.ltcLB.LastPayload;
-                            step.lpdOptionalFeedback = wantngsDontWantOtherPayload;
+                            LoadbankPayloadData lpdFeedback = this.ltcLB.LastPayload;
+                            step.lpdOptionalFeedback = lpdFeedback;
                             #region SegmentLogic
-                            ThreePhaseTest.SegmentResistance segRes = new ThreePhaseTest.SegmentResistance(wantngsDontWantOtherPayload, this.lpdNoLoads);
+                            ThreePhaseTest.SegmentResistance segRes = new ThreePhaseTest.SegmentResistance(lpdFeedback, this.lpdNoLoads);
                             if (Program.isDebug)
                                 Console.WriteLine("Test: " + segRes.Results);
                             if (segRes.isTestFailed)
@@ -161,14 +161,14 @@ namespace LoadBankUI
                             // Line-to-line volts divided by the square root of 3 gives phase
                             // volts. Example: 480 V gives about 277 V. The segment resistance is
                             // halved as in the cold test.
-                            step.MeasuredAB = new PowerTriangle(segRes.L1Res / 2.0, 0, wantngsDontWantOtherPayload.VoltsAB / Math.Sqrt(3), wantngsDontWantOtherPayload.Frequency);
-                            step.MeasuredBC = new PowerTriangle(segRes.L2Res / 2.0, 0, wantngsDontWantOtherPayload.VoltsBC / Math.Sqrt(3), wantngsDontWantOtherPayload.Frequency);
-                            step.MeasuredCA = new PowerTriangle(segRes.L3Res / 2.0, 0, wantngsDontWantOtherPayload.VoltsCA / Math.Sqrt(3), wantngsDontWantOtherPayload.Frequency);
+                            step.MeasuredAB = new PowerTriangle(segRes.L1Res / 2.0, 0, lpdFeedback.VoltsAB / Math.Sqrt(3), lpdFeedback.Frequency);
+                            step.MeasuredBC = new PowerTriangle(segRes.L2Res / 2.0, 0, lpdFeedback.VoltsBC / Math.Sqrt(3), lpdFeedback.Frequency);
+                            step.MeasuredCA = new PowerTriangle(segRes.L3Res / 2.0, 0, lpdFeedback.VoltsCA / Math.Sqrt(3), lpdFeedback.Frequency);
 
                             // Always false, so the plain W/VAR subtraction branch is the one that
                             // runs.
                             bool shouldDerate = false;
-                            PowerTriangle ptTotalFeedback = wantngsDontWantOtherPayload.ToPowerTriangle();
+                            PowerTriangle ptTotalFeedback = lpdFeedback.ToPowerTriangle();
                             PowerTriangle ptAdjustedTotal = null;
 
 
@@ -177,7 +177,7 @@ namespace LoadBankUI
                                 PowerTriangle ptNoLoadFeedback = this.lpdNoLoads.ToPowerTriangle();
                                 if (shouldDerate)
                                 {
-                                    PowerTriangle ptDeratedNLFB = ptNoLoadFeedback.DerateValues(wantngsDontWantOtherPayload.AverageVoltage);
+                                    PowerTriangle ptDeratedNLFB = ptNoLoadFeedback.DerateValues(lpdFeedback.AverageVoltage);
                                     if (ptDeratedNLFB.hasW)
                                         ptAdjustedTotal = PowerTriangle.Subtract(ptTotalFeedback, ptDeratedNLFB); //derate hot..
                                 }
