@@ -329,10 +329,10 @@ namespace LoadBankUI
 			if (lmd.isOhmsMeter)
 				bRval = false;
 
-			if (lmd.iModel == 10001)
+			if (lmd.iModel == (int)SupportedHWConfigs.SVG_DimCabinet_10001)
 				bRval = false;
 
-			if (lmd.iModel == 10002)
+			if (lmd.iModel == (int)SupportedHWConfigs.DriveSpeedController_10002)
 				bRval = false;
 
 			if (string.IsNullOrEmpty(lmd.SerialNumber.Trim()))
