@@ -421,11 +421,11 @@ namespace LoadBankUI
                             newRow["Obj"] = ltc;
 
                             
-                            Groups.GroupObject stcGroup = Nodes.Groups.GetGroupInfoFromLoadbank(ltc);
-                            newRow["Group"] = stcGroup.GroupName;
+                            Groups.GroupObject ltcGroup = Nodes.Groups.GetGroupInfoFromLoadbank(ltc);
+                            newRow["Group"] = ltcGroup.GroupName;
 
-                            LoadbankDetails.DetailObject stcUcca = Nodes.LoadbankDetails.GetObjectFromConnection(ltc);
-                            newRow["Nickname"] = stcUcca.Nickname;
+                            LoadbankDetails.DetailObject ltcUcca = Nodes.LoadbankDetails.GetObjectFromConnection(ltc);
+                            newRow["Nickname"] = ltcUcca.Nickname;
 
                             dtPoller.Rows.Add(newRow);
                         }
