@@ -228,14 +228,14 @@ namespace LoadBankUI
                                 Application.DoEvents();
                                 double systemVolts = step.ptExpected.SystemVolts;
                                 double frequency = step.ptExpected.Frequency;
-                                ushort nettleTime = this.OhmMeterSettleTime;
-                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, nettleTime);
+                                ushort settleTime = this.OhmMeterSettleTime;
+                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, nettleTime);
+                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, nettleTime);
+                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
                                 Thread.Sleep(100);
@@ -270,14 +270,14 @@ namespace LoadBankUI
                             {
                                 double systemVolts = step.ptExpected.SystemVolts;
                                 double frequency = step.ptExpected.Frequency;
-                                ushort nettleTime = this.OhmMeterSettleTime;
-                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, nettleTime);
+                                ushort settleTime = this.OhmMeterSettleTime;
+                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, nettleTime);
+                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, nettleTime);
+                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
                                 Thread.Sleep(100);
