@@ -270,11 +270,11 @@ namespace LoadBankUI
                 TapAndNameStorage mDTNS = TapAndNameStorage.FromArbitraryStorage(lttc?.LastArbitraryStorage);
                 
                 TapAndNameStorage tnsToUse = dTNS;
-                bool shortCut0 = (mDLC?.Model ?? 0) == selectedModelAsInt;
-                bool shortCut1 = ourABS == null;
-                bool shortCut2 = (mDTNS != null) && (mDTNS.MarkerAndChecksumGood == true) && (mDTNS.StoredInBytesType == dTNS.StorageType);
-                if (!shortCut1) { tnsToUse = ourABS; }
-                else if (shortCut0 && shortCut1 && shortCut2) { tnsToUse = mDTNS; }
+                bool unitReportsThisModel = (mDLC?.Model ?? 0) == selectedModelAsInt;
+                bool noModelStorage = ourABS == null;
+                bool storedBlockMatches = (mDTNS != null) && (mDTNS.MarkerAndChecksumGood == true) && (mDTNS.StoredInBytesType == dTNS.StorageType);
+                if (!noModelStorage) { tnsToUse = ourABS; }
+                else if (unitReportsThisModel && noModelStorage && storedBlockMatches) { tnsToUse = mDTNS; }
                 else
                 {
                     tnsToUse = dTNS;
