@@ -527,7 +527,7 @@ namespace LoadBankUI
             bool hasNonDefaultCAN = false;
 
             PowerMeterTypeEnum tPMA = GetVal<PowerMeterTypeEnum>(ddlPowerMeter, badPM);
-            if (tPMA != 0) //If PowerMeterTypeEnum.NoPowerMeter_0, no indication
+            if (tPMA != PowerMeterTypeEnum.NoPowerMeter_0) //If PowerMeterTypeEnum.NoPowerMeter_0, no indication
             {
                 hasNonDefaultPowerMeter = true;
                 colorForPowerMeter = Color.Lime;

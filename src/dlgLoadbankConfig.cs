@@ -359,7 +359,7 @@ namespace LoadBankUI
                     // The Tag a model node keeps is a CustomPreBuiltModel with no tap storage,
                     // meter 0 and amp limit 0. FindNodeFrom and GetSelectedModelAsENUM both read
                     // Tags of this type.
-                    tnm.Tag = new Loadbank.CustomPreBuiltModel(shwc, (Loadbank.TapAndNameStorage)null, (Loadbank.PowerMeterTypeEnum)0, (UInt16)0);
+                    tnm.Tag = new Loadbank.CustomPreBuiltModel(shwc, (Loadbank.TapAndNameStorage)null, Loadbank.PowerMeterTypeEnum.NoPowerMeter_0, (UInt16)0);
                     if (SplitUpSubModels)
                     {
                         if (dtAllowedModels.Columns.Contains("CommonModelNames"))
