@@ -327,7 +327,7 @@ namespace LoadBankUI
                 set { iLoadSharingAlgorithm = (int)value; }
             }
             public static bool TCPServerOnStartup = true;
-            public static UInt16 ServerPort = 502;
+            public static UInt16 ServerPort = LoadBankUI.ModbusServer.ModbusTCPServer.Default_Port;
             public static bool RequireUnitsToHaveTheTapPosition = true;
             /// <summary>
             /// Only this backing string is saved; the 16-character form exists only through
@@ -351,7 +351,7 @@ namespace LoadBankUI
         public static class HttpServer
         {
             public static bool HTTPServerOnStartup = true;
-            public static UInt16 ServerPort = 8001;
+            public static UInt16 ServerPort = Http.TheHTTPServer.Default_Port;
             public static bool UserHTMLIsDefault = false;
             public static bool SendTraceOn404 = false;
             public static string RESTUsername = "user";
