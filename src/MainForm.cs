@@ -78,7 +78,7 @@ namespace LoadBankUI
                 frmGroups.RefreshFromPoller();
             };
             // HandleWritingTrendingLogs counts 500 ms for each call.
-            tmrLogs.Tick += (s, e) => { Nodes.LogEntryDickery(); Nodes.HandleWritingTrendingLogs(); };
+            tmrLogs.Tick += (s, e) => { Nodes.CollectTrendingRecords(); Nodes.HandleWritingTrendingLogs(); };
         }
 
         protected override void OnLoad(EventArgs e)

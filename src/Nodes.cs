@@ -406,7 +406,7 @@ namespace LoadBankUI
 		//============================================================================
 		//============================================================================
 		//============================================================================
-		public static void LogEntryDickery()
+		public static void CollectTrendingRecords()
 		{
 			aTCPThread[] actThreads = LoadBanks.GetActiveConnections();
 
@@ -508,7 +508,7 @@ namespace LoadBankUI
 
 			}//FLAG_WriteTheLogInterval
 			//++++++++++++++++++++++++++++++
-			//+++ Regular Log dickery    +++
+			//+++ Regular log entries    +++
 			//++++++++++++++++++++++++++++++
 			if (AreWeWritingTrendingLogs)
 			{

@@ -186,7 +186,7 @@ namespace LoadBankUI.Tests
                     for (int i = 0; i < 6; i++)
                     {
                         Nodes.ThingsThatHappenWithoutUI("test");
-                        Nodes.LogEntryDickery();
+                        Nodes.CollectTrendingRecords();
                         Nodes.HandleWritingTrendingLogs();
                         Thread.Sleep(500);
                     }
