@@ -29,7 +29,7 @@ namespace LoadBankUI {
         /// Each flag picks summing and later averaging (true) or keeping the last value (false).
         /// Both places, accumulate and divide, read the same flag.
         /// </summary>
-        private static bool DoAnAverageOnSystem = true;       // The Loadbank summary called LoadBankUI.OldLoadbankRecord
+        private static bool DoAnAverageOnSystem = true;       // The Loadbank summary called Trending.LoadbankRecord
         private static bool DoAnAverageOnApplied = true;      // The loadbank has two sets of data, the one that is applied and the one that
         private static bool DoAnAverageOnCapacity = true;     // has the derated data because the sys volts don't match the rated voltage
 
