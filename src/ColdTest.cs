@@ -228,14 +228,14 @@ namespace LoadBankUI
                                 Application.DoEvents();
                                 double systemVolts = step.ptExpected.SystemVolts;
                                 double frequency = step.ptExpected.Frequency;
-                                ushort nettleTime = this.OhmMeterSettleTime;
-                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, nettleTime);
+                                ushort settleTime = this.OhmMeterSettleTime;
+                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, nettleTime);
+                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, nettleTime);
+                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
                                 Thread.Sleep(100);
@@ -270,14 +270,14 @@ namespace LoadBankUI
                             {
                                 double systemVolts = step.ptExpected.SystemVolts;
                                 double frequency = step.ptExpected.Frequency;
-                                ushort nettleTime = this.OhmMeterSettleTime;
-                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, nettleTime);
+                                ushort settleTime = this.OhmMeterSettleTime;
+                                double AB = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionAB, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, nettleTime);
+                                double BC = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionBC, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
-                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, nettleTime);
+                                double CA = TriggerReading(ltcOhms, ThreePhaseTestPosition.PositionCA, settleTime);
                                 if (areCancel.IsCancellationRequested)
                                     break;
                                 Thread.Sleep(100);
@@ -372,8 +372,7 @@ namespace LoadBankUI
                     System.Threading.Thread.Sleep(100);
                     Application.DoEvents();
                 }
-                double vel = GetValueForTestPosition(ltcOhm, ctp);
-                ret = vel;
+                ret = GetValueForTestPosition(ltcOhm, ctp);
             }
             return ret;
         }

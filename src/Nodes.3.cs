@@ -218,9 +218,9 @@ namespace LoadBankUI
                         if (AddCx == true)
                         {
                             AutoResetEvent are = new AutoResetEvent(false);
-                            // The handler is created on port 6606 and signals the event once it is
+                            // The handler is created on port RX_SOFTWARE_PORT and signals the event once it is
                             // ready.
-                            CxHandler CurrentCx = new CxHandler(Program.UIContext, strIP, 6606, are);
+                            CxHandler CurrentCx = new CxHandler(Program.UIContext, strIP, CxHandler.RX_SOFTWARE_PORT, are);
                             // Waits up to 2 seconds. The whole wait happens inside the table lock,
                             // so other table users block for that long.
                             bool OurIsSet = are.WaitOne(2000);
@@ -257,8 +257,8 @@ namespace LoadBankUI
                             if (CurrentCx != null)
                             {
                                 MonitorSampleState mss = CurrentCx._Cached_SampleState;
-                                SwellStateType bleh = CurrentCx._Cached_SwellState;
-                                SwellStates ss = (SwellStates)bleh.State;
+                                SwellStateType swellState = CurrentCx._Cached_SwellState;
+                                SwellStates ss = (SwellStates)swellState.State;
 
                                 StorageSizeType sst = CurrentCx._Cached_StorageSize;
                                 DispValsType vals = CurrentCx._Cached_DisplayValues;

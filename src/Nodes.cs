@@ -24,7 +24,7 @@ namespace LoadBankUI
 		/// Counts toward the next trending write. It is reset after each write or when the interval
 		/// is corrected.
 		/// </summary>
-		static uint GroupUpdateMS;
+		static uint TrendingWriteElapsedMS;
 
 		/// <summary>
 		/// Built once by the static constructor and never changed afterwards.
@@ -329,10 +329,10 @@ namespace LoadBankUI
 			if (lmd.isOhmsMeter)
 				bRval = false;
 
-			if (lmd.iModel == 10001)
+			if (lmd.iModel == (int)SupportedHWConfigs.SVG_DimCabinet_10001)
 				bRval = false;
 
-			if (lmd.iModel == 10002)
+			if (lmd.iModel == (int)SupportedHWConfigs.DriveSpeedController_10002)
 				bRval = false;
 
 			if (string.IsNullOrEmpty(lmd.SerialNumber.Trim()))
@@ -406,7 +406,7 @@ namespace LoadBankUI
 		//============================================================================
 		//============================================================================
 		//============================================================================
-		public static void LogEntryDickery()
+		public static void CollectTrendingRecords()
 		{
 			aTCPThread[] actThreads = LoadBanks.GetActiveConnections();
 
@@ -456,7 +456,7 @@ namespace LoadBankUI
 		public static void HandleWritingTrendingLogs()
 		{
 			bool AreWeWritingTrendingLogs = SettingsHandler.Nodes.EnableTrendingLogs;
-			uint WriteTrendingSecondsPeriod = SettingsHandler.Nodes.TrendingLogInterval;
+			uint WriteTrendingPeriodMS = SettingsHandler.Nodes.TrendingLogInterval;
 
 			var t1 = TimeSpan.Zero; //maxLB1;
 			var t2 = TimeSpan.Zero; //maxGrp1;
@@ -486,7 +486,7 @@ namespace LoadBankUI
 			{
 				// Resetting the counter here makes the next regular write wait a full period from
 				// this call.
-				GroupUpdateMS = 0U;
+				TrendingWriteElapsedMS = 0U;
 				FLAG_CorrectTheLoggingInterval = false;
 			}
 
@@ -497,10 +497,10 @@ namespace LoadBankUI
 			//+++++++++++++++++++++++++++++++++++++++++++
 			if (FLAG_WriteTheLogInterval)
 			{
-				hurpLog.WriteLoadbankLogIntervals(WriteTrendingSecondsPeriod);
+				hurpLog.WriteLoadbankLogIntervals(WriteTrendingPeriodMS);
 				t1 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-				hurpLog.WriteGroupLogIntervals(WriteTrendingSecondsPeriod);
+				hurpLog.WriteGroupLogIntervals(WriteTrendingPeriodMS);
 				t2 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
 				FLAG_WriteTheLogInterval = false;
@@ -508,23 +508,23 @@ namespace LoadBankUI
 
 			}//FLAG_WriteTheLogInterval
 			//++++++++++++++++++++++++++++++
-			//+++ Regular Log dickery    +++
+			//+++ Regular log entries    +++
 			//++++++++++++++++++++++++++++++
 			if (AreWeWritingTrendingLogs)
 			{
 				// Each call adds 500 to the counter. Entries are written once the counter reaches
 				// TrendingLogInterval, and then it starts again from zero.
-				GroupUpdateMS += 500;
-				if (GroupUpdateMS >= WriteTrendingSecondsPeriod)
+				TrendingWriteElapsedMS += 500;
+				if (TrendingWriteElapsedMS >= WriteTrendingPeriodMS)
 				{
 					DateTime dtNow = DateTime.Now;
-					hurpLog.WriteLoadbankEntriesToFiles(dtNow, WriteTrendingSecondsPeriod);
+					hurpLog.WriteLoadbankEntriesToFiles(dtNow, WriteTrendingPeriodMS);
 					t3 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-					hurpLog.WriteGroupEntriesToFiles(WriteTrendingSecondsPeriod);
+					hurpLog.WriteGroupEntriesToFiles(WriteTrendingPeriodMS);
 					t4 = tmrWrite_LoadBank.Elapsed; tmrWrite_LoadBank.Restart();
 
-					GroupUpdateMS = 0;
+					TrendingWriteElapsedMS = 0;
 
 				}
 			}

@@ -369,7 +369,7 @@ namespace LoadBankUI
                             }
 
                             sbJSON.Append(", \"CurrentSwitches\": [");
-                            ToJSON(sbJSON, (PowerTriangle[])lpStepsCx);
+                            ToJSON(sbJSON, lpStepsCx);
                             sbJSON.AppendLine("]");
                         }
 
@@ -460,7 +460,7 @@ namespace LoadBankUI
             /// </summary>
             public static void RunESTOPOnEveryone()
             {
-                uint extendedOutput = 0;
+                uint ioDelayMS = 0;
                 AutoResetEvent wait = new AutoResetEvent(false);
 
                 lock (lock_dtPoller)
@@ -509,7 +509,7 @@ namespace LoadBankUI
                                         LBC.SetLoadPower(0, 0, 0, null);
                                     }
 
-                                    var resSetIO = LBC.SetIOState(newState, extendedOutput, null);
+                                    var resSetIO = LBC.SetIOState(newState, ioDelayMS, null);
 
                                 #endregion LOADBANK TCP CONNECTION ESTOP
                             }
@@ -521,7 +521,6 @@ namespace LoadBankUI
                                 Velterex.SigmaAPI.SigmaTCPThreadConnection STC = o as Velterex.SigmaAPI.SigmaTCPThreadConnection;
                                 if (STC != null)
                                 {
-                                    // Case 3111
                                     STC.TriggerRejectLoad();
                                 }
 
@@ -544,7 +543,7 @@ namespace LoadBankUI
                                     LBC.SetLoadPower(0, 0, 0, null);
                                 }
 
-                                var resSetIO = LBC.SetIOState(newState, extendedOutput, null);
+                                var resSetIO = LBC.SetIOState(newState, ioDelayMS, null);
                             }
 
                             lbcsStillInThemiddleOfSettingLoads.Clear();

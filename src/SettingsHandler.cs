@@ -327,7 +327,7 @@ namespace LoadBankUI
                 set { iLoadSharingAlgorithm = (int)value; }
             }
             public static bool TCPServerOnStartup = true;
-            public static UInt16 ServerPort = 502;
+            public static UInt16 ServerPort = LoadBankUI.ModbusServer.ModbusTCPServer.Default_Port;
             public static bool RequireUnitsToHaveTheTapPosition = true;
             /// <summary>
             /// Only this backing string is saved; the 16-character form exists only through
@@ -351,7 +351,7 @@ namespace LoadBankUI
         public static class HttpServer
         {
             public static bool HTTPServerOnStartup = true;
-            public static UInt16 ServerPort = 8001;
+            public static UInt16 ServerPort = Http.TheHTTPServer.Default_Port;
             public static bool UserHTMLIsDefault = false;
             public static bool SendTraceOn404 = false;
             public static string RESTUsername = "user";
@@ -370,7 +370,7 @@ namespace LoadBankUI
                 get { return TimeSpan.FromMilliseconds(TrendingLogInterval); }
                 // Fractions below one millisecond are cut off; 1.5 s stores 1500, and negative or
                 // very large spans overflow the UInt32 cast.
-                set { TrendingLogInterval = (UInt32)(value.TotalSeconds * (double)1000.00); }
+                set { TrendingLogInterval = (UInt32)(value.TotalSeconds * 1000.00); }
             }
             public static bool AutoSaveConfigurationOnChange = true;
             public static bool AutoLoadConfigurationOnStartup = true;
