@@ -408,12 +408,12 @@ namespace NorvoRo.SimpleCx
                     string filename = "FieldNotes.lgd";
                     // The running total is passed as the read offset, so each page starts where
                     // the last one ended; 512 bytes then 300 bytes give offsets 0, 512, 812.
-                    uint pagesize = 0;
+                    uint offset = 0;
                     ResultStatus temprs = ResultStatus.SUCCESSFUL;
                     while (temprs == ResultStatus.SUCCESSFUL)
                     {
                         byte[] page = new byte[0];
-                        temprs = CxCommands.GetLogFile(this._sockASYNC, dir, filename, pagesize, out page);
+                        temprs = CxCommands.GetLogFile(this._sockASYNC, dir, filename, offset, out page);
                         // An empty page means the end of the file and stops the loop even if the
                         // status was success.
                         if (page.Length == 0)
@@ -422,7 +422,7 @@ namespace NorvoRo.SimpleCx
                         }
                         if (temprs == ResultStatus.SUCCESSFUL)
                         {
-                            pagesize += (uint)page.Length;
+                            offset += (uint)page.Length;
                             fieldnotes.AddRange(page);
                         }
                     }
