@@ -227,7 +227,7 @@ namespace NorvoRo.SimpleCx
         /// If the ip is not responding, or not speaking the Loadbank RX protocol, it
         /// will return SystemType.Invalid.
         /// </summary>
-        public static CxCommands.SystemType IsolatedGetSystemType(IPAddress ip, out int SocketErrorCode, int ConnectTimeoutMS=1500)
+        public static CxCommands.SystemType IsolatedGetSystemType(IPAddress ip, out int SocketErrorCode, int ConnectTimeoutMS=CONNECT_TIMEOUT_MS)
         {
             CxCommands.SystemType ret = CxCommands.SystemType.Invalid;
             // A separate short-lived socket is used so the type can be checked before, or apart
