@@ -154,8 +154,8 @@ namespace LoadBankUI.ModbusServer
 
 				// Waits up to 1.8 seconds; the socket is only closed here when the thread had to
 				// be aborted, since a normal exit closes it in ThreadWorker.
-				var bNoJoin = t.Join(tsThreadStop);
-				if( (!bNoJoin) && ( t.ThreadState == System.Threading.ThreadState.Running ) )
+				var joined = t.Join(tsThreadStop);
+				if( (!joined) && ( t.ThreadState == System.Threading.ThreadState.Running ) )
 				{
 					t.Abort();
 					DisconnectSocket( );
