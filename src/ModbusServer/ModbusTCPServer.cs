@@ -283,7 +283,7 @@ namespace LoadBankUI.ModbusServer
 
 						// Each pass waits 1 ms, or returns at once once stopping is signalled; the
 						// event is never reset, so a restart would spin.
-						var bNoJoin = mreTimeToEnd.WaitOne(this.tsLoopSleep);
+						mreTimeToEnd.WaitOne(this.tsLoopSleep);
 					}
 				}
 				catch(Exception e)
