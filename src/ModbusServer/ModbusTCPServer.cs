@@ -245,9 +245,9 @@ namespace LoadBankUI.ModbusServer
 						else
 						{
 							// otherwise there is data to read, and socket is being nice
-							if(my_sock.Available >= 7) // read partial header
+							if(my_sock.Available >= NorvoRo.Modbus.ModbusTCP.MinSize) // read partial header
 							{
-								var bufTCP = new byte[ 7 ];
+								var bufTCP = new byte[ NorvoRo.Modbus.ModbusTCP.MinSize ];
 								var RecCountTCP = my_sock.Receive( bufTCP );
 								var mtcp = new NorvoRo.Modbus.ModbusTCP( );
 								mtcp.ParseBytes( bufTCP, 0 );
