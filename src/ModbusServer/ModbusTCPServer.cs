@@ -319,8 +319,8 @@ namespace LoadBankUI.ModbusServer
 			while( ThreadKeepGoing )
 			{
 				// Waits up to 1 ms for a pending connection so the stop flag is checked often.
-				var t1 = _sock.Poll(1000, SelectMode.SelectRead);
-				if( t1 )
+				var connectionPending = _sock.Poll(1000, SelectMode.SelectRead);
+				if( connectionPending )
 				{
 					var argChild = new ChildArgument();
 					argChild.s = _sock.Accept();
