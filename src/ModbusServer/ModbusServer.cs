@@ -605,10 +605,10 @@ namespace LoadBankUI.ModbusServer
                 ExtendedInputs = lpd.ExtendedInputsBits;
 
                 Volts = (Single)lpd.AverageVoltage;
-                Hz = (Single)lpd.Frequency;
+                Hz = lpd.Frequency;
                 Amps = (Single)lpd.AverageCurrent;
-                Watts = (Single)lpd.TotalWatts;          // yes, we say 'Total'Watts, even though it means 'this loadbank's' response to the loadSurvey
-                VARs = (Single)lpd.TotalVAR;
+                Watts = lpd.TotalWatts;          // yes, we say 'Total'Watts, even though it means 'this loadbank's' response to the loadSurvey
+                VARs = lpd.TotalVAR;
             }
         }
 
@@ -622,7 +622,7 @@ namespace LoadBankUI.ModbusServer
                 LoadbankID = Modbus.ToU32(sttc.TheIPAddress.GetAddressBytes(), 0);
 
                 if (!sttc.SocketConnected) { ModelOrTypeOrWhatever = UInt32.MaxValue; }
-                else { ModelOrTypeOrWhatever = BitConverter.ToUInt32(BitConverter.GetBytes((Int32)(-2)), 0); }  // TCP interface == LoadbankModelType.TypeSigma = -2 
+                else { ModelOrTypeOrWhatever = BitConverter.ToUInt32(BitConverter.GetBytes(-2), 0); }  // TCP interface == LoadbankModelType.TypeSigma = -2 
 
                 Velterex.SigmaAPI.SigmaReadings sr = sttc.LastPayload;
 
@@ -630,7 +630,7 @@ namespace LoadBankUI.ModbusServer
                 ExtendedOutputs = 0;     
                 // Any nonzero alarm value is reduced to the single Temperature bit; the specific
                 // alarm cause is not kept.
-                Alarms = (UInt32)((uint)sr.Alarms > 0 ? SoftAlarmBitMask.Temperature : 0);                 
+                Alarms = (UInt32)(sr.Alarms > 0 ? SoftAlarmBitMask.Temperature : 0);                 
 
                 // Zero here, unlike the all-ones default that Clear sets.
                 ExtendedInputs = 0x0000_0000; 
