@@ -22,7 +22,7 @@ namespace NorvoRo.Modbus
 			FunctionCode functionCode = (FunctionCode)data[StartingIndex];
 
 			MEITypeEnum meiType = (MEITypeEnum)
-				(data.Length > StartingIndex + 1 ? (byte)data[StartingIndex + 1] : 0);
+				(data.Length > StartingIndex + 1 ? data[StartingIndex + 1] : 0);
 
 			switch (functionCode)
 			{
@@ -82,7 +82,7 @@ namespace NorvoRo.Modbus
 		/// </summary>
 		public RequestSimplePDU(byte[] data, int StartingIndex)
 		{
-			int idx = (int)StartingIndex;
+			int idx = StartingIndex;
 			if (data != null && data.Length >= idx + 5)
 			{
 				CMD = (FunctionCode)data[idx];
@@ -217,13 +217,13 @@ namespace NorvoRo.Modbus
 		/// </summary>
 		public WriteMultipleRequestPDU(byte[] data, int StartingIndex)
 		{
-			int idx = (int)StartingIndex;
+			int idx = StartingIndex;
 			if (data != null && data.Length >= idx + 5)
 			{
 				CMD = (FunctionCode)data[idx]; idx++;
 				Address = Modbus.ToUI16(data, idx); idx += 2;
 				Count = Modbus.ToUI16(data, idx); idx += 2;
-				ByteCount = (byte)data[idx]; idx++;
+				ByteCount = data[idx]; idx++;
 
 				if (ByteCount > 0 && (data.Length >= idx + ByteCount))
 				{
@@ -268,7 +268,7 @@ namespace NorvoRo.Modbus
 		/// </summary>
 		public ReadDeviceIDPDU(byte[] data, int StartingIndex)
 		{
-			int idx = (int)StartingIndex;
+			int idx = StartingIndex;
 			if (data != null && data.Length >= idx + 4)
 			{
 				CMD = (FunctionCode)data[idx]; idx++;
