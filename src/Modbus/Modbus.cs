@@ -436,7 +436,7 @@ namespace NorvoRo.Modbus
 			res.Length = 3;  // UNIT ADDRESS + FUNCTION CODE + EXCEPTION CODE
 
 			res.UnitAddress = this.UnitAddress;
-			Byte msgsrc = Message.Length == 0 ? (byte)0 : (byte)Message[0];
+			Byte msgsrc = Message.Length == 0 ? (byte)0 : Message[0];
 			res.Message = ModbusTCP.CreateErrorPDU((FunctionCode)msgsrc, ec);
 			return res;
 		}
