@@ -476,7 +476,7 @@ namespace NorvoRo.Modbus
 		public static ModbusTCP CreateHoldingRegisterResponse(UInt16 TransactionID, Byte DeviceAddress, byte[] msgdata)
 		{
 			List<byte> data = new List<byte>();
-			data.Add(0x03);  // respond with holding registers / output registers
+			data.Add((byte)FunctionCode.READ_HOLDING_REGISTERS);  // respond with holding registers / output registers
 			data.Add((byte)msgdata.Length);  // byte count
 			data.AddRange(msgdata);
 
@@ -491,7 +491,7 @@ namespace NorvoRo.Modbus
 		public static ModbusTCP CreateInputRegisterResponse(UInt16 TransactionID, Byte DeviceAddress, byte[] msgdata)
 		{
 			List<byte> data = new List<byte>();
-			data.Add(0x04);  // respond with input registers
+			data.Add((byte)FunctionCode.READ_INPUT_REGISTERS);  // respond with input registers
 			data.Add((byte)msgdata.Length);  // byte count
 			data.AddRange(msgdata);
 
