@@ -528,12 +528,11 @@ namespace NorvoRo.Modbus
 
 		public static ModbusTCP CreateReadHoldingRequest(UInt16 TransactionID, Byte DeviceAddress, ReadHoldingRequestPDU reqPDU)
 		{
-			ReadHoldingRequestPDU writeData = reqPDU;
 			ModbusTCP res = new ModbusTCP();
 			res.TransactionID = TransactionID;
 			res.Protocol = 0;
 			res.UnitAddress = DeviceAddress;
-			res.Message = writeData.ToBytes();
+			res.Message = reqPDU.ToBytes();
 
 			res.Length = (UInt16)(1 + res.Message.Length);
 			return res;
@@ -542,12 +541,11 @@ namespace NorvoRo.Modbus
 
 		public static ModbusTCP CreateWriteMultipleRequest(UInt16 TransactionID, Byte DeviceAddress, WriteMultipleRequestPDU reqPDU)
 		{
-			WriteMultipleRequestPDU writeData = reqPDU;
 			ModbusTCP res = new ModbusTCP();
 			res.TransactionID = TransactionID;
 			res.Protocol = 0;
 			res.UnitAddress = DeviceAddress;
-			res.Message = writeData.ToBytes();
+			res.Message = reqPDU.ToBytes();
 
 			res.Length = (UInt16)(1 + res.Message.Length);
 			return res;
