@@ -8,7 +8,7 @@ namespace NorvoRo.Loadbank.HardwareConfigs
 
         public DPSPattern1MConfig(ArbitraryStorage stored)
             : base(SupportedHWConfigs.DPSPattern1Mv2, TapAndNameStorage.Create_DoubleKWTapAndNameStorage(GetModelNameFromSupportedHWConfigs(SupportedHWConfigs.DPSPattern1Mv2), SupportedHWConfigs.DPSPattern1Mv2,
-                  480, 60, new double[ModelUnLockedSwitchesA], 240, 60, new double[ModelUnLockedSwitchesA]), ValueComesFrom.Arbitrary, ValueComesFrom.HardWarePayload, stored)
+                  480, Frequencies.AC60, new double[ModelUnLockedSwitchesA], 240, Frequencies.AC60, new double[ModelUnLockedSwitchesA]), ValueComesFrom.Arbitrary, ValueComesFrom.HardWarePayload, stored)
         {
         }
     }

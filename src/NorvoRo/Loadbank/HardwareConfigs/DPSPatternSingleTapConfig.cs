@@ -8,7 +8,7 @@ namespace NorvoRo.Loadbank.HardwareConfigs
 
         public DPSPatternSingleTapConfig(ArbitraryStorage stored)
             : base(SupportedHWConfigs.Model15_DPS_Single_Tap, TapAndNameStorage.Create_SingleKWTapAndNameStorage(GetModelNameFromSupportedHWConfigs(SupportedHWConfigs.Model15_DPS_Single_Tap), SupportedHWConfigs.Model15_DPS_Single_Tap,
-                  480, 60, new double[ModelUnLockedSwitchesA]), ValueComesFrom.Arbitrary, ValueComesFrom.None, stored)
+                  480, Frequencies.AC60, new double[ModelUnLockedSwitchesA]), ValueComesFrom.Arbitrary, ValueComesFrom.None, stored)
         {
         }
     }

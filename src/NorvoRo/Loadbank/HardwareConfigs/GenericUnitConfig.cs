@@ -7,7 +7,7 @@ namespace NorvoRo.Loadbank.HardwareConfigs
     public class GenericUnitConfig : aHardwareConfig
     {
         public GenericUnitConfig(SupportedHWConfigs hw, ArbitraryStorage stored)
-            : base(hw, TapAndNameStorage.FromDefinedDoubleTapKWSwitches(GetModelNameFromSupportedHWConfigs(hw), 480, 60, new double[8], 240, 60, new double[8], ValueStorageFormatEnum.NonRes_W_Fmt),
+            : base(hw, TapAndNameStorage.FromDefinedDoubleTapKWSwitches(GetModelNameFromSupportedHWConfigs(hw), 480, Frequencies.AC60, new double[8], 240, Frequencies.AC60, new double[8], ValueStorageFormatEnum.NonRes_W_Fmt),
                   ValueComesFrom.Arbitrary, ValueComesFrom.HardWarePayload, stored)
         {
         }
