@@ -509,8 +509,8 @@ namespace NorvoRo.SimpleCx
                 if (baseFieldNotes.Length >= 84)
                 {
                 //true condition will have at least 1 real (potential) fn entry in the existing payload
-                    List<byte> newFieldNotesHell = new List<byte>();
-                    newFieldNotesHell.AddRange(baseFieldNotes);
+                    List<byte> newFieldNotesFile = new List<byte>();
+                    newFieldNotesFile.AddRange(baseFieldNotes);
                     if (Additional != null)
                     {
                         if (Additional.Count > 0)
@@ -520,7 +520,7 @@ namespace NorvoRo.SimpleCx
                                 byte[] bufAdditional = fne.ToBytes();
                                 // New entries go after the existing bytes, so the file's current
                                 // contents come first.
-                                newFieldNotesHell.AddRange(bufAdditional);
+                                newFieldNotesFile.AddRange(bufAdditional);
                             }
                         }
                     }
@@ -532,14 +532,14 @@ namespace NorvoRo.SimpleCx
                         {
                             string fn = "FieldNotes.lgd";
                             // The whole file is sent in one call using the combined buffer.
-                            ResultStatus ret2 = CxCommands.SetLogFile(this._sockASYNC, dir, fn, newFieldNotesHell.ToArray());
+                            ResultStatus ret2 = CxCommands.SetLogFile(this._sockASYNC, dir, fn, newFieldNotesFile.ToArray());
                             if (ret2 == ResultStatus.SUCCESSFUL)
                             {
                                 ok = true;
                             }
                             else
                             {
-                                ConsoleWriteLine(this.TheIPAddress, "SetLogFile(" + dir + ", " + fn + ", " + newFieldNotesHell.Count.ToString() + ") = " + ret2.ToString());
+                                ConsoleWriteLine(this.TheIPAddress, "SetLogFile(" + dir + ", " + fn + ", " + newFieldNotesFile.Count.ToString() + ") = " + ret2.ToString());
                             }
                         }
                         else
