@@ -517,10 +517,9 @@ namespace NorvoRo.SimpleCx
                         {
                             foreach (FieldNoteEntry fne in Additional)
                             {
-                                byte[] bufAdditional = fne.ToBytes();
                                 // New entries go after the existing bytes, so the file's current
                                 // contents come first.
-                                newFieldNotesFile.AddRange(bufAdditional);
+                                newFieldNotesFile.AddRange(fne.ToBytes());
                             }
                         }
                     }
