@@ -236,15 +236,15 @@ namespace NorvoRo.SimpleCx
             SocketErrorCode = Communication.TimeoutConnectWithErrorCode(tempsocket, ip, RX_SOFTWARE_PORT, ConnectTimeoutMS);
             if (tempsocket.Connected)
             {
-                int bigEnum32;
-                ResultStatus ok = CxCommands.GetSystemType(tempsocket, out bigEnum32);
+                int sysType;
+                ResultStatus ok = CxCommands.GetSystemType(tempsocket, out sysType);
                 if (ok == ResultStatus.SUCCESSFUL)
                 {
                     // A reply that matches no known value gives Unknown, so a device that answers
                     // but is not recognised differs from no answer, which gives Invalid.
-                    if (Enum.IsDefined(typeof(CxCommands.SystemType), bigEnum32))
+                    if (Enum.IsDefined(typeof(CxCommands.SystemType), sysType))
                     {
-                        ret = (CxCommands.SystemType)bigEnum32;
+                        ret = (CxCommands.SystemType)sysType;
                     }
                     else
                     {
