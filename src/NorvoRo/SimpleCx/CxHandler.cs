@@ -56,7 +56,7 @@ namespace NorvoRo.SimpleCx
             cCxHandler(Context, ipaddress, RX_SOFTWARE_PORT, null);
         }
 
-        public CxHandler(SynchronizationContext Context, string ipaddress, ushort port, AutoResetEvent tware)
+        public CxHandler(SynchronizationContext Context, string ipaddress, ushort port, AutoResetEvent setupDone)
         {
             IPAddress ip;
             // A string that does not parse still starts the thread, aimed at IPAddress.None, so
@@ -65,15 +65,15 @@ namespace NorvoRo.SimpleCx
             {
                 ip = IPAddress.None;
             }
-            cCxHandler(Context, ip, port, tware);
+            cCxHandler(Context, ip, port, setupDone);
         }
 
-        private void cCxHandler(SynchronizationContext Context, IPAddress ipaddress, ushort port, AutoResetEvent tware)
+        private void cCxHandler(SynchronizationContext Context, IPAddress ipaddress, ushort port, AutoResetEvent setupDone)
         {
             this.UIContext = Context;
             this._ipaddress = ipaddress;
             this._port = port;
-            CxThreadArgument arg = new CxThreadArgument(tware);
+            CxThreadArgument arg = new CxThreadArgument(setupDone);
             StartThread(arg);
         }
         #endregion
