@@ -254,7 +254,7 @@ namespace NorvoRo.Modbus
 	{
 		public bool isGood() { return this.CMD == FunctionCode.Encapsulated_Interface_Transport; }
 
-		public Byte MEIType = 0x0E;
+		public Byte MEIType = (byte)MEITypeEnum.ReadDeviceID;
 		public Byte ReadDeviceIDCode = 0;
 		public Byte ObjedctID = 0;
 
