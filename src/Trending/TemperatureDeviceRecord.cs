@@ -27,7 +27,7 @@ namespace LoadBankUI.Trending
             set
             {
                 // Only the first element of the converted value is kept as the stored date.
-                uiEntryDate = (uint)ByteManip.ConvertFromNET(value)[0];
+                uiEntryDate = ByteManip.ConvertFromNET(value)[0];
             }
         }
 
@@ -48,14 +48,14 @@ namespace LoadBankUI.Trending
         {
             List<byte> tr = new List<byte>();
             tr.AddRange(BitConverter.GetBytes(uiEntryDate));
-            tr.Add((byte)EntryType);
+            tr.Add(EntryType);
             if (EntryType == (byte)EntryTypeEnum.LogInterval)
             {
-                tr.AddRange(BitConverter.GetBytes((UInt32)LogIntervalMS));
+                tr.AddRange(BitConverter.GetBytes(LogIntervalMS));
             }
             else if (EntryType == (byte)EntryTypeEnum.RegularReading)
             {
-                tr.AddRange(BitConverter.GetBytes((UInt32)ProbeID));
+                tr.AddRange(BitConverter.GetBytes(ProbeID));
                 tr.AddRange(BitConverter.GetBytes(TemperatureValueF));
             }
             return tr.ToArray();
