@@ -27,7 +27,7 @@ namespace LoadBankUI.Trending
             }
             set
             {
-                uiEntryDate = (uint)ByteManip.ConvertFromNET(value)[0];
+                uiEntryDate = ByteManip.ConvertFromNET(value)[0];
             }
         }
 
