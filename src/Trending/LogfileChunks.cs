@@ -294,7 +294,7 @@ namespace LoadBankUI.Trending
 			// These are set explicitly after Clear so the values this source lacks are the same on
 			// every record it produces.
 			obj.IO = 0;
-			obj.Alarms = (uint)_sr.Alarms;
+			obj.Alarms = _sr.Alarms;
 			obj.ExtendedOutputs = 0;
 			obj.ExtendedInputs = 0;
 			obj.OnBoardTemp = double.NaN;
