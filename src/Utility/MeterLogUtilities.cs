@@ -150,13 +150,13 @@ namespace LoadBankUI.Utility
                 
                 if (m.isLogInterval)
                 {
-                    AppendLogInterval((int)m.OptionalLogIntervalSecs, aryFiles);
+                    AppendLogInterval(m.OptionalLogIntervalSecs, aryFiles);
                     continue;
                 }
                 //also maybe used... 2022.06.25
                 else if (m.isLogInterval2)
                 {
-                    AppendLogInterval((int)m.OptionalLogIntervalSecs2, aryFiles);
+                    AppendLogInterval(m.OptionalLogIntervalSecs2, aryFiles);
                     continue;
                 }
 
@@ -191,12 +191,12 @@ namespace LoadBankUI.Utility
                 // file, at that point in the row order.
                 if (m.isLogInterval)
                 {
-                    AppendLogInterval((int)m.OptionalLogIntervalSecs, aryDerived);
+                    AppendLogInterval(m.OptionalLogIntervalSecs, aryDerived);
                     continue;
                 }
                 else if (m.isLogInterval2) //also maybe used... 2022.06.25
                 {
-                    AppendLogInterval((int)m.OptionalLogIntervalSecs2, aryDerived);
+                    AppendLogInterval(m.OptionalLogIntervalSecs2, aryDerived);
                     continue;
                 }
                 // The channel mapping is not in numeric order: V1 takes AB, V2 takes CA and V5
