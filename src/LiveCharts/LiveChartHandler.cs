@@ -144,7 +144,7 @@ namespace LoadBankUI.LiveCharts
                 var aLBNode = aNode as LoadbankTCPThreadConnection;
                 if (aLBNode != null)
                 {
-                    var aLB = aLBNode as LoadbankTCPThreadConnection;
+                    var aLB = aLBNode;
                     if (aLB != null)
                     {
                         bool isLoggable = Nodes.isLoggableUnit(aLB, false);
@@ -569,13 +569,13 @@ namespace LoadBankUI.LiveCharts
                         }
 
                         ent.MeasuredAvgVolts = (float)lpd.AverageVoltage;
-                        ent.MeasuredL1L2Volts = (float)lpd.VoltsAB;
-                        ent.MeasuredL2L3Volts = (float)lpd.VoltsBC;
-                        ent.MeasuredL3L1Volts = (float)lpd.VoltsCA;
-                        ent.MeasuredL1Amps = (float)lpd.CurrentA;
-                        ent.MeasuredL2Amps = (float)lpd.CurrentB;
-                        ent.MeasuredL3Amps = (float)lpd.CurrentC;
-                        ent.MeasuredFrequency = (float)lpd.Frequency;
+                        ent.MeasuredL1L2Volts = lpd.VoltsAB;
+                        ent.MeasuredL2L3Volts = lpd.VoltsBC;
+                        ent.MeasuredL3L1Volts = lpd.VoltsCA;
+                        ent.MeasuredL1Amps = lpd.CurrentA;
+                        ent.MeasuredL2Amps = lpd.CurrentB;
+                        ent.MeasuredL3Amps = lpd.CurrentC;
+                        ent.MeasuredFrequency = lpd.Frequency;
 
                         atList.Add(ent);
 
