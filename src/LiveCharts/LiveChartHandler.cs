@@ -238,15 +238,15 @@ namespace LoadBankUI.LiveCharts
 
 
             // 3) Prune Times "Now - 60 Minutes" <= dict[timekey] < "Now" daytime date keys
-            DateTime tsNow = System.DateTime.Now;
+            DateTime dtUpdateDone = System.DateTime.Now;
             // The cutoff is based on dtNow, the same stamp given to this tick's entries. With 60
             // minutes, anything stamped before Now minus 1 hour is dropped.
             DateTime dtOldestAllowed = dtNow.AddMinutes(-1 * TotalPastMinutesToKeep);
             int iPruned = Prune(dtOldestAllowed);
-            DateTime tfNow = System.DateTime.Now;
+            DateTime dtPruneDone = System.DateTime.Now;
 
-            tsLiveChartDataUpdate = tsNow - dtNow;
-            tsLiveChartPrune = tfNow - tsNow;
+            tsLiveChartDataUpdate = dtUpdateDone - dtNow;
+            tsLiveChartPrune = dtPruneDone - dtUpdateDone;
             // A console line is printed only when a new maximum duration is reached, not on every
             // tick.
             if (tsLiveChartDataUpdate > tsMaxLiveChartDataUpdate)
