@@ -112,7 +112,7 @@ namespace LoadBankUI.LiveCharts
                 // 1) Add data at 1 second period
                 if (((dtNow - dtLastDataPoint).TotalSeconds) >= 1.0)
                 {   // add a new LiveChart data chunk 
-                    LiveChartDickery();
+                    CollectLiveChartSamples();
                     dtLastDataPoint = dtNow;
                 }
 
@@ -127,7 +127,7 @@ namespace LoadBankUI.LiveCharts
         // The process of Delivering Current data To dicts and then Pruning Old is okay to be
         //  done without a background thread. starting it's own just-in-time timekeeping.
         //
-        public static void LiveChartDickery()
+        public static void CollectLiveChartSamples()
         {
             bool UpdatedProfileTime = false;
             bool PruningProfileTime = false;
@@ -262,11 +262,11 @@ namespace LoadBankUI.LiveCharts
 
             if (UpdatedProfileTime)
             {
-                Console.WriteLine($"{DateTime.Now.ToString()} ::: LiveChartDickery() = Update({actives.Length.ToString()}): {tsLiveChartDataUpdate.TotalMilliseconds.ToString()}ms");
+                Console.WriteLine($"{DateTime.Now.ToString()} ::: CollectLiveChartSamples() = Update({actives.Length.ToString()}): {tsLiveChartDataUpdate.TotalMilliseconds.ToString()}ms");
             }
             if (PruningProfileTime)
             {
-                Console.WriteLine($"{DateTime.Now.ToString()} ::: LiveChartDickery() = Prune({iPruned.ToString()}): {tsLiveChartPrune.TotalMilliseconds.ToString()}ms");
+                Console.WriteLine($"{DateTime.Now.ToString()} ::: CollectLiveChartSamples() = Prune({iPruned.ToString()}): {tsLiveChartPrune.TotalMilliseconds.ToString()}ms");
             }
         }
 
