@@ -168,7 +168,7 @@ namespace LoadBankUI.Http {
 
 		public static void ServerInfoJSON(StringBuilder sbJSON) {
 			DateTime dtToday = DateTime.Now;
-			UInt64 uSecondsTimeStamp = (ulong)dtToday.Subtract(dtEPOCH).TotalMilliseconds;
+			UInt64 uMillisecondsTimeStamp = (ulong)dtToday.Subtract(dtEPOCH).TotalMilliseconds;
 
 			TimeSpan tsLocalTimeZoneUTCOffset = TimeZone.CurrentTimeZone.GetUtcOffset(dtToday);
 			var UTCOffsetInSeconds = ((int)tsLocalTimeZoneUTCOffset.TotalSeconds);
@@ -179,7 +179,7 @@ namespace LoadBankUI.Http {
 			sbJSON.AppendLine("{");
 			sbJSON.AppendFormat("\"BuildCode\":\"{0}\"", dtBuild.ToString("o")).AppendLine();
 			sbJSON.AppendFormat(",\"DataTimestampHuman\": \"{0:yyyy-MM-dd HH:mm:ss}\"", dtToday).AppendLine(); //timestamp
-			sbJSON.AppendFormat(",\"DataTimestamp\": {0}", uSecondsTimeStamp).AppendLine(); //timestamp
+			sbJSON.AppendFormat(",\"DataTimestamp\": {0}", uMillisecondsTimeStamp).AppendLine(); //timestamp
 			sbJSON.AppendFormat(",\"TZOffset\": {0}", UTCOffsetInSeconds).AppendLine();
 			sbJSON.AppendFormat(",\"Uptime\": {0}", (uint)(dtToday - Program.StartupTime).TotalSeconds).AppendLine();
 			sbJSON.AppendFormat(",\"ModbusAssignedID\": \"{0}\"", SettingsHandler.ModbusServer.User_AssignedID.TrimEnd()).AppendLine();
