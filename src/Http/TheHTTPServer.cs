@@ -116,15 +116,15 @@ namespace LoadBankUI.Http {
 		}
 
 		public static byte[] GetFavIcon() {
-			byte[] abPNGBytes = new byte[0];
+			byte[] abICOBytes = new byte[0];
 			// Save to Bitmap to Stream and return byte array of the bitmap.
 			using(Icon iCloned = GetIconSized(Properties.Resources.LogoIcon, new Size(16, 16))) {
 				using(MemoryStream msT = new MemoryStream()) {
 					iCloned.Save(msT);
-					abPNGBytes = msT.ToArray();
+					abICOBytes = msT.ToArray();
 				}
 			}
-			return abPNGBytes;
+			return abICOBytes;
 		}
 
 		public static byte[] GetLogo() {
