@@ -882,15 +882,15 @@ namespace LoadBankUI.Http {
 						Array.Reverse(arrFilesInfo);
 					}
 					sbHTML.AppendLine("<tbody id=\"tblFiles\">");
-					foreach(var returnValue in arrFilesInfo) {
-						string ssName = returnValue.Name;
+					foreach(var fi in arrFilesInfo) {
+						string ssName = fi.Name;
 						string pathLocal = htmlDirectoryStart + ssName;
 
 						sbHTML.AppendLine("<tr>");
 						sbHTML.AppendFormat("<td><a href=\"{0}\">{1}</a><br/></td>", pathLocal, ssName).AppendLine();
 
 						var strUnit = "bytes";
-						double len = returnValue.Length;
+						double len = fi.Length;
 						if(len < 1024) {
 							sbHTML.Append("<td> " + ((long)len).ToString() + " " + strUnit + " </td>");
 						} else {
@@ -901,7 +901,7 @@ namespace LoadBankUI.Http {
 							sbHTML.Append( "<td> " + len.ToString("N2") + " " + strUnit + " </td>");
 						}
 						sbHTML.Append("<td>");
-						sbHTML.Append(returnValue.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"));
+						sbHTML.Append(fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"));
 						sbHTML.AppendLine("</td>");
 						sbHTML.AppendLine("</tr>");
 					}
