@@ -380,7 +380,7 @@ namespace LoadBankUI.Trending
 			};
 			FileClass bt = cta.TheFile;
 			byte[] binryData = new byte[] { };
-			int ByteWritten = 0;
+			int BytesRead = 0;
 			uint uiEntryDate = 0;
 			EntryTypeEnum entryType = EntryTypeEnum.Empty;
 			bool no_error_found_so_far = true;
@@ -396,24 +396,24 @@ namespace LoadBankUI.Trending
 					if (length > 0)
 					{
 						binryData = new byte[length];
-						while (ByteWritten < length)
+						while (BytesRead < length)
 						{
 							cta.ct.ThrowIfCancellationRequested();
 							// Reads in a loop because FileStream.Read can return fewer bytes than
 							// requested.
-							int nb = fs.Read(binryData, ByteWritten, binryData.Length - ByteWritten);
+							int nb = fs.Read(binryData, BytesRead, binryData.Length - BytesRead);
 							if (nb == 0)
 							{
 								break;
 							}
 
-							ByteWritten += nb;
+							BytesRead += nb;
 						}
 					}
 				}
 				cta.AppendProgress(null, "...");
 
-				if (ByteWritten > 0)
+				if (BytesRead > 0)
 				{
 					int index_read = 0;
 					int parse = bt.cfHeader.TryParse(binryData, index_read);
@@ -429,7 +429,7 @@ namespace LoadBankUI.Trending
 
 						//Create a big block of records
 						//Tiania2 format can have variable sized entries
-						while (no_error_found_so_far && (PeekData <= (ByteWritten - 5)))
+						while (no_error_found_so_far && (PeekData <= (BytesRead - 5)))
 						{
 							cta.ct.ThrowIfCancellationRequested();
 							uiEntryDate = BitConverter.ToUInt32(binryData, PeekData);
@@ -538,7 +538,7 @@ namespace LoadBankUI.Trending
 								no_error_found_so_far = false;
 							}
 
-							int _NewProgress = (int)(((double)PeekData / (double)ByteWritten) * 1000);
+							int _NewProgress = (int)(((double)PeekData / (double)BytesRead) * 1000);
 							if (_NewProgress > (LastProgress + 10))//Only report every 1%
 							{
 								cta.AppendProgress(null, (_NewProgress / 10d).ToString() + "%");
