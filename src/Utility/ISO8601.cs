@@ -338,17 +338,17 @@ namespace LoadBankUI.Utility {
 
             int wd = dayofpassigyear % 7;
 
-            int week2 = 0;
+            int checkYear = 0;
 
             year = mytm.Year;
             week = dayofpassigyear / 7;
             if (week == 0) {
-                week2 = mytm.Year - 1;
-                week = (wd + isleap(week2) >= 6) ? 53 : 52;
+                checkYear = mytm.Year - 1;
+                week = (wd + isleap(checkYear) >= 6) ? 53 : 52;
                 year--;
             } else if (week == 53) {
-                week2 = mytm.Year;
-                if (wd > isleap(week2)) {
+                checkYear = mytm.Year;
+                if (wd > isleap(checkYear)) {
                     week = 1;
                     year++;
                 }
