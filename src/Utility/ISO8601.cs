@@ -73,10 +73,9 @@ namespace LoadBankUI.Utility {
             int month = thedt.Month;
             int yr = thedt.Year;
             int d = TheDayOfWeek(thedt);
-            int doy = day;
             int m = month;
             int y = yr;
-            int dyear = TheDayOfYear(y, m, doy);
+            int dyear = TheDayOfYear(y, m, day);
 
             // YD is the day-of-year of this week's Monday, which is zero or less for days in a
             // week begun in the previous year.
