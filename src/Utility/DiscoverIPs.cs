@@ -70,7 +70,7 @@ namespace LoadBankUI.Utility {
             return NumAddr;
         }
         public static NetworkAndIP[] GetAllAvailableNetworkIPs( bool IncludeDown = false, bool IncludeLoopback = false) {
-            List<NetworkAndIP> ipstr = new List<NetworkAndIP>();
+            List<NetworkAndIP> networkIPs = new List<NetworkAndIP>();
             NetworkInterface[] NICs = NetworkInterface.GetAllNetworkInterfaces();
             foreach (NetworkInterface n in NICs) {
                 // Non-short-circuit operators are used, but every operand is a plain bool, so the
@@ -83,13 +83,13 @@ namespace LoadBankUI.Utility {
                         // Only IPv4 entries are kept, because the mask and range helpers assume
                         // four address bytes.
                         if (UnicastIPAddressInformation.Address.AddressFamily == System.Net.Sockets.AddressFamily.InterNetwork) {
-                            ipstr.Add(new NetworkAndIP(n, UnicastIPAddressInformation.Address, UnicastIPAddressInformation.IPv4Mask));
+                            networkIPs.Add(new NetworkAndIP(n, UnicastIPAddressInformation.Address, UnicastIPAddressInformation.IPv4Mask));
                         }
                     }
                 }
 
             }
-            return ipstr.ToArray();
+            return networkIPs.ToArray();
         }
     }
 }
