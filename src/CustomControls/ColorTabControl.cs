@@ -134,7 +134,7 @@ namespace NorvoRo.CustomControls
                 TabPage       tp     = thisControl.TabPages[e.Index];
                 bool          IsOpen = false;
                 Color         BC     = thisControl._TabHeaderBackColor;
-                Color         SRC    = Color.Orange;
+                Color         OpenMarkerColor = Color.Orange;
                 // These defaults stay whenever e.State is not exactly None or Selected. State is a
                 // flags value and the switch matches whole values only.
                 Color         FC     = Color.Black;
@@ -171,7 +171,7 @@ namespace NorvoRo.CustomControls
 
                 // The brushes are made for each draw call and disposed at the end of this branch.
                 SolidBrush sbBack = new SolidBrush(BC);
-                SolidBrush sbIsSelectedRed = new SolidBrush(SRC);
+                SolidBrush sbOpenMarker = new SolidBrush(OpenMarkerColor);
                 SolidBrush sbFore = new SolidBrush(FC);
                 SolidBrush sbTabPage = new SolidBrush(TabPageColor);
 
@@ -182,7 +182,7 @@ namespace NorvoRo.CustomControls
                 if ( IsOpen)
                 {
                     //draw an orange circle in the top left corner of the tab header
-                    e.Graphics.FillEllipse(sbIsSelectedRed, IconRect);
+                    e.Graphics.FillEllipse(sbOpenMarker, IconRect);
                 }
 
                 e.Graphics.DrawString(txt, e.Font, sbFore, TextRect);
@@ -200,7 +200,7 @@ namespace NorvoRo.CustomControls
 
                 //cleanup
                 sbBack.Dispose();
-                sbIsSelectedRed.Dispose();
+                sbOpenMarker.Dispose();
                 sbFore.Dispose();
                 sbTabPage.Dispose();
             }
