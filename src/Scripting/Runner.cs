@@ -78,8 +78,8 @@ namespace LoadBankUI.Scripting
 							LoadSharingAlgorithm tmpLSA = sra.LSA;
 
 							var gpList = Poller.GetGroupConnections(gpName);
-							var stupidComparer = new MyLoadbankOrdering(tmpLSA, go);
-							gpList.Sort(stupidComparer);
+							var loadbankOrdering = new MyLoadbankOrdering(tmpLSA, go);
+							gpList.Sort(loadbankOrdering);
 
 							GroupCollectionOptions collectOptions =
 								new GroupCollectionOptions(tmpLSA, kW, kVAR)
@@ -116,7 +116,7 @@ namespace LoadBankUI.Scripting
 									LoadbankTCPThreadConnection ltcp = pair.con as LoadbankTCPThreadConnection;
 									if (ltcp != null)
 									{
-										bool UseSoulSwitchingMethod = ltcp.LastModel.UseSetPowerWithSetIO;
+										bool UseSetPowerWithSetIO = ltcp.LastModel.UseSetPowerWithSetIO;
 
 										uint tmpUseIO = pair.SwitchIO;
 
@@ -126,17 +126,17 @@ namespace LoadBankUI.Scripting
 										// When power is set alongside the IO state, the switch
 										// needs no separate delay because the power command
 										// carries it.
-										uint MagicIOSoleyOperationDelay =
-											UseSoulSwitchingMethod ? 0 : MULTIBANKREGISTERDELAY_SwitchDelay;
+										uint ioDelayMS =
+											UseSetPowerWithSetIO ? 0 : MULTIBANKREGISTERDELAY_SwitchDelay;
 
 										// One count per switch command; the connection is expected
 										// to signal it when the command completes.
 										loadSyncrEvents.AddCount(); // 1
 
 										ResultStatus rs =
-											ltcp.SetIOState(tmpUseIO, MagicIOSoleyOperationDelay, loadSyncrEvents);
+											ltcp.SetIOState(tmpUseIO, ioDelayMS, loadSyncrEvents);
 
-										if (UseSoulSwitchingMethod)
+										if (UseSetPowerWithSetIO)
 										{
 											// A second count covers the power command, so this
 											// unit adds two counts in total.
