@@ -75,7 +75,7 @@ namespace LoadBankUI
                 OutStr += string.Format("Range: [{0:0.0} to {1:0.0}]\r\n", lsci.RangeLow, lsci.RangeHigh);
                 OutStr += string.Format("Alarm: [{0:0.0} to {1:0.0}]\r\n", lsci.AlarmLow, lsci.AlarmHigh);
             }
-            uE(tbSensorConfigItemDetail, OutStr);
+            SetTextThreadSafe(tbSensorConfigItemDetail, OutStr);
         }
         #endregion MyRegion SensorInterects
 

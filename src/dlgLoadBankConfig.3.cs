@@ -634,7 +634,7 @@ namespace LoadBankUI
                         }
                     }
                 }
-                uE(tbSensorConfigItemDetail, detailString);
+                SetTextThreadSafe(tbSensorConfigItemDetail, detailString);
             }
         }
 

@@ -50,7 +50,7 @@ namespace LoadBankUI.Dialogs
         /// <summary>
         /// Updates a control's text, on the control's own thread when called from another.
         /// </summary>
-        protected void uE(Control c, string text)
+        protected void SetTextThreadSafe(Control c, string text)
         {
             if (c.InvokeRequired) { c.BeginInvoke((Action)(() => c.Text = text)); }
             else { c.Text = text; }
