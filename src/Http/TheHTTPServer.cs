@@ -116,15 +116,15 @@ namespace LoadBankUI.Http {
 		}
 
 		public static byte[] GetFavIcon() {
-			byte[] abPNGBytes = new byte[0];
+			byte[] abICOBytes = new byte[0];
 			// Save to Bitmap to Stream and return byte array of the bitmap.
 			using(Icon iCloned = GetIconSized(Properties.Resources.LogoIcon, new Size(16, 16))) {
 				using(MemoryStream msT = new MemoryStream()) {
 					iCloned.Save(msT);
-					abPNGBytes = msT.ToArray();
+					abICOBytes = msT.ToArray();
 				}
 			}
-			return abPNGBytes;
+			return abICOBytes;
 		}
 
 		public static byte[] GetLogo() {
@@ -168,7 +168,7 @@ namespace LoadBankUI.Http {
 
 		public static void ServerInfoJSON(StringBuilder sbJSON) {
 			DateTime dtToday = DateTime.Now;
-			UInt64 uSecondsTimeStamp = (ulong)dtToday.Subtract(dtEPOCH).TotalMilliseconds;
+			UInt64 uMillisecondsTimeStamp = (ulong)dtToday.Subtract(dtEPOCH).TotalMilliseconds;
 
 			TimeSpan tsLocalTimeZoneUTCOffset = TimeZone.CurrentTimeZone.GetUtcOffset(dtToday);
 			var UTCOffsetInSeconds = ((int)tsLocalTimeZoneUTCOffset.TotalSeconds);
@@ -179,7 +179,7 @@ namespace LoadBankUI.Http {
 			sbJSON.AppendLine("{");
 			sbJSON.AppendFormat("\"BuildCode\":\"{0}\"", dtBuild.ToString("o")).AppendLine();
 			sbJSON.AppendFormat(",\"DataTimestampHuman\": \"{0:yyyy-MM-dd HH:mm:ss}\"", dtToday).AppendLine(); //timestamp
-			sbJSON.AppendFormat(",\"DataTimestamp\": {0}", uSecondsTimeStamp).AppendLine(); //timestamp
+			sbJSON.AppendFormat(",\"DataTimestamp\": {0}", uMillisecondsTimeStamp).AppendLine(); //timestamp
 			sbJSON.AppendFormat(",\"TZOffset\": {0}", UTCOffsetInSeconds).AppendLine();
 			sbJSON.AppendFormat(",\"Uptime\": {0}", (uint)(dtToday - Program.StartupTime).TotalSeconds).AppendLine();
 			sbJSON.AppendFormat(",\"ModbusAssignedID\": \"{0}\"", SettingsHandler.ModbusServer.User_AssignedID.TrimEnd()).AppendLine();
@@ -882,15 +882,15 @@ namespace LoadBankUI.Http {
 						Array.Reverse(arrFilesInfo);
 					}
 					sbHTML.AppendLine("<tbody id=\"tblFiles\">");
-					foreach(var returnValue in arrFilesInfo) {
-						string ssName = returnValue.Name;
+					foreach(var fi in arrFilesInfo) {
+						string ssName = fi.Name;
 						string pathLocal = htmlDirectoryStart + ssName;
 
 						sbHTML.AppendLine("<tr>");
 						sbHTML.AppendFormat("<td><a href=\"{0}\">{1}</a><br/></td>", pathLocal, ssName).AppendLine();
 
 						var strUnit = "bytes";
-						double len = returnValue.Length;
+						double len = fi.Length;
 						if(len < 1024) {
 							sbHTML.Append("<td> " + ((long)len).ToString() + " " + strUnit + " </td>");
 						} else {
@@ -901,7 +901,7 @@ namespace LoadBankUI.Http {
 							sbHTML.Append( "<td> " + len.ToString("N2") + " " + strUnit + " </td>");
 						}
 						sbHTML.Append("<td>");
-						sbHTML.Append(returnValue.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"));
+						sbHTML.Append(fi.LastWriteTime.ToString("yyyy-MM-dd HH:mm:ss"));
 						sbHTML.AppendLine("</td>");
 						sbHTML.AppendLine("</tr>");
 					}

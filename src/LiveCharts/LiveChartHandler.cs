@@ -112,7 +112,7 @@ namespace LoadBankUI.LiveCharts
                 // 1) Add data at 1 second period
                 if (((dtNow - dtLastDataPoint).TotalSeconds) >= 1.0)
                 {   // add a new LiveChart data chunk 
-                    LiveChartDickery();
+                    CollectLiveChartSamples();
                     dtLastDataPoint = dtNow;
                 }
 
@@ -127,7 +127,7 @@ namespace LoadBankUI.LiveCharts
         // The process of Delivering Current data To dicts and then Pruning Old is okay to be
         //  done without a background thread. starting it's own just-in-time timekeeping.
         //
-        public static void LiveChartDickery()
+        public static void CollectLiveChartSamples()
         {
             bool UpdatedProfileTime = false;
             bool PruningProfileTime = false;
@@ -144,7 +144,7 @@ namespace LoadBankUI.LiveCharts
                 var aLBNode = aNode as LoadbankTCPThreadConnection;
                 if (aLBNode != null)
                 {
-                    var aLB = aLBNode as LoadbankTCPThreadConnection;
+                    var aLB = aLBNode;
                     if (aLB != null)
                     {
                         bool isLoggable = Nodes.isLoggableUnit(aLB, false);
@@ -238,15 +238,15 @@ namespace LoadBankUI.LiveCharts
 
 
             // 3) Prune Times "Now - 60 Minutes" <= dict[timekey] < "Now" daytime date keys
-            DateTime tsNow = System.DateTime.Now;
+            DateTime dtUpdateDone = System.DateTime.Now;
             // The cutoff is based on dtNow, the same stamp given to this tick's entries. With 60
             // minutes, anything stamped before Now minus 1 hour is dropped.
             DateTime dtOldestAllowed = dtNow.AddMinutes(-1 * TotalPastMinutesToKeep);
             int iPruned = Prune(dtOldestAllowed);
-            DateTime tfNow = System.DateTime.Now;
+            DateTime dtPruneDone = System.DateTime.Now;
 
-            tsLiveChartDataUpdate = tsNow - dtNow;
-            tsLiveChartPrune = tfNow - tsNow;
+            tsLiveChartDataUpdate = dtUpdateDone - dtNow;
+            tsLiveChartPrune = dtPruneDone - dtUpdateDone;
             // A console line is printed only when a new maximum duration is reached, not on every
             // tick.
             if (tsLiveChartDataUpdate > tsMaxLiveChartDataUpdate)
@@ -262,11 +262,11 @@ namespace LoadBankUI.LiveCharts
 
             if (UpdatedProfileTime)
             {
-                Console.WriteLine($"{DateTime.Now.ToString()} ::: LiveChartDickery() = Update({actives.Length.ToString()}): {tsLiveChartDataUpdate.TotalMilliseconds.ToString()}ms");
+                Console.WriteLine($"{DateTime.Now.ToString()} ::: CollectLiveChartSamples() = Update({actives.Length.ToString()}): {tsLiveChartDataUpdate.TotalMilliseconds.ToString()}ms");
             }
             if (PruningProfileTime)
             {
-                Console.WriteLine($"{DateTime.Now.ToString()} ::: LiveChartDickery() = Prune({iPruned.ToString()}): {tsLiveChartPrune.TotalMilliseconds.ToString()}ms");
+                Console.WriteLine($"{DateTime.Now.ToString()} ::: CollectLiveChartSamples() = Prune({iPruned.ToString()}): {tsLiveChartPrune.TotalMilliseconds.ToString()}ms");
             }
         }
 
@@ -569,13 +569,13 @@ namespace LoadBankUI.LiveCharts
                         }
 
                         ent.MeasuredAvgVolts = (float)lpd.AverageVoltage;
-                        ent.MeasuredL1L2Volts = (float)lpd.VoltsAB;
-                        ent.MeasuredL2L3Volts = (float)lpd.VoltsBC;
-                        ent.MeasuredL3L1Volts = (float)lpd.VoltsCA;
-                        ent.MeasuredL1Amps = (float)lpd.CurrentA;
-                        ent.MeasuredL2Amps = (float)lpd.CurrentB;
-                        ent.MeasuredL3Amps = (float)lpd.CurrentC;
-                        ent.MeasuredFrequency = (float)lpd.Frequency;
+                        ent.MeasuredL1L2Volts = lpd.VoltsAB;
+                        ent.MeasuredL2L3Volts = lpd.VoltsBC;
+                        ent.MeasuredL3L1Volts = lpd.VoltsCA;
+                        ent.MeasuredL1Amps = lpd.CurrentA;
+                        ent.MeasuredL2Amps = lpd.CurrentB;
+                        ent.MeasuredL3Amps = lpd.CurrentC;
+                        ent.MeasuredFrequency = lpd.Frequency;
 
                         atList.Add(ent);
 

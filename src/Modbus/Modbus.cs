@@ -436,7 +436,7 @@ namespace NorvoRo.Modbus
 			res.Length = 3;  // UNIT ADDRESS + FUNCTION CODE + EXCEPTION CODE
 
 			res.UnitAddress = this.UnitAddress;
-			Byte msgsrc = Message.Length == 0 ? (byte)0 : (byte)Message[0];
+			Byte msgsrc = Message.Length == 0 ? (byte)0 : Message[0];
 			res.Message = ModbusTCP.CreateErrorPDU((FunctionCode)msgsrc, ec);
 			return res;
 		}
@@ -476,7 +476,7 @@ namespace NorvoRo.Modbus
 		public static ModbusTCP CreateHoldingRegisterResponse(UInt16 TransactionID, Byte DeviceAddress, byte[] msgdata)
 		{
 			List<byte> data = new List<byte>();
-			data.Add(0x03);  // respond with holding registers / output registers
+			data.Add((byte)FunctionCode.READ_HOLDING_REGISTERS);  // respond with holding registers / output registers
 			data.Add((byte)msgdata.Length);  // byte count
 			data.AddRange(msgdata);
 
@@ -491,7 +491,7 @@ namespace NorvoRo.Modbus
 		public static ModbusTCP CreateInputRegisterResponse(UInt16 TransactionID, Byte DeviceAddress, byte[] msgdata)
 		{
 			List<byte> data = new List<byte>();
-			data.Add(0x04);  // respond with input registers
+			data.Add((byte)FunctionCode.READ_INPUT_REGISTERS);  // respond with input registers
 			data.Add((byte)msgdata.Length);  // byte count
 			data.AddRange(msgdata);
 
@@ -528,12 +528,11 @@ namespace NorvoRo.Modbus
 
 		public static ModbusTCP CreateReadHoldingRequest(UInt16 TransactionID, Byte DeviceAddress, ReadHoldingRequestPDU reqPDU)
 		{
-			ReadHoldingRequestPDU writeData = reqPDU;
 			ModbusTCP res = new ModbusTCP();
 			res.TransactionID = TransactionID;
 			res.Protocol = 0;
 			res.UnitAddress = DeviceAddress;
-			res.Message = writeData.ToBytes();
+			res.Message = reqPDU.ToBytes();
 
 			res.Length = (UInt16)(1 + res.Message.Length);
 			return res;
@@ -542,12 +541,11 @@ namespace NorvoRo.Modbus
 
 		public static ModbusTCP CreateWriteMultipleRequest(UInt16 TransactionID, Byte DeviceAddress, WriteMultipleRequestPDU reqPDU)
 		{
-			WriteMultipleRequestPDU writeData = reqPDU;
 			ModbusTCP res = new ModbusTCP();
 			res.TransactionID = TransactionID;
 			res.Protocol = 0;
 			res.UnitAddress = DeviceAddress;
-			res.Message = writeData.ToBytes();
+			res.Message = reqPDU.ToBytes();
 
 			res.Length = (UInt16)(1 + res.Message.Length);
 			return res;

@@ -154,8 +154,8 @@ namespace LoadBankUI.ModbusServer
 
 				// Waits up to 1.8 seconds; the socket is only closed here when the thread had to
 				// be aborted, since a normal exit closes it in ThreadWorker.
-				var bNoJoin = t.Join(tsThreadStop);
-				if( (!bNoJoin) && ( t.ThreadState == System.Threading.ThreadState.Running ) )
+				var joined = t.Join(tsThreadStop);
+				if( (!joined) && ( t.ThreadState == System.Threading.ThreadState.Running ) )
 				{
 					t.Abort();
 					DisconnectSocket( );
@@ -245,9 +245,9 @@ namespace LoadBankUI.ModbusServer
 						else
 						{
 							// otherwise there is data to read, and socket is being nice
-							if(my_sock.Available >= 7) // read partial header
+							if(my_sock.Available >= NorvoRo.Modbus.ModbusTCP.MinSize) // read partial header
 							{
-								var bufTCP = new byte[ 7 ];
+								var bufTCP = new byte[ NorvoRo.Modbus.ModbusTCP.MinSize ];
 								var RecCountTCP = my_sock.Receive( bufTCP );
 								var mtcp = new NorvoRo.Modbus.ModbusTCP( );
 								mtcp.ParseBytes( bufTCP, 0 );
@@ -283,7 +283,7 @@ namespace LoadBankUI.ModbusServer
 
 						// Each pass waits 1 ms, or returns at once once stopping is signalled; the
 						// event is never reset, so a restart would spin.
-						var bNoJoin = mreTimeToEnd.WaitOne(this.tsLoopSleep);
+						mreTimeToEnd.WaitOne(this.tsLoopSleep);
 					}
 				}
 				catch(Exception e)
@@ -319,8 +319,8 @@ namespace LoadBankUI.ModbusServer
 			while( ThreadKeepGoing )
 			{
 				// Waits up to 1 ms for a pending connection so the stop flag is checked often.
-				var t1 = _sock.Poll(1000, SelectMode.SelectRead);
-				if( t1 )
+				var connectionPending = _sock.Poll(1000, SelectMode.SelectRead);
+				if( connectionPending )
 				{
 					var argChild = new ChildArgument();
 					argChild.s = _sock.Accept();

@@ -73,10 +73,9 @@ namespace LoadBankUI.Utility {
             int month = thedt.Month;
             int yr = thedt.Year;
             int d = TheDayOfWeek(thedt);
-            int doy = day;
             int m = month;
             int y = yr;
-            int dyear = TheDayOfYear(y, m, doy);
+            int dyear = TheDayOfYear(y, m, day);
 
             // YD is the day-of-year of this week's Monday, which is zero or less for days in a
             // week begun in the previous year.
@@ -338,17 +337,17 @@ namespace LoadBankUI.Utility {
 
             int wd = dayofpassigyear % 7;
 
-            int week2 = 0;
+            int checkYear = 0;
 
             year = mytm.Year;
             week = dayofpassigyear / 7;
             if (week == 0) {
-                week2 = mytm.Year - 1;
-                week = (wd + isleap(week2) >= 6) ? 53 : 52;
+                checkYear = mytm.Year - 1;
+                week = (wd + isleap(checkYear) >= 6) ? 53 : 52;
                 year--;
             } else if (week == 53) {
-                week2 = mytm.Year;
-                if (wd > isleap(week2)) {
+                checkYear = mytm.Year;
+                if (wd > isleap(checkYear)) {
                     week = 1;
                     year++;
                 }

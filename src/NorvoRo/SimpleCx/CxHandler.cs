@@ -56,7 +56,7 @@ namespace NorvoRo.SimpleCx
             cCxHandler(Context, ipaddress, RX_SOFTWARE_PORT, null);
         }
 
-        public CxHandler(SynchronizationContext Context, string ipaddress, ushort port, AutoResetEvent tware)
+        public CxHandler(SynchronizationContext Context, string ipaddress, ushort port, AutoResetEvent setupDone)
         {
             IPAddress ip;
             // A string that does not parse still starts the thread, aimed at IPAddress.None, so
@@ -65,15 +65,15 @@ namespace NorvoRo.SimpleCx
             {
                 ip = IPAddress.None;
             }
-            cCxHandler(Context, ip, port, tware);
+            cCxHandler(Context, ip, port, setupDone);
         }
 
-        private void cCxHandler(SynchronizationContext Context, IPAddress ipaddress, ushort port, AutoResetEvent tware)
+        private void cCxHandler(SynchronizationContext Context, IPAddress ipaddress, ushort port, AutoResetEvent setupDone)
         {
             this.UIContext = Context;
             this._ipaddress = ipaddress;
             this._port = port;
-            CxThreadArgument arg = new CxThreadArgument(tware);
+            CxThreadArgument arg = new CxThreadArgument(setupDone);
             StartThread(arg);
         }
         #endregion
@@ -227,7 +227,7 @@ namespace NorvoRo.SimpleCx
         /// If the ip is not responding, or not speaking the Loadbank RX protocol, it
         /// will return SystemType.Invalid.
         /// </summary>
-        public static CxCommands.SystemType IsolatedGetSystemType(IPAddress ip, out int SocketErrorCode, int ConnectTimeoutMS=1500)
+        public static CxCommands.SystemType IsolatedGetSystemType(IPAddress ip, out int SocketErrorCode, int ConnectTimeoutMS=CONNECT_TIMEOUT_MS)
         {
             CxCommands.SystemType ret = CxCommands.SystemType.Invalid;
             // A separate short-lived socket is used so the type can be checked before, or apart
@@ -236,15 +236,15 @@ namespace NorvoRo.SimpleCx
             SocketErrorCode = Communication.TimeoutConnectWithErrorCode(tempsocket, ip, RX_SOFTWARE_PORT, ConnectTimeoutMS);
             if (tempsocket.Connected)
             {
-                int bigEnum32;
-                ResultStatus ok = CxCommands.GetSystemType(tempsocket, out bigEnum32);
+                int sysType;
+                ResultStatus ok = CxCommands.GetSystemType(tempsocket, out sysType);
                 if (ok == ResultStatus.SUCCESSFUL)
                 {
                     // A reply that matches no known value gives Unknown, so a device that answers
                     // but is not recognised differs from no answer, which gives Invalid.
-                    if (Enum.IsDefined(typeof(CxCommands.SystemType), bigEnum32))
+                    if (Enum.IsDefined(typeof(CxCommands.SystemType), sysType))
                     {
-                        ret = (CxCommands.SystemType)bigEnum32;
+                        ret = (CxCommands.SystemType)sysType;
                     }
                     else
                     {
@@ -408,12 +408,12 @@ namespace NorvoRo.SimpleCx
                     string filename = "FieldNotes.lgd";
                     // The running total is passed as the read offset, so each page starts where
                     // the last one ended; 512 bytes then 300 bytes give offsets 0, 512, 812.
-                    uint pagesize = 0;
+                    uint offset = 0;
                     ResultStatus temprs = ResultStatus.SUCCESSFUL;
                     while (temprs == ResultStatus.SUCCESSFUL)
                     {
                         byte[] page = new byte[0];
-                        temprs = CxCommands.GetLogFile(this._sockASYNC, dir, filename, pagesize, out page);
+                        temprs = CxCommands.GetLogFile(this._sockASYNC, dir, filename, offset, out page);
                         // An empty page means the end of the file and stops the loop even if the
                         // status was success.
                         if (page.Length == 0)
@@ -422,7 +422,7 @@ namespace NorvoRo.SimpleCx
                         }
                         if (temprs == ResultStatus.SUCCESSFUL)
                         {
-                            pagesize += (uint)page.Length;
+                            offset += (uint)page.Length;
                             fieldnotes.AddRange(page);
                         }
                     }
@@ -509,18 +509,17 @@ namespace NorvoRo.SimpleCx
                 if (baseFieldNotes.Length >= 84)
                 {
                 //true condition will have at least 1 real (potential) fn entry in the existing payload
-                    List<byte> newFieldNotesHell = new List<byte>();
-                    newFieldNotesHell.AddRange(baseFieldNotes);
+                    List<byte> newFieldNotesFile = new List<byte>();
+                    newFieldNotesFile.AddRange(baseFieldNotes);
                     if (Additional != null)
                     {
                         if (Additional.Count > 0)
                         {
                             foreach (FieldNoteEntry fne in Additional)
                             {
-                                byte[] bufAdditional = fne.ToBytes();
                                 // New entries go after the existing bytes, so the file's current
                                 // contents come first.
-                                newFieldNotesHell.AddRange(bufAdditional);
+                                newFieldNotesFile.AddRange(fne.ToBytes());
                             }
                         }
                     }
@@ -532,14 +531,14 @@ namespace NorvoRo.SimpleCx
                         {
                             string fn = "FieldNotes.lgd";
                             // The whole file is sent in one call using the combined buffer.
-                            ResultStatus ret2 = CxCommands.SetLogFile(this._sockASYNC, dir, fn, newFieldNotesHell.ToArray());
+                            ResultStatus ret2 = CxCommands.SetLogFile(this._sockASYNC, dir, fn, newFieldNotesFile.ToArray());
                             if (ret2 == ResultStatus.SUCCESSFUL)
                             {
                                 ok = true;
                             }
                             else
                             {
-                                ConsoleWriteLine(this.TheIPAddress, "SetLogFile(" + dir + ", " + fn + ", " + newFieldNotesHell.Count.ToString() + ") = " + ret2.ToString());
+                                ConsoleWriteLine(this.TheIPAddress, "SetLogFile(" + dir + ", " + fn + ", " + newFieldNotesFile.Count.ToString() + ") = " + ret2.ToString());
                             }
                         }
                         else
