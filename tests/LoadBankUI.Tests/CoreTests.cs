@@ -82,7 +82,7 @@ namespace LoadBankUI.Tests
         [Fact]
         public void LoadStepIsTheBitAndEnumPositionFourAboveItsIndex()
         {
-            // Nodes.5.cs takes step i at position i + 4 of the values, UITheme.cs at bit 2^(i + 4).
+            // Nodes.Groups.GroupObject.cs takes step i at position i + 4 of the values, UITheme.cs at bit 2^(i + 4).
             Array values = Enum.GetValues(typeof(SoftIOBitMask));
             for (int i = 0; i < 16; i++)
             {

@@ -21,7 +21,7 @@ namespace LoadBankUI.Tests
             return aHardwareConfig.GetAConfigFromModelIndex((int)SupportedHWConfigs.Model2_2tap_105_2, ArbitraryStorage.FromBytes(stored.ToBytes()));
         }
 
-        // Switch i drives the SoftIOBitMask member at position i + 4 (Nodes.5.cs).
+        // Switch i drives the SoftIOBitMask member at position i + 4 (Nodes.Groups.GroupObject.cs).
         private static uint SwitchBit(int i)
         {
             return (uint)Enum.GetValues(typeof(SoftIOBitMask)).GetValue(i + 4);

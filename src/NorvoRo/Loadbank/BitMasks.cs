@@ -5,7 +5,7 @@ namespace NorvoRo.Loadbank
     /// <summary>
     /// Bits of a load bank's IO word, as it reports it in its payload and as SetIOState sends it.
     /// Below the load steps sit exactly four values, and the sixteen steps follow one bit each, so
-    /// step i of a tap is the value at position i + 4 of Enum.GetValues (Nodes.5.cs) and the bit
+    /// step i of a tap is the value at position i + 4 of Enum.GetValues (Nodes.Groups.GroupObject.cs) and the bit
     /// 2^(i + 4) (UITheme.cs). Names that stand for the same output share its value above the
     /// steps, where repeats in Enum.GetValues shift no step.
     /// </summary>

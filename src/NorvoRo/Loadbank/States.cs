@@ -45,7 +45,7 @@ namespace NorvoRo.Loadbank
         UCCA = UISaved,
         HasUICTrl = UISaved,
         /// <summary>Switch values typed on the UI and kept in the unit's arbitrary storage: a generic
-        /// unit, whose configs differ by those values (Nodes.3.cs compares them so).</summary>
+        /// unit, whose configs differ by those values (Nodes.CxsAndPollerTable.cs compares them so).</summary>
         Arbitrary = 3,
         LastArbitraryStorage = Arbitrary,
         UserUI = Arbitrary,

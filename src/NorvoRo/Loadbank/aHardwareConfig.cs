@@ -30,7 +30,7 @@ namespace NorvoRo.Loadbank
         /// <summary>Switches a tap holds at most (the config dialog's boxes per tap).</summary>
         internal const int MaxSwitches = 16;
 
-        /// <summary>Switch i is IO bit i + 4 (Nodes.5.cs, UITheme.UpdateSwitchVisuals).</summary>
+        /// <summary>Switch i is IO bit i + 4 (Nodes.Groups.GroupObject.cs, UITheme.UpdateSwitchVisuals).</summary>
         internal static uint SwitchBit(int i)
         {
             return 1u << (i + 4);

@@ -197,7 +197,7 @@ namespace Velterex.SigmaAPI
         }
 
         /// <summary>
-        /// The steps the group load selection picks from (Nodes.5.cs), at the operating tap: the
+        /// The steps the group load selection picks from (Nodes.Groups.GroupObject.cs), at the operating tap: the
         /// smallest step, doubled while the capacity lasts, then what is left as one step; first
         /// the watts, then the inductive VAR. Any multiple of the smallest step up to the
         /// capacity is then a pick of them, unless MAX_STEPS_PER_KIND cut the doubling short.

@@ -23,7 +23,7 @@ namespace NorvoRo.Loadbank.Extracted
 
     /// <summary>
     /// Sampling state of a Cx monitor, sent and read back as a 16-bit value. A monitor that
-    /// samples reports Run, which Nodes.3.cs tests as InvalidCompare.
+    /// samples reports Run, which Nodes.CxsAndPollerTable.cs tests as InvalidCompare.
     /// </summary>
     public enum MonitorSampleState : short
     {
