@@ -166,21 +166,6 @@ namespace LoadBankUI
             }
             return jsonMath;
         }
-        /// <summary>
-        /// Escapes text for a JSON string, so a quote or backslash in a name keeps the JSON valid.
-        /// </summary>
-        public static string EscapeJson(string s)
-        {
-            if (s == null) return "";
-            var sb = new System.Text.StringBuilder(s.Length);
-            foreach (char c in s)
-            {
-                if (c == '"' || c == '\\') sb.Append('\\').Append(c);
-                else if (c < 0x20) sb.AppendFormat("\\u{0:x4}", (int)c);
-                else sb.Append(c);
-            }
-            return sb.ToString();
-        }
 
         /// <summary>
         /// Device events arrive from the connection threads, so every access to the shared message

@@ -329,9 +329,9 @@ namespace LoadBankUI.LiveCharts
                     sb.Append(", ");
                 }
                 sb.Append("{ ");
-                sb.AppendFormat("\"ChannelName\": \"{0}\"", Nodes.EscapeJson(aChan.ChannelName));
+                sb.AppendFormat("\"ChannelName\": \"{0}\"", System.Web.HttpUtility.JavaScriptStringEncode(aChan.ChannelName));
                 sb.AppendFormat(", \"ColumnName\": \"{0}\"", aChan.ColumnName);
-                sb.AppendFormat(", \"UniqueID\": \"{0}\"", Nodes.EscapeJson(aChan.UniqueID));
+                sb.AppendFormat(", \"UniqueID\": \"{0}\"", System.Web.HttpUtility.JavaScriptStringEncode(aChan.UniqueID));
                 sb.AppendFormat(", \"WhatType\": \"{0}\"", aChan.WhatType); // LB, Group, Script
 
                 var myData = GetData(aChan);

@@ -34,7 +34,7 @@ namespace LoadBankUI.Http.REST
             sbJSON.AppendLine("{");
             // GroupName is escaped, so a quote or backslash in the name keeps the JSON
             // valid.
-            sbJSON.AppendFormat("\"GroupName\":\"{0}\"", Nodes.EscapeJson(this.GroupName));
+            sbJSON.AppendFormat("\"GroupName\":\"{0}\"", System.Web.HttpUtility.JavaScriptStringEncode(this.GroupName));
             sbJSON.AppendFormat(", \"VoltMode\":{0}", Nodes.D2J(VoltMode));
             sbJSON.AppendFormat(", \"TapPositionFrequency\":{0}", Nodes.D2J(TapPositionFrequency));
             sbJSON.AppendFormat(", \"RatedVoltage\":{0}", Nodes.D2J(RatedVoltage));
