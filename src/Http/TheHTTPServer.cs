@@ -448,21 +448,7 @@ namespace LoadBankUI.Http {
 							contentData = Encoding.ASCII.GetBytes(GetHTMLDirectoryListing(finalFilePath, htmlPath, sortColumn, directionStr));
 							contentContentType = "text/html";
 						} else if(figured == "File") {
-							using(var fs = new FileStream(finalFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-								int ContentLengthBytes = (int)fs.Length;
-								if(ContentLengthBytes > 0) {
-									contentData = new byte[ContentLengthBytes];
-									var iTotal = 0;
-									while(iTotal < ContentLengthBytes) {
-										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
-										if(iReadActual <= 0) {
-											Array.Resize(ref contentData, iTotal);
-											break;
-										}
-										iTotal += iReadActual;
-									}
-								}
-							}
+							contentData = ReadSharedFile(finalFilePath);
 							contentContentType = ContentTypeByExtension(finalFilePath);
 						} else {
 							contentData = Encoding.UTF8.GetBytes("404 - not found");
@@ -482,21 +468,7 @@ namespace LoadBankUI.Http {
 							contentData = Encoding.ASCII.GetBytes(GetHTMLDirectoryListing(finalFilePath, htmlPath, sortColumn, directionStr));
 							contentContentType = "text/html";
 						} else if(figured == "File") {
-							using(var fs = new FileStream(finalFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-								int ContentLengthBytes = (int)fs.Length;
-								if(ContentLengthBytes > 0) {
-									contentData = new byte[ContentLengthBytes];
-									var iTotal = 0;
-									while(iTotal < ContentLengthBytes) {
-										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
-										if(iReadActual <= 0) {
-											Array.Resize(ref contentData, iTotal);
-											break;
-										}
-										iTotal += iReadActual;
-									}
-								}
-							}
+							contentData = ReadSharedFile(finalFilePath);
 							contentContentType = ContentTypeByExtension(finalFilePath);
 						} else {
 							contentData = Encoding.UTF8.GetBytes("404 - not found");
@@ -516,21 +488,7 @@ namespace LoadBankUI.Http {
 							contentData = Encoding.ASCII.GetBytes(GetHTMLDirectoryListing(finalFilePath, htmlPath, sortColumn, directionStr));
 							contentContentType = "text/html";
 						} else if(figured == "File") {
-							using(var fs = new FileStream(finalFilePath, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
-								int ContentLengthBytes = (int)fs.Length;
-								if(ContentLengthBytes > 0) {
-									contentData = new byte[ContentLengthBytes];
-									var iTotal = 0;
-									while(iTotal < ContentLengthBytes) {
-										var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
-										if(iReadActual <= 0) {
-											Array.Resize(ref contentData, iTotal);
-											break;
-										}
-										iTotal += iReadActual;
-									}
-								}
-							}
+							contentData = ReadSharedFile(finalFilePath);
 							contentContentType = ContentTypeByExtension(finalFilePath);
 						} else {
 							contentData = Encoding.UTF8.GetBytes("404 - not found");
@@ -674,6 +632,30 @@ namespace LoadBankUI.Http {
 					}
 				}
 			}
+		}
+
+		/// <summary>
+		/// Reads a file that its writer may still hold open. A file cut short while it is read is
+		/// returned as far as it goes.
+		/// </summary>
+		private static byte[] ReadSharedFile(string path) {
+			byte[] contentData = new byte[0];
+			using(var fs = new FileStream(path, FileMode.Open, FileAccess.Read, FileShare.ReadWrite)) {
+				int ContentLengthBytes = (int)fs.Length;
+				if(ContentLengthBytes > 0) {
+					contentData = new byte[ContentLengthBytes];
+					var iTotal = 0;
+					while(iTotal < ContentLengthBytes) {
+						var iReadActual = fs.Read(contentData, iTotal, contentData.Length - iTotal);
+						if(iReadActual <= 0) {
+							Array.Resize(ref contentData, iTotal);
+							break;
+						}
+						iTotal += iReadActual;
+					}
+				}
+			}
+			return contentData;
 		}
 
 		private static bool IsWithinBase(string strBaseDir, string path) {
