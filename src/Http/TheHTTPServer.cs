@@ -503,8 +503,7 @@ namespace LoadBankUI.Http {
 				} else if(htmlPath.StartsWith("/Files/")) {
 					try {
 						var fileToRead = Path.GetFullPath("Http" + htmlPath);
-						var filesRoot = Path.GetFullPath(Path.Combine("Http", "Files")) + Path.DirectorySeparatorChar;
-						var fileExists = fileToRead.StartsWith(filesRoot, StringComparison.OrdinalIgnoreCase) && File.Exists(fileToRead);
+						var fileExists = IsWithinBase(Path.GetFullPath(Path.Combine("Http", "Files")), fileToRead) && File.Exists(fileToRead);
 						if(fileExists) {
 							contentData = File.ReadAllBytes(fileToRead);
 							contentContentType = ContentTypeByExtension(fileToRead);
