@@ -135,13 +135,11 @@ namespace LoadBankUI
                     }
                     else
                     {
-                        // Address and mask are copied onto the existing item instead of replacing
-                        // it, which keeps the same object selected.
-                        bool ipchanged = !nap1.ip.Equals(nap2.ip);
+                        // The mask is copied onto the existing item instead of replacing it, which
+                        // keeps the same object selected.
                         bool maskchanged = !nap1.mask.Equals(nap2.mask);
-                        if(ipchanged || maskchanged)
+                        if(maskchanged)
                         {
-                            nap1.ip = nap2.ip;
                             nap1.mask = nap2.mask;
                         }
                     }
