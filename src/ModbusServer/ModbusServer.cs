@@ -394,12 +394,12 @@ namespace LoadBankUI.ModbusServer
     }
 
     /// <summary>
-    /// 50-byte totals block at register 100: 3 floats, 2 ushorts, 5 floats, 1 uint32, 2 ushorts.
+    /// 44-byte totals block at register 100: 3 floats, 2 ushorts, 5 floats, 1 uint32, 2 ushorts.
     /// </summary>
     public class TotalPowerValuesMap
     {
         public const ushort Address = 100;
-        public const ushort TheByteCount = 50;
+        public const ushort TheByteCount = 44;
 
         public Single AverageVoltage = 0.0f;
         public Single AverageFrequency = 0.0f;
@@ -439,7 +439,7 @@ namespace LoadBankUI.ModbusServer
 
             theWholeShebang.AddRange(Modbus.U32ToBytes(this.TotalAlarmState, v));
             theWholeShebang.AddRange(Modbus.U16ToBytes(this.UnitsInAlarm));
-            // The final padding word brings the block to 50 bytes, so each float and uint32 starts
+            // The final padding word brings the block to 44 bytes, so each float and uint32 starts
             // on a register boundary.
             theWholeShebang.AddRange(Modbus.U16ToBytes((ushort)0));
 
@@ -451,7 +451,8 @@ namespace LoadBankUI.ModbusServer
             int retVal = 0;
             Variation v = Variation.MSR;
 
-            int minBytesNecessary = (9 * 4) + (3 * 2);
+            // The trailing padding word is optional.
+            int minBytesNecessary = TheByteCount - 2;
             if ((data.Length - startIDX) >= minBytesNecessary)
             {
                 Int32 buildIndex = startIDX;
