@@ -128,7 +128,6 @@ namespace LoadBankUI.Trending
 						bool HeaderOK = (parse > 0) & isBTL & VersionIsSupported;
 						if (HeaderOK)
 						{
-							sw = null;
 							// Every record body is read into this buffer after the 5 byte prefix,
 							// so no body plus prefix may exceed 256 bytes.
 							const int peekSize_Max = 256;//This is to be set to the biggest data subunit peek size required.
@@ -318,7 +317,7 @@ namespace LoadBankUI.Trending
 				cta.CreatingSecondaryFilesPassed = false;
 				try
 				{
-					sw?.Dispose();
+					CloberStream(sw);
 				}
 				catch (Exception)
 				{
