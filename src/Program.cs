@@ -16,6 +16,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Resources;
+using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
 using System.Threading;
@@ -744,7 +745,9 @@ namespace LoadBankUI
         }
         public static void MasterButtons_Click(object sender, object pbAdmin)
         {
-            string strMyPassword = "<ADMIN_PASSWORD>";
+            // Only a salted PBKDF2-SHA256 hash of the password is kept, not the password itself.
+            byte[] abMyPasswordSalt = Convert.FromBase64String("V2OOW56vDidt+4dVHCvx+Q==");
+            string strMyPasswordHash = "E0iSN4sxWmn7VE6BMzg9QtTbUsoyaaJ7ZlRFeaDutw8=";
 
             Form fCur = null;
             PictureButton pb = sender as PictureButton;
@@ -765,7 +768,7 @@ namespace LoadBankUI
 
                     InputBox ipt = UITheme.InputBox();
                     DialogResult dlgr = ipt.ShowDialog(FormForIOwner, "Enter password to unlock administrative mode.\r\n([Esc] to Cancel)", "Administrator Privileges", "", true);
-                    isUnlockedOverall = (dlgr == DialogResult.OK && ipt.strResponse.Equals(strMyPassword));
+                    isUnlockedOverall = (dlgr == DialogResult.OK && Convert.ToBase64String(new Rfc2898DeriveBytes(ipt.strResponse, abMyPasswordSalt, 10000, HashAlgorithmName.SHA256).GetBytes(32)).Equals(strMyPasswordHash));
                 }
                 isUnlocked = isUnlockedOverall;
             }

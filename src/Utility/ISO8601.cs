@@ -309,11 +309,14 @@ namespace LoadBankUI.Utility {
                     int nextjan1_week = (int)dt3.DayOfWeek - i;
                     if (nextjan1_week < 0) nextjan1_week += 7;
                     ret = nextjan1_week < 4 ? 1 : 53;
+                    if (ret == 1) year += 1;
                 }
             } else {
-                // When Jan 1 falls Friday to Sunday those first days give week 0, and year is not
-                // moved back to the year before.
+                // When Jan 1 falls Friday to Sunday those first days give week 0: they belong to
+                // the last week of the year before. A Monday 31 December gives 53: it is week 1.
                 ret = (int)Math.Floor((double)((nth_day + weekday_of_jan1 - 1) / 7));
+                if (ret == 0) { DirtyISO(dtjan1.AddDays(-1), out year, out week); return; }
+                if (ret > 52) { ret = 1; year += 1; }
             }
             week = ret;
         }

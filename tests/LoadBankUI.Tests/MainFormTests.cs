@@ -1,8 +1,11 @@
 using System;
 using System.Data;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
+using NorvoRo.Dialogs;
 using Xunit;
 
 namespace LoadBankUI.Tests
@@ -54,6 +57,18 @@ namespace LoadBankUI.Tests
 
                 Program.SelectUIPage_Loadbanks();
                 Assert.True(Program.frmLoadbanks_WantsPayloads);
+
+                // The admin button unlocks only with the password, and a second click locks again.
+                const string Password = "<ADMIN_PASSWORD>";
+                PictureButton pbAdmin = DialogTests.Find<PictureButton>(f, "pbAdmin");
+                foreach (string typed in new[] { "password", Password, null })
+                {
+                    if (typed != null) { DialogTests.WhenShown<InputBox>(ib => { DialogTests.Find<TextBox>(ib, "tbResponse").Text = typed; DialogTests.Find<Button>(ib, "btOK").PerformClick(); }); }
+                    Program.MasterButtons_Click(pbAdmin, pbAdmin);
+                    Assert.Equal(typed == Password, Program.isUnlocked);
+                }
+                // The program holds no plain copy of the password.
+                Assert.DoesNotContain(BitConverter.ToString(Encoding.Unicode.GetBytes(Password)), BitConverter.ToString(File.ReadAllBytes(typeof(Program).Assembly.Location)));
                 f.Close();
             }
         }

@@ -10,12 +10,19 @@ namespace LoadBankUI.Tests
     public class UtilityTests
     {
         [Fact]
-        public void IsoWeekOfEarlyJanuaryBelongsToThePreviousYear()
+        public void IsoWeekAtTheYearsEdgesBelongsToTheNeighbouringYear()
         {
             // 2021-01-03 is a Sunday in ISO week 53 of 2020.
             ISO8601.Get_ISO8601_WeekOfYear(new DateTime(2021, 1, 3), out int year, out int week);
             Assert.Equal(2020, year);
             Assert.Equal(53, week);
+            ISO8601.DirtyISO(new DateTime(2021, 1, 3), out year, out week);
+            Assert.Equal((2020, 53), (year, week));
+            // Mondays 31 December 2018 and 2012 are in week 1 of the next year.
+            ISO8601.DirtyISO(new DateTime(2018, 12, 31), out year, out week);
+            Assert.Equal((2019, 1), (year, week));
+            ISO8601.DirtyISO(new DateTime(2012, 12, 31), out year, out week);
+            Assert.Equal((2013, 1), (year, week));
         }
 
         [Fact]
