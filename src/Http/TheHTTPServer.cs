@@ -709,20 +709,21 @@ namespace LoadBankUI.Http {
 		}
 
 		private static void SendData(HttpListenerContext ctx, string ContentType, byte[] Data, HttpStatusCode hsc = HttpStatusCode.OK) {
-			using(var resp = ctx!.Response!) {
-				if(!string.IsNullOrEmpty(ContentType)) {
-					resp.Headers.Set("Content-Type", ContentType);
-				}
+			// Closing the body ends the response. Disposing the response as well would, on Mono,
+			// answer the kept-alive connection's next request with an empty reply.
+			var resp = ctx!.Response!;
+			if(!string.IsNullOrEmpty(ContentType)) {
+				resp.Headers.Set("Content-Type", ContentType);
+			}
 
-				try {
-					using(var body = resp.OutputStream) {
-						ctx.Response.StatusCode = (int)hsc;
-						resp.ContentLength64 = (long)Data.Length;
-						body.Write(Data, 0, Data.Length);
-					}
-				} catch(Exception ee) {
-					int xyz = ee.Message.Length;
+			try {
+				using(var body = resp.OutputStream) {
+					ctx.Response.StatusCode = (int)hsc;
+					resp.ContentLength64 = (long)Data.Length;
+					body.Write(Data, 0, Data.Length);
 				}
+			} catch(Exception ee) {
+				int xyz = ee.Message.Length;
 			}
 		}
 

@@ -1,6 +1,8 @@
 using System;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
 using System.Threading;
 using System.Windows.Forms;
 using LoadBankUI.Http;
@@ -98,6 +100,21 @@ namespace LoadBankUI.Tests
         {
             Assert.Equal(HttpStatusCode.NotFound, Get("/no/such/thing").StatusCode);
             Assert.True(TheHTTPServer.AmIRunning());
+
+            // Two asks on one kept-alive connection each get their own answer.
+            using (var tcp = new TcpClient("127.0.0.1", ListenersFixture.TestPort))
+            {
+                var ns = tcp.GetStream();
+                ns.ReadTimeout = 5000;
+                byte[] ask = Encoding.ASCII.GetBytes("GET /no/such/thing HTTP/1.1\r\nHost: 127.0.0.1\r\n\r\n");
+                for (int i = 0; i < 2; i++)
+                {
+                    ns.Write(ask, 0, ask.Length);
+                    Thread.Sleep(300);
+                    var buf = new byte[4096];
+                    Assert.StartsWith("HTTP/1.1 404", Encoding.ASCII.GetString(buf, 0, ns.Read(buf, 0, buf.Length)));
+                }
+            }
         }
 
         [Fact]
